@@ -1,0 +1,63 @@
+using System;
+using System.Text;
+using System.Runtime.InteropServices;
+using System.Diagnostics;
+
+namespace MW3
+{
+    public class KeyboardHelper
+    {
+        [DllImport("user32.dll", EntryPoint = "ToUnicodeEx", ExactSpelling = true, CharSet = CharSet.Unicode)]
+        private static extern int ToUnicodeEx(
+        uint wVirtKey, uint wScanCode, byte[] lpKeyState,
+        System.Text.StringBuilder pwszBuff, int cchBuff,
+        uint wFlags, IntPtr dwhkl);
+
+        [DllImport("user32.dll", EntryPoint = "GetKeyboardLayout", ExactSpelling = true)]
+        internal static extern IntPtr GetKeyboardLayout(uint threadId);
+
+        [DllImport("user32.dll", EntryPoint = "GetKeyboardState", ExactSpelling = true)]
+        internal static extern bool GetKeyboardState(byte[] lpKeyState);
+
+        [DllImport("user32.dll", EntryPoint = "GetWindowThreadProcessId", ExactSpelling = true)]
+        internal static extern uint GetWindowThreadProcessId(IntPtr hwindow, out uint processId);
+
+        [DllImport("user32.dll", EntryPoint = "MapVirtualKey")]
+        private static extern uint MapVirtualKey(uint uCode, uint uMapType);
+
+        /// <summary>
+        /// The key code and scan code are translated with this thread's keyboard state and the
+        /// layout of the thread that owns the main window. Empty text is returned on failure.
+        /// </summary>
+        public static string CodeToString(int VKCode, int scanCode)
+        {
+            uint unmanaged;
+            // The return value is the thread ID. The process ID goes to unmanaged.
+            uint whatthisisbro = GetWindowThreadProcessId(Process.GetCurrentProcess().MainWindowHandle, out unmanaged);
+
+            IntPtr x = GetKeyboardLayout(whatthisisbro);
+
+            if (x == IntPtr.Zero)
+            {
+                System.Console.WriteLine("Sorry, that keyboard does not seem to be valid.");
+                return string.Empty;
+            }
+
+            byte[] bytes = new byte[255];
+
+            // Get the state of the 255 virtual keys.  There are 255,
+            // the bits indicate 0 for up and 1 for down.
+            if (!GetKeyboardState(bytes))
+                return string.Empty;
+
+            StringBuilder sb = new StringBuilder(10);
+
+            // Flag 0 lets ToUnicodeEx change the layout's dead-key state.
+            int rc = ToUnicodeEx((uint)VKCode, (uint)scanCode, bytes, sb, sb.Capacity, 0, x);
+
+            return sb.ToString();
+        }  
+
+
+    }
+}
