@@ -13,7 +13,6 @@ using System.CodeDom.Compiler;
 using ControlLib;
 using Microsoft.Win32;
 using PIEHid32Net;
-using PIETools.Gamesharing.Host;
 using PIETools.UI;
 using PIETools.UI.Input;
 using MW3.XML;

@@ -10,11 +10,8 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Microsoft.CSharp; // needed for compiler
 using System.CodeDom.Compiler;
-using TryBoundsDeviceMouseObjects;
-using DANG.Plugins;
 using System.Runtime.InteropServices;
 using ControlLib;
-using BrightIdeasSoftware;
 using PIEHid32Net;
 using Interfaces;
 

@@ -7,8 +7,6 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Media;
-using PI_MWX;
-using PI_MWXD;
 using ControlLib;
 using Microsoft.VisualBasic;
 

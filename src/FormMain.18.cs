@@ -15,7 +15,6 @@ using Microsoft.Win32;
 using PIEHid32Net;
 using PInput;
 
-using MW3.Transfer;
 using MW3.XML;
 
 namespace MW3

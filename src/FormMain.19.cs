@@ -9,7 +9,6 @@ using System.IO;
 using System.Linq;
 using PInput;
 using System.Security.Principal;
-using MW3.HidApi;
 using PIETools.UI.Input;
 using Microsoft.JScript;
 using System.Text.RegularExpressions;
@@ -17,10 +16,9 @@ using System.Collections;
 using System.Text;
 using Microsoft.VisualBasic;
 
-using ErrLog = PIETools.ErrorLog;
+using ErrLog = MW3.ErrorLog;
 using Microsoft.Win32;
 using ControlLib;
-using PIEPlayer;
 using System.Xml.Linq;
 using Interfaces;
 

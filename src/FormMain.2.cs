@@ -8,7 +8,6 @@ using System.Diagnostics;
 using System.Timers;
 
 using ControlLib;
-using XMLCommandProc;
 using PIEHid32Net;
 using Interfaces;
 using PInput;

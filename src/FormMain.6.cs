@@ -1,7 +1,6 @@
 namespace MW3
 {
     using ControlLib;
-    using FormProgress;
     using Interfaces;
     using Microsoft.JScript;
     using Microsoft.VisualBasic;
@@ -21,10 +20,8 @@ namespace MW3
     using System.Windows.Forms;
     using System.Xml.Linq;
     using System.Xml.XPath;
-    using UsbSettingsAccessor;
-    using XKTester;
 
-    public partial class FormMain : Form, PIEDataHandler, PIEErrorHandler, MW3
+    public partial class FormMain : Form, PIEDataHandler, PIEErrorHandler, Interfaces.MW3
     {
         /// <summary>
         /// Builds a sparse map of byte index to byte value for one output report. It starts with

@@ -13,7 +13,6 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using PIEHid32Net;
 using PIETools.UI.Input;
-using WList.Usb;
 using ControlLib;
 using Interfaces;
 using MW3;

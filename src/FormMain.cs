@@ -8,7 +8,6 @@ using System.Windows.Forms;
 
 using ControlLib;
 using Interfaces;
-using IO;
 
 using PIEHid32Net;
 
@@ -16,10 +15,8 @@ using PIETools;
 using PIETools.UI.Input;
 
 
-using PInvokeLib;
-using PIUtilities;
 
-using Utils = PIETools.Utils;
+
 using UtilityLibrary;
 using Microsoft.VisualBasic.FileIO;
 
