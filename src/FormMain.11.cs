@@ -54,7 +54,7 @@ namespace MW3
 
                 // A printable single character is shown as it is. Whitespace and control
                 // characters listed below fall back to the virtual-key name.
-                string unicode = KeyboardHelper.VKCodeToUnicode(Convert.ToUInt32(vkCode), Convert.ToUInt32(keyCode));
+                string unicode = KeyboardHelper.CodeToString(Convert.ToInt32(vkCode), Convert.ToInt32(keyCode));
                 if (unicode.Length == 1 && unicode != " " && unicode != "\r" && unicode != "\b" && unicode != "\f" && unicode != "\n" && unicode != "\t" && unicode != "\v")
                     VKDescription = unicode;
                 else

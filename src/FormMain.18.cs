@@ -14,6 +14,7 @@ using Microsoft.Win32;
 
 using PIEHid32Net;
 using PInput;
+using PInput.Keyboard;
 
 using MW3.Transfer;
 using MW3.XML;

@@ -17,7 +17,7 @@ using System.Collections;
 using System.Text;
 using Microsoft.VisualBasic;
 
-using ErrLog = PIETools.ErrorLog;
+using ErrLog = MW3.ErrorLog;
 using Microsoft.Win32;
 using ControlLib;
 using PIEPlayer;

@@ -799,7 +799,7 @@ namespace MW3
 
                         PIKeyVirtualCodes pc = PISendInput.ScanCodeToVK(Convert.ToInt32(sc));
                         string str = string.Empty;
-                        string b = KeyboardHelper.VKCodeToUnicode((uint)pc, Convert.ToUInt32(sc));
+                        string b = KeyboardHelper.CodeToString((int)pc, sc);
                         // A single printable character is used as-is. Whitespace, control
                         // characters and non-character keys fall back to the virtual-key name.
                         if ((b != null) && ((((((b.Length == 1) && (b != " ")) && ((b != "\r") && (b != "\b"))) && (((b != "\f") && (b != "\n")) && (b != "\t"))) && (b != "\v"))))

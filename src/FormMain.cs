@@ -19,7 +19,6 @@ using PIETools.UI.Input;
 using PInvokeLib;
 using PIUtilities;
 
-using Utils = PIETools.Utils;
 using UtilityLibrary;
 using Microsoft.VisualBasic.FileIO;
 

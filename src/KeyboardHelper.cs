@@ -2,26 +2,12 @@ using System;
 using System.Text;
 using System.Runtime.InteropServices;
 using System.Diagnostics;
+using static MW3.User32;
 
 namespace MW3
 {
     public class KeyboardHelper
     {
-        [DllImport("user32.dll", EntryPoint = "ToUnicodeEx", ExactSpelling = true, CharSet = CharSet.Unicode)]
-        private static extern int ToUnicodeEx(
-        uint wVirtKey, uint wScanCode, byte[] lpKeyState,
-        System.Text.StringBuilder pwszBuff, int cchBuff,
-        uint wFlags, IntPtr dwhkl);
-
-        [DllImport("user32.dll", EntryPoint = "GetKeyboardLayout", ExactSpelling = true)]
-        internal static extern IntPtr GetKeyboardLayout(uint threadId);
-
-        [DllImport("user32.dll", EntryPoint = "GetKeyboardState", ExactSpelling = true)]
-        internal static extern bool GetKeyboardState(byte[] lpKeyState);
-
-        [DllImport("user32.dll", EntryPoint = "GetWindowThreadProcessId", ExactSpelling = true)]
-        internal static extern uint GetWindowThreadProcessId(IntPtr hwindow, out uint processId);
-
         [DllImport("user32.dll", EntryPoint = "MapVirtualKey")]
         private static extern uint MapVirtualKey(uint uCode, uint uMapType);
 
