@@ -16,7 +16,6 @@ using PIETools.UI.Input;
 
 
 
-
 using UtilityLibrary;
 using Microsoft.VisualBasic.FileIO;
 

@@ -83,39 +83,3 @@ namespace ControlLib
     }
 }
 
-namespace PIETools.UI.Input
-{
-    public enum PIKeyVirtualCodes : int { Escape = 27, VK_Escape = 27, LControl = 162, RControl = 163, Left = 37, Right = 39, Up = 38, Down = 40, Enter = 13, Home = 36, End = 35, Insert = 45, Delete = 46, PageUp = 33, PageDown = 34, Clear = 12,
-        VK_Add, VK_Apps, VK_Back, VK_Capital, VK_Decimal, VK_Delete, VK_Divide, VK_Down, VK_End, VK_F1, VK_F10, VK_F11, VK_F12, VK_F2, VK_F3, VK_F4, VK_F5, VK_F6, VK_F7, VK_F8, VK_F9, VK_Home, VK_Insert, VK_LCONTROL, VK_Left, VK_LMENU, VK_LSHIFT, VK_Multiply, VK_Next, VK_NumLock, VK_NumPad0, VK_NumPad1, VK_NumPad2, VK_NumPad3, VK_NumPad4, VK_NumPad5, VK_NumPad6, VK_NumPad7, VK_NumPad8, VK_NumPad9, VK_OEM_1, VK_OEM_2, VK_OEM_4, VK_OEM_5, VK_OEM_6, VK_OEM_7, VK_OEM_COMMA, VK_OEM_PERIOD, VK_Pause, VK_PrintScreen, VK_Prior, VK_Return, VK_Right, VK_Scroll, VK_Subtract, VK_Tab, VK_Up, VK_WinLeft }
-    public static class PISendInput { public static int VKtoScanCode(PIKeyVirtualCodes vk) { return 0; } public static PIKeyVirtualCodes ScanCodeToVK(int sc) { return 0; } }
-    public static class PIKeyboard { public static bool NumLock { get { return false; } } public static short VkKeyScan(char c) { return 0; } }
-    public class PIKeyEventArgs : EventArgs { }
-    public delegate void PIKeyEventHandler(object sender, PIKeyEventArgs e);
-    public class PIKeyboardGlobalHook : Component, ISupportInitialize
-    {
-        public Control Control { get; set; } public Control HostingControl { get; set; } public bool Enabled { get; set; } public string Name { get; set; }
-        public event PIKeyEventHandler KeyEvent, KeyPress, KeyUp, KeyDown;
-        public PIKeyboardGlobalHook(IContainer c) { }
-        public void BeginInit() { } public void EndInit() { }
-    }
-    public class PIWindow
-    {
-        public static PIWindow ActiveWindow { get { return null; } }
-        public static IEnumerable<PIWindow> OpenWindows { get { return null; } }
-        public int ProcessID { get; set; } public string Text { get; set; } public FormWindowState WindowState { get; set; }
-    }
-}
-
-namespace UtilityLibrary.Combos
-{
-    public class TreeCombo : Control
-    {
-        public delegate void FillTreeByDataHandler(object sender, EventArgs e);
-        public event FillTreeByDataHandler DataFill;
-        public ImageList TreeImageList { get; set; }
-        public string Value { get; set; }
-    }
-}
-namespace PluginServices { public class AvailablePlugin { } }
-namespace MW3 { public static class PluginServices { public static List<global::PluginServices.AvailablePlugin> FindPlugins(string f) { return null; } } }
-namespace PInput.Keyboard { public static class WinKeyboardSettings { public static int GetSysKeyboardRepeatRate() { return 31; } public static int GetSysKeyboardDelay() { return 1; } } }
