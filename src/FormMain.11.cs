@@ -16,6 +16,7 @@ using PIEHid32Net;
 using PIETools.UI;
 using PIETools.UI.Input;
 using MW3.XML;
+using Interfaces;
 
 
 namespace MW3
