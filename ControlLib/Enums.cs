@@ -4,6 +4,7 @@ namespace ControlLib
 {
     /// <summary>
     /// Colours for text inserted into an MWRichTextBox; ToColor gives the System.Drawing colour.
+    /// DarkGreen is the dark green of the RTF colour table, (0, 128, 0), which is Color.Green.
     /// </summary>
     public enum RtfColor
     {
@@ -25,7 +26,7 @@ namespace ControlLib
                 case RtfColor.White: return Color.White;
                 case RtfColor.Blue: return Color.Blue;
                 case RtfColor.Red: return Color.Red;
-                case RtfColor.DarkGreen: return Color.DarkGreen;
+                case RtfColor.DarkGreen: return Color.Green;
                 case RtfColor.LightGreen: return Color.LightGreen;
                 case RtfColor.WhiteSmoke: return Color.WhiteSmoke;
                 default: return Color.Black;

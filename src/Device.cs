@@ -249,6 +249,16 @@ namespace MW3
             set { _devicemode = value; }
         }
 
+        /// <summary>
+        /// The mode the unit had before it was switched for reading or writing its memory.
+        /// </summary>
+        public MW3.FormMain.DeviceMode PreviousMode { get; set; } = MW3.FormMain.DeviceMode.Unknown;
+        /// <summary>
+        /// Whether the macros in the unit's memory may be read, and written back.
+        /// </summary>
+        public bool ReadMemory { get; set; } = true;
+        public bool WriteMemory { get; set; } = true;
+
         #endregion
     }
 

@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using Microsoft.JScript;
 // XK
 using System.Windows.Forms;
+using ControlLib;
 // Permissions
 using System.Security;
 using System.Security.Principal;
@@ -577,7 +578,7 @@ namespace MW3
                         }
                         else if (macrosstep != null && macrosstep.Count() > 0 && s_autoInsertedAlt)
                         { // execute commands on set 
-
+                            string hw_macro_hid_i_dn;
                             ControlLib.ButtonData.Macro macro = new ControlLib.ButtonData.Macro
                             {
                                 MacroState = ControlLib.MacroState.ExecCommandsOnSet,

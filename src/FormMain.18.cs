@@ -634,9 +634,9 @@ namespace MW3
                 extendedPanelDetailView.Controls.Add(l);
             return l.Size;
         }
-        private Button AddButton(string name, string text, int locX, int LocY, Size size)
+        private System.Windows.Forms.Button AddButton(string name, string text, int locX, int LocY, Size size)
         {
-            Button b = new Button();
+            System.Windows.Forms.Button b = new System.Windows.Forms.Button();
             b.Name = name;
             b.Text = text;
             b.UseVisualStyleBackColor = true;

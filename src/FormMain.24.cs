@@ -308,7 +308,7 @@ namespace MW3
             // PENDING
         }
 
-        private void treeComboScope_DataFill(object sender, EventArgs e)
+        private void treeComboScope_DataFill(object sender, TreeNodeCollection nodes)
         {
             // PENDING
         }

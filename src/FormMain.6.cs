@@ -3,6 +3,7 @@ namespace MW3
     using ControlLib;
     using Interfaces;
     using Microsoft.JScript;
+    using Convert = System.Convert;
     using Microsoft.VisualBasic;
     using PIEHid32Net;
     using System;
@@ -697,7 +698,7 @@ namespace MW3
         /// For example "12 &gt;= 10" is true. Non-numeric operands throw FormatException, and a
         /// string with no space throws from Substring.
         /// </summary>
-        private bool EvaluateString(string s)
+        private static bool EvaluateString(string s)
         {
             int operandLeft = 0;
             int operandRight = 0;
@@ -743,7 +744,7 @@ namespace MW3
         /// index. A rule is a comparison ("&lt; 5"), a set of alternatives ("13|14|15") or an exact
         /// value. Returns None when no report matches.
         /// </summary>
-        private InputReport GetInputReportType(SortedList<string, SortedList<byte, string>> InputReports, byte[] data)
+        private static InputReport GetInputReportType(SortedList<string, SortedList<byte, string>> InputReports, byte[] data)
         {
             List<string> log = new List<string>();
             InputReport inputReport = InputReport.None;

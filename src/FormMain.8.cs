@@ -352,7 +352,7 @@ namespace MW3
 
                                 ExecuteProc = delegate {
                                     // The prior mode is kept so it can be restored later.
-                                    LastConvertedDevice.PreviousMode = LastConvertedDevice.Mode;
+                                    LastConvertedDevice.PreviousMode = LastConvertedDevice.DeviceMode;
                                     ConvertFirmwareDev(LastConvertedDevice.PID);
 
                                     // The script window and GUI are closed because the device
@@ -381,7 +381,7 @@ namespace MW3
                                     {
                                         Thread.Sleep(10);
 
-                                        if (DeviceSingleton.Instance.IsConnected(LastConvertedDevice.DeviceId))
+                                        if (DeviceSingleton.Instance.IsConnected(LastConvertedDevice.DevID))
                                         {
                                             // The delay gives the background device handling time
                                             // to register the device before memory is read.

@@ -270,10 +270,10 @@ namespace MW3 {
 
         public void UpdateButtonData(int pid, int uid, int devid, string buttoName, bool progWndOpen)
         {
-            XKDevice XKdevice = this.GetXKDevice(pid, uid, devid);
+            XKDevice XKdevice = GetXKDevice(pid, uid, devid);
             // Every button with this name updates the progress-window flag on every image entry of
             // the same name in both lists; matching is by name only, not by device.
-            foreach (Interfaces.XKButton XKButton in XKdevice.XKControl.XKbutton)
+            foreach (XKButton XKButton in XKdevice.XKControl.XKbutton)
             {
                 if (XKButton.Name == buttoName)
                 {

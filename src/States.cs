@@ -19,7 +19,7 @@ namespace MW3
         SetLed, SetUID, SetMode, SetBacklight, SetBacklightP3, SetBacklightIntensity, EnableScrLk, BacklightRows,
         SaveBLState, SetTimeStamp, SendDescriptor, GetDeviceState, ClearLCD, ShowPreSavedMessage, WriteLCD,
         EnableDisableReader, ControlBeep, BlinkDisplay, InitializeDevice, BeepKeyPress, SendKB, SendJoy,
-        SuppressParse, SetReportRate, SetDigOutput
+        SuppressParse, SetReportRate, SetDigOutput, ResetDevice
     }
 
     /// <summary>

@@ -35,10 +35,10 @@ namespace MW3
 		private RadioButton rb_text;
 		private RadioButton rb_shortcut;
 		private RadioButton rb_keycapture;
-		private Button buttonClearLine;
-		private Button buttonClearAll;
-		private Button BtnSave;
-		private Button BtnCancel;
+		private System.Windows.Forms.Button buttonClearLine;
+		private System.Windows.Forms.Button buttonClearAll;
+		private System.Windows.Forms.Button BtnSave;
+		private System.Windows.Forms.Button BtnCancel;
 		private ExtendedPanel extendedPanelBasicView;
 		private ExtendedPanel extendedPanelRelease;
 		private SplitContainer splitContainerRelease;
@@ -54,9 +54,9 @@ namespace MW3
 		private ColumnHeader ColumnHeader_KeyEvent;
 		private ColumnHeader columnHeader_KeyScanCode;
 		private GroupBox groupBoxNav;
-		private Button buttonUP;
-		private Button buttonDown;
-		private Button buttonDelete;
+		private System.Windows.Forms.Button buttonUP;
+		private System.Windows.Forms.Button buttonDown;
+		private System.Windows.Forms.Button buttonDelete;
 		private CheckBox checkBoxSeparator;
 		private Label Label_Key;
 		/// <summary>
