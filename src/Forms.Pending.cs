@@ -51,10 +51,6 @@ namespace Shell32
     public interface FolderItem { object GetLink { get; } }
     public interface ShellLinkObject { string Path { get; } }
 }
-namespace MW3.Properties
-{
-    public static class Resources { public static System.Drawing.Image refresh_icon, arrow_upp, arrow_down; }
-}
 namespace PInput
 {
     public class usb
