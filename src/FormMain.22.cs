@@ -36,5 +36,6 @@ namespace MW3
         private void FConvertSw_gettoolwares_AL() { }
         private void FConvertHW_scr_getactivelayer() { }
         private void FormGUIDestroy() { }
+        private void CleanUpOfflineScripts() { }
     }
 }

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Text;
 using System.Windows.Forms;
 using ControlLib;
 using Microsoft.Win32;
+using PIETools.UI.Input;
 
 namespace MW3
 {
@@ -42,12 +44,85 @@ namespace MW3
         private void AddtoMacros(ref StringBuilder readable, ref StringBuilder writeable, ref string raw, bool forScript, ref List<string> lHWkeys) { }
         private void dataGridView_RowHeaderMouseDoubleClick(object sender, DataGridViewCellMouseEventArgs e) { }
         private void dataGridView_CellMouseClick(object sender, DataGridViewCellMouseEventArgs e) { }
-        private void AppInfoDisplay() { }
-        private void CleanUpOfflineScripts() { }
-        private string GetPathToDelete() { return ""; }
-        private void SaveFilePathToDelete(string path) { }
-        private void PowerModeChanged(object sender, PowerModeChangedEventArgs e) { }
-        private void SessionEnding(object sender, SessionEndingEventArgs e) { }
-        private void AutoStartGUI() { }
+
+        private void HandleKeyEvent(object sender, PIKeyEventArgs e)
+        {
+            // PENDING
+        }
+
+        private void KeyboardGlobalHook_KeyDown(object sender, PIKeyEventArgs e)
+        {
+            // PENDING
+        }
+
+        private void KeyboardGlobalHook_KeyPress(object sender, PIKeyEventArgs e)
+        {
+            // PENDING
+        }
+
+        private void KeyboardGlobalHook_KeyUp(object sender, PIKeyEventArgs e)
+        {
+            // PENDING
+        }
+
+        private void RecPause_CheckedChanged(object sender, EventArgs e)
+        {
+            // PENDING
+        }
+
+        private void buttonClearAll_Click(object sender, EventArgs e)
+        {
+            // PENDING
+        }
+
+        private void comboBoxApps_DropDown(object sender, EventArgs e)
+        {
+            // PENDING
+        }
+
+        private void comboBoxApps_DropDownClosed(object sender, EventArgs e)
+        {
+            // PENDING
+        }
+
+        private void comboBoxApps_MouseDown(object sender, MouseEventArgs e)
+        {
+            // PENDING
+        }
+
+        private void comboBoxApps_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            // PENDING
+        }
+
+        private void comboBoxApps_SelectedIndexChanging(object sender, CancelEventArgs e)
+        {
+            // PENDING
+        }
+
+        private void comboBoxLayers_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            // PENDING
+        }
+
+        private void comboBoxLayers_SelectedIndexChanging(object sender, CancelEventArgs e)
+        {
+            // PENDING
+        }
+
+        private void textBox_KeyPress(object sender, KeyPressEventArgs e)
+        {
+            // PENDING
+        }
+
+        private void textBox_press_Enter(object sender, EventArgs e)
+        {
+            // PENDING
+        }
+
+        private void treeComboScope_DataFill(object sender, TreeNodeCollection nodes)
+        {
+            // PENDING
+        }
     }
 }

@@ -2,12 +2,20 @@ using System;
 using System.ComponentModel;
 using System.Drawing.Printing;
 using System.Windows.Forms;
-using PIETools.UI.Input;
+using Microsoft.Win32;
 
 namespace MW3
 {
     public partial class FormMain
     {
+        // PENDING: skeletons for the owner to fill in.
+        private void AppInfoDisplay() { }
+        private string GetPathToDelete() { return ""; }
+        private void SaveFilePathToDelete(string path) { }
+        private void PowerModeChanged(object sender, PowerModeChangedEventArgs e) { }
+        private void SessionEnding(object sender, SessionEndingEventArgs e) { }
+        private void AutoStartGUI() { }
+
         private void AppytoolStripMenuItem_Click(object sender, EventArgs e)
         {
             // PENDING
@@ -38,52 +46,12 @@ namespace MW3
             // PENDING
         }
 
-        private void HandleKeyEvent(object sender, PIKeyEventArgs e)
-        {
-            // PENDING
-        }
-
         private void HelpMeToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // PENDING
         }
 
-        private void ImporttoolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void KeyboardGlobalHook_KeyDown(object sender, PIKeyEventArgs e)
-        {
-            // PENDING
-        }
-
-        private void KeyboardGlobalHook_KeyPress(object sender, PIKeyEventArgs e)
-        {
-            // PENDING
-        }
-
-        private void KeyboardGlobalHook_KeyUp(object sender, PIKeyEventArgs e)
-        {
-            // PENDING
-        }
-
-        private void LargeKeyWizardToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void MyPrintDocument_PrintPage(object sender, PrintPageEventArgs e)
-        {
-            // PENDING
-        }
-
         private void ReadDevicetoolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void RecPause_CheckedChanged(object sender, EventArgs e)
         {
             // PENDING
         }
@@ -118,47 +86,7 @@ namespace MW3
             // PENDING
         }
 
-        private void buttonClearAll_Click(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
         private void changeToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void comboBoxApps_DropDown(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void comboBoxApps_DropDownClosed(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void comboBoxApps_MouseDown(object sender, MouseEventArgs e)
-        {
-            // PENDING
-        }
-
-        private void comboBoxApps_SelectedIndexChanged(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void comboBoxApps_SelectedIndexChanging(object sender, CancelEventArgs e)
-        {
-            // PENDING
-        }
-
-        private void comboBoxLayers_SelectedIndexChanged(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void comboBoxLayers_SelectedIndexChanging(object sender, CancelEventArgs e)
         {
             // PENDING
         }
@@ -218,22 +146,12 @@ namespace MW3
             // PENDING
         }
 
-        private void pPreviewtoolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
         private void panelForm_DoubleClick(object sender, EventArgs e)
         {
             // PENDING
         }
 
         private void pasteToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void printStripMenuItem_Click(object sender, EventArgs e)
         {
             // PENDING
         }
@@ -278,16 +196,6 @@ namespace MW3
             // PENDING
         }
 
-        private void textBox_KeyPress(object sender, KeyPressEventArgs e)
-        {
-            // PENDING
-        }
-
-        private void textBox_press_Enter(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
         private void toolStripMenuItem1_Click(object sender, EventArgs e)
         {
             // PENDING
@@ -304,11 +212,6 @@ namespace MW3
         }
 
         private void toolStripStatusLabelKeyboardLanguage_Click(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void treeComboScope_DataFill(object sender, TreeNodeCollection nodes)
         {
             // PENDING
         }
