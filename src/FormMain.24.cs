@@ -1,52 +1,247 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
-using System.Drawing.Printing;
+using System.Configuration;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
 using System.Windows.Forms;
+using ControlLib;
 using Microsoft.Win32;
+using MW3.XML;
+using PIEHid32Net;
 
 namespace MW3
 {
+    /// <summary>
+    /// The menus, the tray icon and the form's own events.
+    /// </summary>
     public partial class FormMain
     {
-        // PENDING: skeletons for the owner to fill in.
-        private void AppInfoDisplay() { }
-        private string GetPathToDelete() { return ""; }
-        private void SaveFilePathToDelete(string path) { }
-        private void PowerModeChanged(object sender, PowerModeChangedEventArgs e) { }
-        private void SessionEnding(object sender, SessionEndingEventArgs e) { }
-        private void AutoStartGUI() { }
+        /// <summary>
+        /// Set once the program is ending, so that the closing work runs only once.
+        /// </summary>
+        private bool exiting = false;
 
-        private void AppytoolStripMenuItem_Click(object sender, EventArgs e)
+        #region Display and start
+        /// <summary>
+        /// Puts the program's name and version in the window title and at the top of the tray menu.
+        /// </summary>
+        private void AppInfoDisplay()
         {
-            // PENDING
+            this.Text = APPNAME;
+            toolStripMenuItem_Header.Text = APPNAME;
+            toolStripMenuItem_Version.Text = "Version " + APPVERSION;
         }
 
-        private void CheckUpdateStripMenuItem_Click(object sender, EventArgs e)
+        /// <summary>
+        /// Shows the window. When it shows no device yet, the first connected device is selected.
+        /// </summary>
+        private void ShowGUI()
         {
-            // PENDING
+            FormUnhide();
+            // FormUnhide leaves GUIDisplay false in invisible mode.
+            if (!GUIDisplay || IM.actDevPID != -1) return;
+            XKDevice xkd = XKdevices.Find(d => d.DevID >= 0);
+            if (xkd != null) SimulateDevSelect(xkd.PID, xkd.UID, xkd.DevID);
         }
 
-        private void FormMain_FormClosing(object sender, FormClosingEventArgs e)
+        /// <summary>
+        /// A second start of the program shows the running one's window.
+        /// </summary>
+        private void AutoStartGUI()
         {
-            // PENDING
-        }
-
-        private void FormMain_Resize(object sender, EventArgs e)
-        {
-            // PENDING
+            ShowGUI();
         }
 
         private void FormMain_Shown(object sender, EventArgs e)
         {
-            // PENDING
+            // Application.Run shows the form at start, with Opacity 0 and no taskbar button; the
+            // program starts in the tray, so that first showing is undone. FormUnhide puts the
+            // window in the taskbar before it shows it.
+            if (!ShowInTaskbar) Hide();
         }
 
         private void FormMain_VisibleChanged(object sender, EventArgs e)
         {
+            // The window is made opaque once it is shown as the GUI.
+            if (Visible && ShowInTaskbar) Opacity = 1;
+        }
+
+        private void FormMain_Resize(object sender, EventArgs e)
+        {
+            // A minimized window goes to the tray, as Close GUI does.
+            if (WindowState == FormWindowState.Minimized && !programming && Visible)
+                CloseToolStripMenuItem_Click(sender, e);
+        }
+
+        /// <summary>
+        /// The window's close box hides the GUI to the tray. Any other close, or a call with null
+        /// arguments (File > Exit), ends the program: recording stops, the device scripts are
+        /// unloaded, the devices are closed and the tray icon goes.
+        /// </summary>
+        private void FormMain_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            if (e != null && e.CloseReason == CloseReason.UserClosing && !exiting)
+            {
+                e.Cancel = true;
+                CloseToolStripMenuItem_Click(sender, e);
+                return;
+            }
+            if (exiting) return;
+            exiting = true;
+
+            Record(false);
+            timerMain.Stop();
+            timerGUI.Stop();
+            AppCheckTimer.Dispose();
+            if (GUIflashLedTimer != null) GUIflashLedTimer.Dispose();
+            SystemEvents.PowerModeChanged -= PowerModeChanged;
+            SystemEvents.SessionEnding -= SessionEnding;
+
+            updateStopThread.Set();
+            if (updateThread != null && updateThread.IsAlive) updateThreadStopped.WaitOne(2000);
+
+            foreach (XKDevice xkd in XKdevices)
+            {
+                if (xkd.ScriptInterface != null) xkd.ScriptInterface.ScriptUnload();
+            }
+            if (PIEdevices != null)
+            {
+                foreach (PIEDevice dev in PIEdevices) dev.CloseInterface();
+            }
+            sysTrayIcon.Visible = false;
+
+            if (e == null) Application.Exit();
+        }
+
+        /// <summary>
+        /// Tells every device script of a power change; the state is the PowerModes value.
+        /// </summary>
+        private void TellScriptsPower(PowerModes mode)
+        {
+            foreach (XKDevice xkd in XKdevices)
+            {
+                if (xkd.ScriptInterface != null) xkd.ScriptInterface.SysPowerChange((byte)mode);
+            }
+        }
+
+        private void PowerModeChanged(object sender, PowerModeChangedEventArgs e)
+        {
+            TellScriptsPower(e.Mode);
+        }
+
+        /// <summary>
+        /// The session ends: the scripts hear it as a suspend, then the program ends.
+        /// </summary>
+        private void SessionEnding(object sender, SessionEndingEventArgs e)
+        {
+            TellScriptsPower(PowerModes.Suspend);
+            Invoke((MethodInvoker)delegate { FormMain_FormClosing(null, null); });
+        }
+        #endregion
+
+        #region Tray and status strip
+        private void sysTrayIcon_MouseClick(object sender, MouseEventArgs e)
+        {
+            // The right button opens the tray menu.
+            if (e.Button == MouseButtons.Left) ShowGUI();
+        }
+
+        private void sysTrayIcon_MouseDoubleClick(object sender, MouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.Left) ShowGUI();
+        }
+
+        private void toolStripMenuItem_About_Click(object sender, EventArgs e)
+        {
+            aboutMacroworks3ToolStripMenuItem_Click(sender, e);
+        }
+
+        private void toolStripMenuItem_Exit_Click(object sender, EventArgs e)
+        {
+            exitToolStripMenuItem_Click(sender, e);
+        }
+
+        private void statusStrip1_DoubleClick(object sender, EventArgs e)
+        {
+            // Clears the last error or device notice.
+            toolStripStatusLabelError.Text = "";
+        }
+
+        private void toolStripStatusLabelKeyboardLanguage_Click(object sender, EventArgs e)
+        {
+            // Switches to the next installed keyboard language; timerMain_Tick shows it.
+            InputLanguageCollection languages = InputLanguage.InstalledInputLanguages;
+            int next = (languages.IndexOf(InputLanguage.CurrentInputLanguage) + 1) % languages.Count;
+            InputLanguage.CurrentInputLanguage = languages[next];
+        }
+
+        private void panelForm_DoubleClick(object sender, EventArgs e)
+        {
+            // The frame between the panels shows or hides the Functions panel.
+            functionsToolStripMenuItem_Click(sender, e);
+        }
+
+        private void button2_Click(object sender, EventArgs e)
+        {
+            // The hidden "test stuff" button has no job.
+        }
+        #endregion
+
+        #region File menu
+        /// <summary>
+        /// The device whose picture the window shows, connected or opened from a script file.
+        /// </summary>
+        private XKDevice ActiveDevice()
+        {
+            return GetXKDevice(IM.actDevPID, IM.actDevUID, IM.actDevID);
+        }
+
+        private void newToolStripMenuItem_Click(object sender, EventArgs e)
+        {
             // PENDING
         }
 
-        private void HelpMeToolStripMenuItem_Click(object sender, EventArgs e)
+        /// <summary>
+        /// Writes the shown device's script to its file, with the backup copies.
+        /// </summary>
+        private void SaveToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            XKDevice xkd = ActiveDevice();
+            if (xkd == null) return;
+            if (string.IsNullOrEmpty(xkd.ScriptPath))
+            {
+                saveAsToolStripMenuItem_Click(sender, e);
+                return;
+            }
+            ScriptFileWrite(xkd.ScriptPath, false, Encoding.Unicode, xkd.ScriptSource, true);
+            toolStripStatusLabelError.Text = "Saved " + xkd.ScriptPath;
+        }
+
+        private void saveAsToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            XKDevice xkd = ActiveDevice();
+            if (xkd == null) return;
+            SaveFileDialog saveDialog = new SaveFileDialog();
+            saveDialog.Filter = "MW3 Script|*.mw3";
+            saveDialog.RestoreDirectory = true;
+            saveDialog.Title = "Save script as...";
+            saveDialog.InitialDirectory = PATH_MYSCRIPTS;
+            if (saveDialog.ShowDialog() == DialogResult.OK && saveDialog.FileName.Length > 0)
+            {
+                using (StreamWriter writer = new StreamWriter(saveDialog.OpenFile(), Encoding.Unicode))
+                {
+                    writer.Write(xkd.ScriptSource);
+                }
+            }
+        }
+
+        private void AppytoolStripMenuItem_Click(object sender, EventArgs e)
         {
             // PENDING
         }
@@ -56,167 +251,179 @@ namespace MW3
             // PENDING
         }
 
-        private void SaveToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
         private void WriteTotoolStripMenuItem_Click(object sender, EventArgs e)
         {
             // PENDING
         }
+        #endregion
 
-        private void ZoomViewToolStripMenuItem_Click(object sender, EventArgs e)
+        #region Edit menu
+        /// <summary>
+        /// The box the Edit menu works on: the text input of a Text or Shortcut macro, else the
+        /// active macro box; null when there is neither.
+        /// </summary>
+        private TextBoxBase EditTarget()
         {
-            // PENDING
+            return controlFocused as TextBoxBase ?? activeTextBox;
         }
 
-        private void aboutMacroworks3ToolStripMenuItem_Click(object sender, EventArgs e)
+        private void undoToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // PENDING
-        }
-
-        private void advancedHelpToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void button2_Click(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void changeToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void copyToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void cutToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void defaultFontToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void deviceModeConverterToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void fontDialog1_Apply(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void functionsToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void hardwareModeToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void labelGUIMode_DoubleClick(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void layoutToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void listToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void newToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void panelForm_DoubleClick(object sender, EventArgs e)
-        {
-            // PENDING
-        }
-
-        private void pasteToolStripMenuItem_Click(object sender, EventArgs e)
-        {
-            // PENDING
+            TextBoxBase tb = EditTarget();
+            if (tb != null) tb.Undo();
         }
 
         private void redoToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // PENDING
+            TextBoxBase tb = EditTarget();
+            // A plain text box keeps one undo step, which a second Undo takes back.
+            if (tb is RichTextBox) ((RichTextBox)tb).Redo();
+            else if (tb != null) tb.Undo();
         }
 
-        private void saveAsToolStripMenuItem_Click(object sender, EventArgs e)
+        private void cutToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // PENDING
+            TextBoxBase tb = EditTarget();
+            if (tb != null) tb.Cut();
+        }
+
+        private void copyToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            TextBoxBase tb = EditTarget();
+            if (tb != null) tb.Copy();
+        }
+
+        private void pasteToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            TextBoxBase tb = EditTarget();
+            if (tb != null) tb.Paste();
         }
 
         private void selectAllToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // PENDING
+            TextBoxBase tb = EditTarget();
+            if (tb != null) tb.SelectAll();
+        }
+        #endregion
+
+        #region View menu
+        private void layoutToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            tabControlViews.SelectedTab = tabPageLayoutView;
         }
 
-        private void softwareModeToolStripMenuItem_Click(object sender, EventArgs e)
+        private void ZoomViewToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // PENDING
+            tabControlViews.SelectedTab = tabPageZoomView;
         }
 
-        private void statusStrip1_DoubleClick(object sender, EventArgs e)
+        private void listToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // PENDING
-        }
-
-        private void sysTrayIcon_MouseClick(object sender, MouseEventArgs e)
-        {
-            // PENDING
-        }
-
-        private void sysTrayIcon_MouseDoubleClick(object sender, MouseEventArgs e)
-        {
-            // PENDING
+            tabControlViews.SelectedTab = tabPageListView;
         }
 
         private void tabControlViews_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // PENDING
+            // The View menu ticks the view shown.
+            layoutToolStripMenuItem.Checked = tabControlViews.SelectedTab == tabPageLayoutView;
+            CaptionViewToolStripMenuItem.Checked = tabControlViews.SelectedTab == tabPageZoomView;
+            listToolStripMenuItem.Checked = tabControlViews.SelectedTab == tabPageListView;
         }
 
         private void toolStripMenuItem1_Click(object sender, EventArgs e)
         {
-            // PENDING
+            RotateCoordinates(ActiveDevice(), false);
         }
+        #endregion
 
-        private void toolStripMenuItem_About_Click(object sender, EventArgs e)
+        #region Tools menu
+        /// <summary>
+        /// Shows or hides the Functions panel. The window is full width with it, as at start, and
+        /// narrower by the panel without it.
+        /// </summary>
+        private void functionsToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // PENDING
+            int width = panelFunctions.Right - panelMacroEdit.Right;
+            bool full = GuiWidth == GUIWidth.Full;
+            panelFunctions.Visible = !full;
+            panelForm.Width += full ? -width : width;
+            Width = full ? FormOrigWidth - width : FormOrigWidth;
+            GuiWidth = full ? GUIWidth.Normal : GUIWidth.Full;
         }
 
-        private void toolStripMenuItem_Exit_Click(object sender, EventArgs e)
+        private void changeToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // PENDING
+            fontDialog1.Font = f;
+            fontDialog1.ShowApply = true;
+            if (fontDialog1.ShowDialog(this) == DialogResult.OK) fontDialog1_Apply(sender, e);
         }
 
-        private void toolStripStatusLabelKeyboardLanguage_Click(object sender, EventArgs e)
+        private void defaultFontToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // PENDING
+            SetMacroFont(FontDef_rtb.OriginalFontName);
         }
 
-        private void undoToolStripMenuItem_Click(object sender, EventArgs e)
+        private void fontDialog1_Apply(object sender, EventArgs e)
+        {
+            SetMacroFont(fontDialog1.Font.Name);
+        }
+
+        /// <summary>
+        /// Keeps the font in the settings file and restyles the macro boxes with it, as
+        /// LoadUserAppSetting does at start.
+        /// </summary>
+        private void SetMacroFont(string font)
+        {
+            appSettings.Font = font;
+            string path = Path.Combine(STARTDIR, APPSETTINGS_PATH);
+            if (!File.Exists(path)) path = Path.Combine(LOCALAPPDATADIR, APPSETTINGS_PATH);
+            ObjectXMLSerializer<AppSettings>.Save(appSettings, path);
+
+            ff = new Font(font, 8.25F);
+            f = new Font(font, 8.25F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
+            textBox_press.Font = f;
+            textBox_release.Font = f;
+            textBox_press_descriptor.Font = f;
+            textBox_release_descriptor.Font = f;
+        }
+
+        /// <summary>
+        /// Switches the macros being programmed between the script (software) and the device
+        /// memory (hardware): the menu, the mode label and the greyed functions follow.
+        /// </summary>
+        private void SetGUIMode(GUIMode mode)
+        {
+            ImageMap.guimode = mode;
+            softwareModeToolStripMenuItem.Checked = mode == GUIMode.Software;
+            hardwareModeToolStripMenuItem.Checked = mode == GUIMode.Hardware;
+            labelGUIMode.Text = mode == GUIMode.Software ? "SW" : "HW";
+
+            TreeView tree = GetFuncTW();
+            Dictionary<string, bool> treeState = SaveTreeState(tree);
+            DisposeControl(tree);
+            PopulateMacroList();
+            ExpandFirstLevelTreeNodes();
+            RestoreTreeState(TWmacro, treeState);
+            IM.PaintUpdate();
+            IMFull.PaintUpdate();
+        }
+
+        private void softwareModeToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            SetGUIMode(GUIMode.Software);
+        }
+
+        private void hardwareModeToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            SetGUIMode(GUIMode.Hardware);
+        }
+
+        private void labelGUIMode_DoubleClick(object sender, EventArgs e)
+        {
+            SetGUIMode(ImageMap.guimode == GUIMode.Software ? GUIMode.Hardware : GUIMode.Software);
+        }
+
+        private void deviceModeConverterToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // PENDING
         }
@@ -225,5 +432,103 @@ namespace MW3
         {
             // PENDING
         }
+        #endregion
+
+        #region Help menu
+        /// <summary>
+        /// Opens a file of the program's folder with the program the system gives it.
+        /// </summary>
+        private void OpenProgramFile(string relativePath)
+        {
+            string path = Path.Combine(STARTDIR, relativePath.Replace('\\', Path.DirectorySeparatorChar));
+            try
+            {
+                Process.Start(path);
+            }
+            catch (Exception ex)
+            {
+                ErrorLog.ErrorRoutine(ErrLogType, ex, true);
+                MessageBox.Show(this, "Unable to open " + path + Environment.NewLine + ex.Message, APPNAME, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        private void HelpMeToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            OpenProgramFile(HelpPath);
+        }
+
+        private void advancedHelpToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            OpenProgramFile(AdvHelpPath);
+        }
+
+        private void aboutMacroworks3ToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            MessageBox.Show(APPNAME + Environment.NewLine + "Version " + APPVERSION, "About " + APPNAME, MessageBoxButtons.OK, MessageBoxIcon.Information);
+        }
+
+        /// <summary>
+        /// Checks for a newer version on updateThread and says what it found.
+        /// </summary>
+        private void CheckUpdateStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (updateThread != null && updateThread.IsAlive) return;
+            updateStopThread.Reset();
+            updateThreadStopped.Reset();
+            string location = ConfigurationManager.AppSettings["UpdateLocation"] ?? Path.Combine("Update", "version.txt");
+            updateThread = new Thread(delegate ()
+            {
+                string result = CheckForUpdate(location);
+                if (!updateStopThread.WaitOne(0))
+                    BeginInvoke((MethodInvoker)delegate { MessageBox.Show(this, result, "Check for Updates", MessageBoxButtons.OK, MessageBoxIcon.Information); });
+                updateThreadStopped.Set();
+            });
+            updateThread.Name = "UpdateThread";
+            updateThread.IsBackground = true;
+            updateThread.Start();
+        }
+
+        /// <summary>
+        /// Reads the version published at location (a path, taken from the program's folder when
+        /// relative, or a URL) and says whether it is newer than this one.
+        /// </summary>
+        private string CheckForUpdate(string location)
+        {
+            try
+            {
+                Uri uri;
+                if (!Uri.TryCreate(location, UriKind.Absolute, out uri)) uri = new Uri(Path.Combine(STARTDIR, location));
+                string published;
+                using (WebClient client = new WebClient())
+                {
+                    published = client.DownloadString(uri).Trim();
+                }
+                if (new Version(published) > new Version(APPVERSION))
+                    return "A newer version of " + APPNAME + " is available: " + published + " (this one is " + APPVERSION + ").";
+                return APPNAME + " " + APPVERSION + " is up to date.";
+            }
+            catch (Exception ex)
+            {
+                ErrorLog.ErrorRoutine(ErrLogType, ex, true);
+                return "Unable to check for updates at " + location + ": " + ex.Message;
+            }
+        }
+
+        /// <summary>
+        /// The file that a file path remembered for deletion at the next start is kept in.
+        /// </summary>
+        private static readonly string PATH_TODELETE = Path.Combine(LOCALAPPDATADIR, "PathToDelete.txt");
+
+        private string GetPathToDelete()
+        {
+            return File.Exists(PATH_TODELETE) ? File.ReadAllText(PATH_TODELETE).Trim() : "";
+        }
+
+        private void SaveFilePathToDelete(string path)
+        {
+            Directory.CreateDirectory(LOCALAPPDATADIR);
+            File.WriteAllText(PATH_TODELETE, path);
+        }
+        #endregion
     }
 }

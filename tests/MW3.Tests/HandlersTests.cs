@@ -1,0 +1,154 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using ControlLib;
+using MW3.XML;
+using Xunit;
+using static MW3.Tests.TestForm;
+
+namespace MW3.Tests
+{
+    public class HandlersTests
+    {
+        [Fact]
+        public void SaveWritesTheShownDevicesScriptWithBackups()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "Script_999_7.mw3");
+            XKDevice xkd = new XKDevice { PID = 999, UID = 7, DevID = -1, ScriptPath = path, ScriptSource = "' saved script" };
+            On(f =>
+            {
+                FormMain.XKdevices.Add(xkd);
+                f.IM.actDevPID = 999; f.IM.actDevUID = 7; f.IM.actDevID = -1;
+                Call(f, "SaveToolStripMenuItem_Click", null, EventArgs.Empty);
+                f.IM.actDevPID = -1; f.IM.actDevUID = -1;
+                FormMain.XKdevices.Remove(xkd);
+            });
+            Assert.Equal("' saved script", File.ReadAllText(path, Encoding.Unicode));
+            Assert.True(File.Exists(Path.Combine(Path.GetTempPath(), "Script_999_7_backup.mw3")));
+            Assert.True(File.Exists(Path.Combine(FormMain.PATH_BACKUP, "Script_999_7.mw3")));
+        }
+
+        [Fact]
+        public void EditMenuWorksOnTheActiveMacroBoxAndNothingWithoutOne()
+        {
+            string text = On(f =>
+            {
+                RichTextBox box = Get<RichTextBox>(f, "textBox_press");
+                typeof(FormMain).GetField("activeTextBox", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(f, box);
+                box.Text = "abc";
+                Call(f, "selectAllToolStripMenuItem_Click", null, EventArgs.Empty);
+                Call(f, "cutToolStripMenuItem_Click", null, EventArgs.Empty);
+                string cut = box.Text;
+                Call(f, "pasteToolStripMenuItem_Click", null, EventArgs.Empty);
+                Call(f, "pasteToolStripMenuItem_Click", null, EventArgs.Empty);
+                string result = cut + "|" + box.Text;
+                box.Text = "";
+                typeof(FormMain).GetField("activeTextBox", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(f, null);
+                Call(f, "pasteToolStripMenuItem_Click", null, EventArgs.Empty);
+                return result;
+            });
+            Assert.Equal("|abcabc", text.TrimEnd());
+        }
+
+        [Fact]
+        public void FontChangeIsSavedAndRestylesTheMacroBoxes()
+        {
+            string settings = Path.Combine(FormMain.LOCALAPPDATADIR, FormMain.APPSETTINGS_PATH);
+            string boxFont = On(f =>
+            {
+                Get<FontDialog>(f, "fontDialog1").Font = new Font("DejaVu Sans", 10F);
+                Call(f, "fontDialog1_Apply", null, EventArgs.Empty);
+                return Get<RichTextBox>(f, "textBox_release").Font.Name;
+            });
+            Assert.Equal("DejaVu Sans", boxFont);
+            Assert.Equal("DejaVu Sans", ObjectXMLSerializer<AppSettings>.Load(settings).Font);
+            On(f => Call(f, "defaultFontToolStripMenuItem_Click", null, EventArgs.Empty));
+            Assert.Equal("Arial", ObjectXMLSerializer<AppSettings>.Load(settings).Font);
+        }
+
+        [Fact]
+        public void GuiModeSwitchesBetweenSoftwareAndHardware()
+        {
+            string label = On(f =>
+            {
+                Call(f, "hardwareModeToolStripMenuItem_Click", null, EventArgs.Empty);
+                return Get<Label>(f, "labelGUIMode").Text;
+            });
+            Assert.Equal("HW", label);
+            Assert.Equal(GUIMode.Hardware, ImageMap.guimode);
+            label = On(f =>
+            {
+                Call(f, "labelGUIMode_DoubleClick", null, EventArgs.Empty);
+                return Get<Label>(f, "labelGUIMode").Text;
+            });
+            Assert.Equal("SW", label);
+            Assert.Equal(GUIMode.Software, ImageMap.guimode);
+        }
+
+        [Fact]
+        public void UpdateCheckComparesWithThePublishedVersion()
+        {
+            string published = Path.GetTempFileName();
+            File.WriteAllText(published, "9.0.0.0\n");
+            Assert.Contains("newer version", (string)On(f => Call(f, "CheckForUpdate", published)));
+            File.WriteAllText(published, FormMain.APPVERSION);
+            Assert.Contains("up to date", (string)On(f => Call(f, "CheckForUpdate", "file://" + published)));
+            Assert.Contains("up to date", (string)On(f => Call(f, "CheckForUpdate", "Update/version.txt")));
+        }
+
+        [Fact]
+        public void SecondStartShowsTheWindowOpaque()
+        {
+            Assert.True(On(f =>
+            {
+                Call(f, "AutoStartGUI");
+                bool shown = f.Visible && f.Opacity == 1 && f.GUIDisplay;
+                Call(f, "CloseToolStripMenuItem_Click", null, EventArgs.Empty);
+                return shown && !f.Visible;
+            }));
+        }
+
+        /// <summary>
+        /// Exit ends the program, so it runs on a FormMain of its own in an application domain of
+        /// its own.
+        /// </summary>
+        [Fact]
+        public void ExitWithNullArgumentsEndsTheProgram()
+        {
+            AppDomain domain = AppDomain.CreateDomain("exit", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                ExitRun run = (ExitRun)domain.CreateInstanceAndUnwrap(typeof(ExitRun).Assembly.FullName, typeof(ExitRun).FullName);
+                Assert.True(run.Run());
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        public class ExitRun : MarshalByRefObject
+        {
+            /// <summary>
+            /// True when the program's message loop ended and its tray icon went.
+            /// </summary>
+            public bool Run()
+            {
+                FormMain form = null;
+                Thread ui = new Thread(() =>
+                {
+                    form = new FormMain(new string[0]);
+                    IntPtr handle = form.Handle;
+                    form.BeginInvoke((MethodInvoker)(() => Call(form, "FormMain_FormClosing", null, null)));
+                    Application.Run(form);
+                });
+                ui.SetApartmentState(ApartmentState.STA);
+                ui.Start();
+                return ui.Join(60000) && !Get<NotifyIcon>(form, "sysTrayIcon").Visible;
+            }
+        }
+    }
+}
