@@ -344,11 +344,13 @@ namespace MW3
         private void functionsToolStripMenuItem_Click(object sender, EventArgs e)
         {
             int width = panelFunctions.Right - panelMacroEdit.Right;
-            bool full = GuiWidth == GUIWidth.Full;
-            panelFunctions.Visible = !full;
-            panelForm.Width += full ? -width : width;
-            Width = full ? FormOrigWidth - width : FormOrigWidth;
-            GuiWidth = full ? GUIWidth.Normal : GUIWidth.Full;
+            if (GuiWidth == GUIWidth.Full) width = -width;
+            panelFunctions.Visible = width > 0;
+            panelForm.Width += width;
+            statusStrip1.Width += width;
+            labelGUIMode.Left += width;
+            Width += width;
+            GuiWidth = width > 0 ? GUIWidth.Full : GUIWidth.Normal;
         }
 
         private void changeToolStripMenuItem_Click(object sender, EventArgs e)
