@@ -7,6 +7,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -202,9 +203,22 @@ namespace MW3
             return GetXKDevice(IM.actDevPID, IM.actDevUID, IM.actDevID);
         }
 
+        /// <summary>
+        /// Opens a new script, made from the template, for the model of the device shown; it is
+        /// kept offline, as a script opened from a file, until it is applied to a device.
+        /// </summary>
         private void newToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // PENDING
+            XKDevice xkd = ActiveDevice();
+            if (xkd == null || !RemoveOfflineDevices(null)) return;
+            string[] templates = Directory.GetFiles(xkd.DeviceFolderPath, xkd.PID + "_template.mw3", SearchOption.AllDirectories);
+            Stream template = templates.Length > 0 ? File.OpenRead(templates[0]) : Assembly.GetExecutingAssembly().GetManifestResourceStream("MW3.ScripTemplate.mw3");
+            string source;
+            using (StreamReader sr = new StreamReader(template, Encoding.Unicode))
+            {
+                source = FillScripTemplate(sr, GetDevice(xkd.PID), -1, templates.Length > 0);
+            }
+            InitializeDevice_Offline(xkd.PID, -1, source);
         }
 
         /// <summary>
@@ -241,14 +255,63 @@ namespace MW3
             }
         }
 
+        /// <summary>
+        /// Makes the shown script the script of a connected device of the same model.
+        /// </summary>
         private void AppytoolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // PENDING
+            XKDevice source = ActiveDevice();
+            if (source == null) return;
+            string selected = "";
+            string msg = "Select the connected device that the script of " + source.DeviceName + " is applied to.";
+            if (MyMessageBox.ShowBox(msg, "Apply", "", "Apply", "Cancel", "", GetConnectedDevices(), ref selected) != "2") return;
+            XKDevice device = XKdevices.Find(d => d.DevID >= 0 && d.DeviceName + " | ID:" + d.UID == selected);
+            if (device == null) return;
+            if (device.PID != source.PID)
+            {
+                MyMessageBox.ShowBox("The selected device is not the device of this script." + Environment.NewLine + Environment.NewLine + "Can not apply this script to the selected device!", "Device Mismatch!", "", "OK", "", "");
+                return;
+            }
+            ApplyToDevice(device, source.ScriptSource);
+            _oFormScript.ScriptBuild(device.PID, device.UID, device.DevID, device.ScriptSource);
+            toolStripStatusLabelError.Text = "Script applied to " + selected;
         }
 
+        /// <summary>
+        /// The device shown when it is connected and has macro memory; otherwise the user is told.
+        /// </summary>
+        private XKDevice MemoryDevice()
+        {
+            XKDevice xkd = ActiveDevice();
+            if (xkd != null && xkd.DevID >= 0 && xkd.MemoryCapacity > 0) return xkd;
+            MyMessageBox.ShowBox("Select a connected device with macro memory first.", APPNAME, "", "OK", "", "");
+            return null;
+        }
+
+        /// <summary>
+        /// Reads the macros in the shown device's memory into the hardware sections of its script.
+        /// </summary>
         private void ReadDevicetoolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // PENDING
+            XKDevice xkd = MemoryDevice();
+            if (xkd == null) return;
+            // GetMemoryData reads the device last converted for reading and writing.
+            LastConvertedDevice = xkd;
+            DevReadState = DeviceReadState.Reading;
+            new Thread(delegate ()
+            {
+                DevReadState = GetMemoryData(xkd.ScriptPath, false) ? DeviceReadState.Complete : DeviceReadState.Error_UnsupportedItem;
+            }).Start();
+            StartProgressBar(this, xkd, new List<string> { "Reading memory." }, true);
+            if (DevReadState == DeviceReadState.Complete)
+            {
+                _oFormScript.ScriptBuild(xkd.PID, xkd.UID, xkd.DevID, xkd.ScriptSource);
+                LoadMacros_HW_Script(xkd);
+                LoadMacros_SW(xkd);
+                toolStripStatusLabelError.Text = "Memory of " + xkd.DeviceName + " read";
+            }
+            else
+                MyMessageBox.ShowBox("Unable to read the memory of " + xkd.DeviceName + ", or it holds no macros of " + APPNAME + ".", "Can not read device memory", "", "OK", "", "");
         }
 
         private void WriteTotoolStripMenuItem_Click(object sender, EventArgs e)
@@ -425,14 +488,62 @@ namespace MW3
             SetGUIMode(ImageMap.guimode == GUIMode.Software ? GUIMode.Hardware : GUIMode.Software);
         }
 
-        private void deviceModeConverterToolStripMenuItem_Click(object sender, EventArgs e)
+        /// <summary>
+        /// The connected device shown; otherwise the user is told.
+        /// </summary>
+        private XKDevice ConnectedDevice()
         {
-            // PENDING
+            XKDevice xkd = ActiveDevice();
+            if (xkd != null && xkd.DevID >= 0) return xkd;
+            MyMessageBox.ShowBox("Select a connected device first.", APPNAME, "", "OK", "", "");
+            return null;
         }
 
+        /// <summary>
+        /// Switches the shown device to another of its modes. It leaves the bus and comes back in
+        /// the new mode (OnDeviceArrived sets NewConvertedDevice); the progress shows until then.
+        /// </summary>
+        private void deviceModeConverterToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            XKDevice xkd = ConnectedDevice();
+            if (xkd == null) return;
+            List<Mode> modes = GetDevice(xkd.PID).modes;
+            string selected = xkd.DeviceModeDisplay;
+            string msg = "Select the mode that " + xkd.DeviceName + " is converted to.";
+            if (MyMessageBox.ShowBox(msg, "Device Mode Converter", "", "Convert", "Cancel", "", modes.Select(m => m.Display).ToList(), ref selected) != "2") return;
+            Mode mode = modes.Find(m => m.Display == selected);
+            if (mode == null || mode.PID == xkd.PID) return;
+
+            LastConvertedDevice = xkd;
+            NewConvertedDevice = null;
+            DevWriteState = DeviceWriteState.Writing;
+            new Thread(delegate ()
+            {
+                for (int i = 0; i < 50 && NewConvertedDevice == null; i++) Thread.Sleep(100);
+                DevWriteState = NewConvertedDevice != null ? DeviceWriteState.Complete : DeviceWriteState.Error_DeviceNotResponding;
+            }).Start();
+            SetDevMode(xkd, (DeviceMode)Enum.Parse(typeof(DeviceMode), mode.Name), new List<string> { "Converting to " + mode.Display + "." }, false);
+            // The conversion is meant to stay, so switching devices does not offer to undo it.
+            NewConvertedDevice = null;
+            if (DevWriteState != DeviceWriteState.Complete)
+                MyMessageBox.ShowBox("Device failed to reconnect! Reconnect the device and re-select to program.", "Device Failed to Connect!", "", "OK", "", "");
+        }
+
+        /// <summary>
+        /// Gives the shown device a new unit ID (SetUnitID settles clashes with other devices). The
+        /// device is then built anew, with the script of its new ID, and shown again.
+        /// </summary>
         private void unitIDToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // PENDING
+            XKDevice xkd = ConnectedDevice();
+            if (xkd == null) return;
+            int uid = xkd.UID;
+            string msg = "The Unit ID of " + xkd.DeviceName + " is " + xkd.UID + "." + Environment.NewLine + "Enter its new Unit ID.";
+            if (MyMessageBox.ShowBox(msg, "Unit ID Changer", "OK", "Cancel", "", "", "(Enter a value from 0 - 255)", 0, ref uid) != "1" || uid == xkd.UID) return;
+            SetUnitID(ref xkd, GetDevice(xkd.PID), uid);
+            UIDUpdate = new int[] { xkd.PID, xkd.UID, xkd.DevID };
+            mDeviceCount = 0;
+            ReGetDevices();
         }
         #endregion
 
