@@ -382,7 +382,8 @@ namespace MW3
         /// <summary>
         /// Compiles a device's script and hooks it up. When error BC30149 is reported, matching
         /// stub methods are written into the source and the file, and the compile is tried again.
-        /// The loop ends on a clean build or when no BC30149 error remains. Any other error leaves
+        /// The loop ends on a clean build, when no BC30149 error remains or when none of them gets a
+        /// stub (a member with no stub here, e.g. Initialize). Any other error leaves
         /// success false and reports the build errors.
         /// </summary>
         private void InitializeDeviceScript(ref XKDevice xkd)
@@ -414,7 +415,8 @@ namespace MW3
                     if (isScriptError)
                     {
                         // Each BC30149 error is patched in the same pass, so one retry can cover
-                        // several missing members.
+                        // several missing members. A pass that adds nothing ends the loop.
+                        string unpatched = xkd.ScriptSource;
                         foreach (CompilerError ce in results.Errors)
                         {
                             if (ce.ErrorNumber == "BC30149")
@@ -422,6 +424,8 @@ namespace MW3
                                 UpdateScriptForError(ref xkd, ce);
                             }
                         }
+                        if (xkd.ScriptSource == unpatched)
+                            break;
                     }
                     else
                         break;
@@ -491,7 +495,7 @@ namespace MW3
                 if (err.ErrorText.Contains("XKAnalogEvent"))
                 {
                     addedLines.Add("'=\x2193=\x2193=\x2193= Analog Data Received Event Start =\x2193=\x2193=\x2193=\x2193=\x2193=\x2193=\x2193=\x2193 [MWTAG7]");
-                    addedLines.Add("\tPublic Sub XKAnalogEvent(CID As Integer, Value As Int(), Repeat As Integer, TimeStamp as Long, data As Integer) Implements Interfaces.IScript.XKAnalogEvent");
+                    addedLines.Add("\tPublic Sub XKAnalogEvent(CID As Integer, Value As Integer(), Repeat As Integer, TimeStamp as Long, data As Integer) Implements Interfaces.IScript.XKAnalogEvent");
                     addedLines.Add("\tEnd Sub");
                     addedLines.Add("'=\x2191=\x2191=\x2191= Analog Data Received Event End \x2191=\x2191=\x2191=\x2191=\x2191=\x2191=\x2191=\x2191=\x2191= [/MWTAG7]");
                     // Inserted at END - 1, the stub lands before the line that precedes the end

@@ -243,9 +243,7 @@ namespace MW3
                 // Assumes the path ends in a four-character extension such as ".mw3";
                 // "C:\s\Script_1_2.mw3" becomes "C:\s\Script_1_2_backup.mw3".
                 string backupPath = path.Substring(0, path.Length - 4) + "_backup.mw3";
-                // Takes the part after the last backslash, so a path built with forward slashes
-                // would keep its folders here.
-                string backupPath2 = Path.Combine(PATH_BACKUP, path.Substring(path.LastIndexOf("\\") + 1));
+                string backupPath2 = Path.Combine(PATH_BACKUP, Path.GetFileName(path));
 
                 using (StreamWriter newTask = new StreamWriter(backupPath, append, encoding))
                 {

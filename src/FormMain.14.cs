@@ -232,9 +232,8 @@ namespace MW3
                 }
                 #endregion
             }
-            // AppendLine joins lines with Environment.NewLine, so the output ends with a trailing
-            // newline.
-            foreach (string line in OriScript) { NewScript.AppendLine(line); }
+            // Lines are joined with CRLF, the scripts' line end, so the output ends with one.
+            foreach (string line in OriScript) { NewScript.Append(line).Append("\r\n"); }
             return NewScript.ToString();
         }
         /// <summary>
@@ -320,7 +319,7 @@ namespace MW3
                 }
                 #endregion
             }
-            foreach (string line in OriScript) { NewScript.AppendLine(line); }
+            foreach (string line in OriScript) { NewScript.Append(line).Append("\r\n"); }
             return NewScript.ToString();
         }
         /// <summary>

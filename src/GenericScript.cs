@@ -1,10 +1,16 @@
-using System;
-using System.Collections.Generic;
-using System.Threading;
-using System.Windows.Forms;
-
 namespace MW3
 {
-    // PENDING: skeleton, owner fills in
-    public class GenericScript { public string AssemblyPath, ScriptName, ScriptPath, ScriptSource; public Interfaces.IGeneric ScriptInterface; }
+    /// <summary>
+    /// A compiled script from the run folder that runs for no keypad in particular.
+    /// </summary>
+    public class GenericScript
+    {
+        /// <summary>The compiled assembly's file.</summary>
+        public string AssemblyPath;
+        /// <summary>The script's file name without extension.</summary>
+        public string ScriptName;
+        public string ScriptPath;
+        public string ScriptSource;
+        public Interfaces.IGeneric ScriptInterface;
+    }
 }

@@ -1,0 +1,87 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using MW3.XML;
+using Xunit;
+
+namespace MW3.Tests
+{
+    public class ScriptTests
+    {
+        /// <summary>
+        /// A keypad with keys 1001 and 1002 whose script FormMain makes from the embedded template.
+        /// </summary>
+        private static XKDevice Keypad(int pid)
+        {
+            FormMain form = TestForm.Form;
+            XKDevice xkd = new XKDevice { PID = pid, UID = 7, DevID = -1, DeviceName = "Test Pad", DeviceFolderPath = Path.GetTempPath() };
+            xkd.XKControl.XKbutton.Add(new XKButton { CID = 1001, Name = "Button1" });
+            xkd.XKControl.XKbutton.Add(new XKButton { CID = 1002, Name = "Button2" });
+            File.Delete(Path.Combine(FormMain.PATH_MYSCRIPTS, "Script_" + pid + "_7.mw3"));
+            FormMain.XKdevices.Add(xkd);
+            TestForm.On(f => TestForm.Call(f, "GetScript", xkd));
+            return xkd;
+        }
+
+        [Fact]
+        public void SavedTextMacroTypesOnKeyPress()
+        {
+            XKDevice xkd = Keypad(9901);
+            string log = Path.Combine(FormMain.STARTDIR, "Keystrokes.log");
+            File.Delete(log);
+            TestForm.On(f =>
+            {
+                f.IM.actDevPID = xkd.PID; f.IM.actDevUID = xkd.UID; f.IM.actDevID = xkd.DevID;
+                Scriplet text = (Scriplet)TestForm.Call(f, "LookupScriplet", (object)new[] { "Text[abc]", "MW3.sendUnicodeString(\"abc\")" });
+                var press = new SortedDictionary<string, List<MacroLine>> { { "Press", new List<MacroLine> { new MacroLine { Display = "Text[abc]", Scriplet = text } } } };
+                typeof(FormMain).GetField("Recorded", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(f,
+                    new SortedDictionary<Scope, SortedDictionary<string, List<MacroLine>>> { { new Scope(new Layer("<Default>", "", -1), new App("", "")), press } });
+                f.ConstructScript("Button1");
+            });
+            string saved = File.ReadAllText(xkd.ScriptPath);
+            Assert.Contains("\t\t\t\tMW3.sendUnicodeString(\"abc\")\r\n", saved);
+            xkd.ScriptInterface.XKEvent(1001, true, 0, 0, 0);
+            xkd.ScriptInterface.XKEvent(1001, false, 0, 0, 0);
+            Assert.Equal(new[] { "down 0x1E A", "up 0x1E A", "down 0x30 B", "up 0x30 B", "down 0x2E C", "up 0x2E C" }, File.ReadAllLines(log));
+        }
+
+        [Fact]
+        public void MissingMembersAreAddedAndOtherErrorsShown()
+        {
+            XKDevice xkd = Keypad(9902);
+            List<string> lines = xkd.ScriptSource.Split(new[] { "\r\n" }, System.StringSplitOptions.None).ToList();
+            int load = lines.FindIndex(l => l.Contains("Sub ScriptLoad()"));
+            lines.RemoveRange(load, 2);
+            int analog = lines.FindIndex(l => l.Contains("Sub XKAnalogEvent("));
+            lines.RemoveRange(analog, 4);
+            xkd.ScriptSource = string.Join("\r\n", lines);
+            TestForm.On(f => TestForm.Call(f, "InitializeDeviceScript", xkd));
+            Assert.NotNull(xkd.ScriptInterface);
+            Assert.Contains("Public Sub ScriptLoad()", File.ReadAllText(xkd.ScriptPath));
+
+            xkd.ScriptInterface = null;
+            xkd.ScriptSource = xkd.ScriptSource.Replace("Implements Interfaces.IScript.Initialize\r\n", "\r\n");
+            TestForm.On(f => TestForm.Call(f, "InitializeDeviceScript", xkd));
+            Assert.Null(xkd.ScriptInterface);
+            ListView errors = TestForm.On(f => TestForm.Get<ListView>(TestForm.Get<frmScript>(f, "_oFormScript"), "listErrors"));
+            Assert.Equal("BC30149", TestForm.On(f => errors.Items[0].SubItems[1].Text));
+        }
+
+        [Fact]
+        public void ScripletFileRoundTrip()
+        {
+            string file = Path.Combine(FormMain.STARTDIR, FormMain.MACROS_FOLDER, "Mouse", "Mouse Scroll.xml");
+            Scriplet s = ObjectXMLSerializer<Scriplet>.Load(file);
+            string copy = Path.Combine(Path.GetTempPath(), "Mouse Scroll.xml");
+            ObjectXMLSerializer<Scriplet>.Save(s, copy);
+            Scriplet back = ObjectXMLSerializer<Scriplet>.Load(copy);
+            Assert.Equal(new object[] { "Mouse Scroll", "Mouse Scroll", true, true },
+                new object[] { back.macroname, back.display, back.HWMacroAllowed, back.SWMacroAllowed });
+            Parameter p = back.sections[0].methods[0].parameters[0];
+            Assert.Equal(new object[] { "MW3.sendMouseWheel(notch)", "sendMouseWheel", "notch", "TrackBar", -10, 10, "1" },
+                new object[] { back.sections[0].Code, back.sections[0].methods[0].name, p.name, p.GUIControl, p.min, p.max, p.val });
+        }
+    }
+}
