@@ -34,12 +34,13 @@ namespace MW3
                 short vk = PIKeyboard.VkKeyScan(ch);
                 if (vk == -1) continue;
                 int scan = PISendInput.VKtoScanCode((PIKeyVirtualCodes)(vk & 0xFF));
+                int shiftState = vk >> 8;
                 for (int i = 0; i < modifiers.Length; i++)
-                    if ((vk >> 8 & 1 << i) != 0) PISendInput.SendScanCode(PISendInput.VKtoScanCode(modifiers[i]), true);
+                    if ((shiftState & (1 << i)) != 0) PISendInput.SendScanCode(PISendInput.VKtoScanCode(modifiers[i]), true);
                 PISendInput.SendScanCode(scan, true);
                 PISendInput.SendScanCode(scan, false);
                 for (int i = modifiers.Length - 1; i >= 0; i--)
-                    if ((vk >> 8 & 1 << i) != 0) PISendInput.SendScanCode(PISendInput.VKtoScanCode(modifiers[i]), false);
+                    if ((shiftState & (1 << i)) != 0) PISendInput.SendScanCode(PISendInput.VKtoScanCode(modifiers[i]), false);
             }
         }
 

@@ -37,7 +37,7 @@ namespace MW3
                 MetadataReference.CreateFromFile(reference)
             };
             VisualBasicCompilation compilation = VisualBasicCompilation.Create(name,
-                new[] { VisualBasicSyntaxTree.ParseText(source ?? "") }, references,
+                new[] { VisualBasicSyntaxTree.ParseText(source) }, references,
                 new VisualBasicCompilationOptions(OutputKind.DynamicallyLinkedLibrary));
             using (MemoryStream image = new MemoryStream())
             {
