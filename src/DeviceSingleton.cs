@@ -1,10 +1,21 @@
 using System;
-using System.Collections.Generic;
-using System.Threading;
-using System.Windows.Forms;
+using System.Linq;
 
 namespace MW3
 {
-    // PENDING: skeleton, owner fills in
-    public class DeviceSingleton { public static DeviceSingleton Instance = new DeviceSingleton(); public bool IsConnected(int id) { return false; } }
+    /// <summary>
+    /// The one place that tells whether a keypad is connected now.
+    /// </summary>
+    public class DeviceSingleton
+    {
+        public static DeviceSingleton Instance = new DeviceSingleton();
+
+        /// <summary>
+        /// True when a connected keypad has this device ID (its place in the HID device list).
+        /// </summary>
+        public bool IsConnected(int id)
+        {
+            return id >= 0 && FormMain.XKdevices.ToList().Any(d => d.DevID == id && d.Online);
+        }
+    }
 }

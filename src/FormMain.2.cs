@@ -126,6 +126,10 @@ namespace MW3
         public FormMain(string[] args)
         {
             InitializeComponent();
+            //get a reference to the pictures original size to which the code will adjust when
+            //resized, before the keypads started below are shown in it
+            imageBoxheight = IM.Height;
+            imageBoxwidth = IM.Width;
             FillScanHidMap();
             // Settings load before the constructor sets anything else up because they set the
             // fonts, the modes and the error log type used afterwards.
@@ -481,13 +485,6 @@ namespace MW3
         private void FormMain_Load(object sender, EventArgs e)
         {
             toolStripStatusLabelError.Text = "";
-
-            //get a reference to the pictures original size
-            //to which the code will adjust when resized
-            //have to do this after the imagemap has been inited
-            //for proper correct
-            imageBoxheight = IM.Height;
-            imageBoxwidth = IM.Width;
         }
 
         private void LoadDeviceGUI(XKDevice xkd)

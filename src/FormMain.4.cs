@@ -775,7 +775,6 @@ namespace MW3
 					// marked as selected.
 					detecteDevices.Add(new ArbitratedDev(xkd, true));
 					detecteDevices.Add(new ArbitratedDev(UIDConflictXKDevice, false));
-					LoadDeviceElements_2(ref xkd, device);
 
 					// callNever is false only while the conflict dialog is open and is set back to
 					// true afterwards.
@@ -807,6 +806,8 @@ namespace MW3
 										int success = WriteDevUID(detecteDevices[i].xkDevice, (byte)UID);
 										if (success == 0)
 											detecteDevices[i].xkDevice.UID = UID;
+										// The other keypad took the new ID, so this one keeps its own.
+										if (detecteDevices[i].xkDevice != xkd) UID = originalUID1;
 									}
 								}
 							}
@@ -816,11 +817,11 @@ namespace MW3
 					{
 						// Cancel keeps the candidate ID and leaves the conflict loop.
 						UID = originalUID2;
-						break;
 					}
 					PIEdevices[xkd.DevID].callNever = true;
 					ignoreMe = false;
                     detecteDevices = null;
+					if (result2.Equals("2")) break;
 				}
 			}
 			// The conflict check above never sees ID 0. It is kept only when a script uses 0;

@@ -67,15 +67,17 @@ namespace MW3
             // -1 too it shows as Virtual. If no branch matches, such as an empty name with a
             // device ID above -1, display stays null.
             if ((!String.IsNullOrEmpty(name)) && (!String.IsNullOrEmpty(DevModeDisp)) && (devID > -1) && (uid > -1))
-                this.display = name + DevModeDisp + " | ID: " + UID;
+                this.display = name + " | " + DevModeDisp + " | ID: " + UID;
+            else if ((!String.IsNullOrEmpty(name)) && (devID > -1) && (uid == -1))
+                this.display = name + " | " + DevModeDisp;
             else if ((!String.IsNullOrEmpty(name)) && (String.IsNullOrEmpty(DevModeDisp)) && (devID > -1) && (uid > -1))
                 this.display = name + " | ID: " + UID;
             else if ((!String.IsNullOrEmpty(name)) && (!String.IsNullOrEmpty(DevModeDisp)) && (devID == -1) && (uid > -1))
-                this.display = "Offline | " + name + DevModeDisp + " | ID: " + UID;
+                this.display = "Offline | " + name + " | " + DevModeDisp + " | ID: " + UID;
             else if ((!String.IsNullOrEmpty(name)) && (String.IsNullOrEmpty(DevModeDisp)) && (devID == -1) && (uid > -1))
                 this.display = "Offline | " + name + " | ID: " + UID;
             else if ((!String.IsNullOrEmpty(name)) && (!String.IsNullOrEmpty(DevModeDisp)) && (devID == -1) && (uid == -1))
-                this.display = "Virtual | " + name + DevModeDisp;
+                this.display = "Virtual | " + name + " | " + DevModeDisp;
             else if ((!String.IsNullOrEmpty(name)) && (String.IsNullOrEmpty(DevModeDisp)) && (devID == -1) && (uid == -1))
                 this.display = "Virtual | " + name;
             else if ((String.IsNullOrEmpty(name)) && (devID == -1) && (uid == -1))

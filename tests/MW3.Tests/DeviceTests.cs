@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using MW3;
+using PIEHid32Net;
+using Xunit;
+
+namespace MW3.Tests
+{
+    /// <summary>
+    /// Keypads as the program starts them from the shipped device library and the keypad list
+    /// (Keypads.txt: Keypad 6 in software mode with unit ID 0, Keypad 4M in hardware mode).
+    /// </summary>
+    public class DeviceTests
+    {
+        static XKDevice Keypad(int pid)
+        {
+            return TestForm.On(f => FormMain.XKdevices.First(d => d.PID == pid && d.DevID >= 0));
+        }
+
+        static PIEDevice Interface(XKDevice xkd)
+        {
+            return TestForm.Get<PIEDevice[]>(typeof(FormMain), "PIEdevices")[xkd.DevID];
+        }
+
+        [Fact]
+        public void KeypadsOfTheListStartWithTrayEntries()
+        {
+            XKDevice pad = Keypad(1089), hw = Keypad(1091);
+            Assert.Equal(6, pad.XKControl.XKbutton.Count);
+            Assert.Equal(FormMain.DeviceMode.Hardware, hw.DeviceMode);
+            Assert.Equal(-1, hw.UID);
+            string[] tray = TestForm.On(f => TestForm.Get<ContextMenuStrip>(f, "contextMenuStripSysTray").Items.Cast<ToolStripItem>().Select(i => i.Text).ToArray());
+            Assert.Contains("Keypad 4M | HW Mode", tray);
+            Assert.Contains(tray, t => t.StartsWith("Keypad 6 | SW Mode | ID: "));
+            Assert.Equal(2, TestForm.On(f => f.DevList.Count(i => i.DeviceID >= 0)));
+        }
+
+        [Fact]
+        public void DescriptionLoadsKeysLedsAndReportLayouts()
+        {
+            object[] args = { new XKDevice { PID = 1089, DeviceFolderPath = TestForm.On(f => f.LookupDeviceFolderPath(1089)) }, TestForm.On(f => f.GetDevice(1089)) };
+            TestForm.Call(TestForm.Form, "LoadDeviceElements", args);
+            TestForm.Call(TestForm.Form, "LoadDeviceElements_2", args);
+            XKDevice xkd = (XKDevice)args[0];
+            Assert.Equal(FormMain.DeviceMode.Software, xkd.DeviceMode);
+            Assert.Equal(new[] { FormMain.EndPoint.SplatInput, FormMain.EndPoint.SplatOutput }, xkd.Endpoints.ToArray());
+            Assert.Equal(1, xkd.Ammo.unitIDByte);
+            Assert.Equal("0", xkd.InputType.InputReport["GeneralData"][2]);
+            Assert.Equal(16, xkd.OutputType.OutputReport["SetLed"][0].Value);
+            XKButton key3 = xkd.XKControl.XKbutton[2];
+            Assert.Equal(new object[] { "Key3", 1002, 3, 2, 2 }, new object[] { key3.Name, (int)key3.CID, (int)key3.Byte, (int)key3.Bit, (int)key3.ScanCode });
+            Assert.Equal(3002, xkd.XKControl.XKled.Single().CID);
+            Assert.EndsWith("Keypad6.png", xkd.DeviceImgPath);
+        }
+
+        [Fact]
+        public void KeyReportsOfTheUnitSetTheKeyState()
+        {
+            XKDevice pad = Keypad(1089);
+            XKButton key3 = pad.XKControl.XKbutton.Single(b => b.Name == "Key3");
+            Action<int, byte> report = (uid, keys) => TestForm.Form.HandlePIEHidData(new byte[] { 0, (byte)uid, 0, keys }.Concat(new byte[30]).ToArray(), Interface(pad), 0);
+            report(pad.UID + 1, 4);
+            Assert.Equal(ButtonState.Up, key3.BS);
+            report(pad.UID, 4);
+            Assert.Equal(ButtonState.Down, key3.BS);
+            report(pad.UID, 0);
+            Assert.Equal(ButtonState.Up, key3.BS);
+        }
+
+        [Fact]
+        public void UnitIdIsWrittenToTheKeypadAndReadBack()
+        {
+            XKDevice pad = Keypad(1089);
+            Assert.Equal(9, TestForm.Call(TestForm.Form, "GetUnitID", 1089, new byte[] { 0, 9, 0, 0 }));
+            object[] args = { pad, TestForm.On(f => f.GetDevice(1089)), 7 };
+            TestForm.On(f => TestForm.Call(f, "SetUnitID", args));
+            Assert.Equal(7, pad.UID);
+            Assert.Equal(7, TestForm.Call(TestForm.Form, "GetUnitID", pad));
+        }
+
+        [Fact]
+        public void HardwareKeypadMemoryHoldsItsMacroTable()
+        {
+            FormMain f = TestForm.Form;
+            TestForm.On(form => { form.LastConvertedDevice = Keypad(1091); });
+            Task.Run(() => TestForm.Call(f, "ConvertFirmwareDev", 1091)).Wait();
+            XKDevice sw = f.LastConvertedDevice;
+            Assert.Equal(new object[] { 1092, FormMain.DeviceMode.Software }, new object[] { sw.PID, sw.DeviceMode });
+            byte[] page = Enumerable.Repeat((byte)0xFF, 0x80).ToArray();
+            new byte[] { 0x03, 0xE9, 1, 0, 2, 0x04, 0x05 }.CopyTo(page, 0);
+            TestForm.Call(f, "UpdateMemoryPage", sw.PID, sw.UID, sw.DevID, 0, page);
+            TestForm.Call(f, "GetMemoryLegacy", sw.PID, sw.UID, sw.DevID, STATUS_BAR.DONT_USE);
+            TestForm.Call(f, "PDFilter", sw);
+            var table = TestForm.Get<SortedDictionary<int, SortedDictionary<string, SortedDictionary<ControlLib.KeyState, string>>>>(f, "HWMACROS_Dev");
+            Assert.Equal("04 05 ", table[1001]["Layer_1"][ControlLib.KeyState.Press]);
+            TestForm.Call(f, "GetSendAsyncHW", sw, STATUS_BAR.DONT_USE);
+            for (int i = 0; i < 50 && !TestForm.On(form => FormMain.XKdevices.Any(d => d.PID == 1091 && d.DevID >= 0)); i++) Thread.Sleep(100);
+            Assert.Equal(FormMain.DeviceMode.Hardware, Keypad(1091).DeviceMode);
+        }
+    }
+}
