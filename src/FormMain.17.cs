@@ -19,7 +19,7 @@ namespace MW3
 
             foreach (string str in ScriptLines)
             {
-                sb.AppendLine(str);
+                sb.Append(str).Append("\r\n");
             }
 
             source = sb.ToString();

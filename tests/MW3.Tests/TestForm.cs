@@ -31,6 +31,9 @@ namespace MW3.Tests
                         form.HandleCreated += (s, e) => ready.Set();
                         IntPtr h = form.Handle;
                         ready.Set();
+                        // The form and its loop end before the test domain goes, so no window is
+                        // painted or finalized while the domain unloads.
+                        AppDomain.CurrentDomain.DomainUnload += (s, e) => form.Invoke((MethodInvoker)(() => { form.Dispose(); Application.ExitThread(); }));
                         Application.Run();
                     });
                     ui.SetApartmentState(ApartmentState.STA);
