@@ -333,6 +333,8 @@ namespace MW3
             if (disposing && (components != null))
             {
                 components.Dispose();
+                // Mono's NotifyIcon does not join the container it is made with.
+                sysTrayIcon.Dispose();
             }
             // Always called, in both the disposing and finalizer paths, so the base Form releases
             // its window handle and child controls.
