@@ -262,10 +262,12 @@ namespace MW3
         #region Memory
         /// <summary>
         /// Sends one ReadMemory or WriteMemory request of the keypad's description for length bytes
-        /// at page and offset; a write carries them from data.
+        /// at page and offset; a write carries them from data. In hardware mode the keypad is a
+        /// keyboard and takes no requests.
         /// </summary>
         private bool MemoryRequest(XKDevice xkd, string command, int page, int offset, int length, byte[] data)
         {
+            if (xkd.DeviceMode == DeviceMode.Hardware) return false;
             PIEDevice pie = PIEdevices[xkd.DevID];
             byte[] report = new byte[pie.WriteLength];
             report[xkd.OutputType.ReportIDByte] = xkd.OutputType.ReportValue;
@@ -393,15 +395,14 @@ namespace MW3
         {
             int start = -1, end = -1;
             if (!UpdateSectionIndexes(null, xkd, lines, cid, ref start, ref end)) return;
-            Predicate<string> stop = l => l.Contains(MWTAG10) || l.Contains(MWTAG15) || l.Contains(MWTAG16);
             int hw = lines.FindIndex(start, end - start, l => l.Contains(HWTAG4));
             int from = hw > -1 ? hw : lines.FindIndex(start, end - start, l => l.Contains(HWTAG1));
-            int to = from > -1 ? lines.FindIndex(from, end - from, stop) : -1;
+            int to = from > -1 ? lines.FindIndex(from, end - from, l => l.Contains(MWTAG10) || l.Contains(MWTAG15) || l.Contains(MWTAG16)) : -1;
             if (from > -1 && to > -1) lines.RemoveRange(from, to - from);
             UpdateSectionIndexes(null, xkd, lines, cid, ref start, ref end);
             int mouse = lines.FindIndex(start, end - start, l => l.Contains(MWTAG17));
             int at = (mouse > 0 ? mouse : start) + 1;
-            if (lines.FindIndex(at, end - at, stop) < 0 || !HWMACROS_Dev.ContainsKey(cid)) return;
+            if (!HWMACROS_Dev.ContainsKey(cid)) return;
             List<string> code = new List<string>();
             foreach (var layer in HWMACROS_Dev[cid])
             {
@@ -465,7 +466,7 @@ namespace MW3
             if (xkd.ScriptPath == null)
                 xkd.ScriptPath = Path.Combine(PATH_MYSCRIPTS, "Script_" + xkd.PID + "_" + xkd.UID + ".mw3");
             ScriptFileWrite(xkd.ScriptPath, false, Encoding.Unicode, scriptSource, true);
-            if (xkd.MemoryCapacity > 0 && xkd.DevID >= 0 && !WriteMemoryTable(xkd))
+            if (xkd.MemoryCapacity > 0 && xkd.DevID >= 0 && xkd.DeviceMode != DeviceMode.Hardware && !WriteMemoryTable(xkd))
                 MyMessageBox.ShowBox("The hardware macros of the script do not fit into the memory of " + xkd.DeviceName + ".", APPNAME, "", "OK", "", "");
         }
         #endregion
