@@ -119,7 +119,7 @@ namespace PIEHid32Net
                 gone = old;
             }
             foreach (Keypad k in gone) k.Detach();
-            foreach (Keypad k in added) Plugged?.Invoke(k.Pid, true);
+            foreach (Keypad k in added) Call(() => Plugged?.Invoke(k.Pid, true));
         }
 
         private static XElement FindDescription(int pid)
@@ -209,7 +209,7 @@ namespace PIEHid32Net
                 interfaces.RemoveAll(d => !d.Open);
                 to = interfaces.Where(d => d.dataHandler != null && !d.callNever).ToList();
             }
-            foreach (PIEDevice d in to) d.dataHandler.HandlePIEHidData((byte[])report.Clone(), d, 0);
+            foreach (PIEDevice d in to) Call(() => d.dataHandler.HandlePIEHidData((byte[])report.Clone(), d, 0));
         }
         #endregion
 
@@ -233,8 +233,18 @@ namespace PIEHid32Net
                 interfaces.Clear();
             }
             foreach (PIEDevice d in was)
-                if (d.errorHandler != null) d.errorHandler.HandlePIEHidError(d, PIEDevice.NotConnected);
-            Plugged?.Invoke(Pid, false);
+                if (d.errorHandler != null) Call(() => d.errorHandler.HandlePIEHidError(d, PIEDevice.NotConnected));
+            Call(() => Plugged?.Invoke(Pid, false));
+        }
+
+        /// <summary>
+        /// Calls a handler of the program as the driver's own thread does: a fault in it is
+        /// reported and does not stop the keypads.
+        /// </summary>
+        private static void Call(Action handler)
+        {
+            try { handler(); }
+            catch (Exception ex) { Console.Error.WriteLine("Keypad: handler failed: " + ex); }
         }
 
         internal void AddInterface(PIEDevice d)
@@ -274,7 +284,7 @@ namespace PIEHid32Net
                     SetInterface(mode.Descendants("Endpoint").Any(e => (string)e.Attribute("ID") == "SplatInput") ? 12 : 1);
                     IsAttached = keypads.Contains(this);
                 }
-                if (IsAttached) Plugged?.Invoke(Pid, true);
+                if (IsAttached) Call(() => Plugged?.Invoke(Pid, true));
             });
         }
         #endregion
