@@ -340,9 +340,7 @@ namespace MW3
                 // check for online devices
                 foreach (XKDevice innerXKD in XKdevices)
                 {
-                    // The device being checked is not excluded, so its own UID reports a conflict
-                    // with itself.
-                    if (innerXKD.DevID >= 0 && xkd.PID == innerXKD.PID && CheckedUID == innerXKD.UID)
+                    if (innerXKD != xkd && innerXKD.DevID >= 0 && xkd.PID == innerXKD.PID && CheckedUID == innerXKD.UID)
                     {
                         conflictingDev = innerXKD;
                         return true;

@@ -314,9 +314,25 @@ namespace MW3
                 MyMessageBox.ShowBox("Unable to read the memory of " + xkd.DeviceName + ", or it holds no macros of " + APPNAME + ".", "Can not read device memory", "", "OK", "", "");
         }
 
+        /// <summary>
+        /// Writes the hardware macros of the shown device's script into its memory.
+        /// </summary>
         private void WriteTotoolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // PENDING
+            XKDevice xkd = MemoryDevice();
+            if (xkd == null) return;
+            bool fits = true;
+            DevWriteState = DeviceWriteState.Writing;
+            new Thread(delegate ()
+            {
+                fits = WriteMemoryTable(xkd);
+                DevWriteState = DeviceWriteState.Complete;
+            }).Start();
+            StartProgressBar(this, xkd, new List<string> { "Writing memory." }, false);
+            if (fits)
+                toolStripStatusLabelError.Text = "Macros written to the memory of " + xkd.DeviceName;
+            else
+                MyMessageBox.ShowBox("The hardware macros of the script do not fit into the memory of " + xkd.DeviceName + ".", APPNAME, "", "OK", "", "");
         }
         #endregion
 
