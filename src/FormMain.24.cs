@@ -262,9 +262,10 @@ namespace MW3
         {
             XKDevice source = ActiveDevice();
             if (source == null) return;
-            string selected = "";
+            List<string> connected = GetConnectedDevices();
+            string selected = connected.Find(d => d.StartsWith(source.DeviceName + " | "));
             string msg = "Select the connected device that the script of " + source.DeviceName + " is applied to.";
-            if (MyMessageBox.ShowBox(msg, "Apply", "", "Apply", "Cancel", "", GetConnectedDevices(), ref selected) != "2") return;
+            if (MyMessageBox.ShowBox(msg, "Apply", "", "Apply", "Cancel", "", connected, ref selected) != "2") return;
             XKDevice device = XKdevices.Find(d => d.DevID >= 0 && d.DeviceName + " | ID:" + d.UID == selected);
             if (device == null) return;
             if (device.PID != source.PID)
