@@ -1,10 +1,64 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 
 namespace MW3
 {
-    // PENDING: skeleton, owner fills in
-    public class ProgA { public ProgA(List<string> messages, ThreadStart work, object x) { } public void Prog() { } }
+    /// <summary>
+    /// Runs a piece of work while a small window shows its messages and a running bar. Prog is
+    /// the thread entry: it returns once the work has finished and the window has closed.
+    /// </summary>
+    public class ProgA
+    {
+        private List<string> messages;
+        private ThreadStart work;
+
+        /// <summary>
+        /// The third argument is not used; the callers pass null.
+        /// </summary>
+        public ProgA(List<string> messages, ThreadStart work, object owner)
+        {
+            this.messages = messages;
+            this.work = work;
+        }
+
+        public void Prog()
+        {
+            using (Form window = new Form())
+            {
+                window.Text = FormMain.APPNAME;
+                window.FormBorderStyle = FormBorderStyle.FixedToolWindow;
+                window.ControlBox = false;
+                window.ShowInTaskbar = false;
+                window.TopMost = true;
+                window.StartPosition = FormStartPosition.CenterScreen;
+                window.ClientSize = new Size(320, 40 + 16 * messages.Count);
+
+                Label label = new Label();
+                label.Dock = DockStyle.Fill;
+                label.Padding = new Padding(8, 6, 8, 0);
+                label.Text = string.Join(Environment.NewLine, messages.ToArray());
+                ProgressBar bar = new ProgressBar();
+                bar.Dock = DockStyle.Bottom;
+                bar.Style = ProgressBarStyle.Marquee;
+                window.Controls.Add(label);
+                window.Controls.Add(bar);
+
+                // The work starts once the window is up and closes it when it ends, failed or not.
+                window.Shown += delegate
+                {
+                    Thread worker = new Thread(delegate ()
+                    {
+                        try { work(); }
+                        finally { window.BeginInvoke(new MethodInvoker(window.Close)); }
+                    });
+                    worker.IsBackground = true;
+                    worker.Start();
+                };
+                Application.Run(window);
+            }
+        }
+    }
 }
