@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace MW3
@@ -35,19 +36,16 @@ namespace MW3
         /// </summary>
         public bool DrawDataGridView(Graphics g)
         {
+            // The page inside its margins, from the paper size (turned for landscape).
             PageSettings page = printDocument.DefaultPageSettings;
-            Rectangle area = new Rectangle(page.Bounds.Left + page.Margins.Left, page.Bounds.Top + page.Margins.Top,
-                page.Bounds.Width - page.Margins.Left - page.Margins.Right, page.Bounds.Height - page.Margins.Top - page.Margins.Bottom);
+            int width = page.Landscape ? page.PaperSize.Height : page.PaperSize.Width;
+            int height = page.Landscape ? page.PaperSize.Width : page.PaperSize.Height;
+            Rectangle area = new Rectangle(page.Margins.Left, page.Margins.Top,
+                width - page.Margins.Left - page.Margins.Right, height - page.Margins.Top - page.Margins.Bottom);
             Font font = grid.Font;
 
-            List<DataGridViewColumn> columns = new List<DataGridViewColumn>();
-            int gridWidth = 0;
-            for (DataGridViewColumn c = grid.Columns.GetFirstColumn(DataGridViewElementStates.Visible); c != null;
-                c = grid.Columns.GetNextColumn(c, DataGridViewElementStates.Visible, DataGridViewElementStates.None))
-            {
-                columns.Add(c);
-                gridWidth += c.Width;
-            }
+            List<DataGridViewColumn> columns = grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex).ToList();
+            int gridWidth = columns.Sum(c => c.Width);
             float scale = gridWidth > area.Width ? (float)area.Width / gridWidth : 1f;
 
             pageNumber++;
