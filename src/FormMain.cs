@@ -204,7 +204,7 @@ namespace MW3
 
         /*Scripting */
         private frmScript _oFormScript;
-        private frmUserInput _oFormUI;
+        private frmUserInput _oFormUI = new frmUserInput();
         public Scriplet scriplet;
         public AppSettings appSettings;
         #endregion
