@@ -195,9 +195,9 @@ namespace MW3
             string path = System.IO.Path.Combine(FormMain.STARTDIR, FormMain.MACROS_FOLDER);
             string HwDet_str = "";
             // The parent folder name of the script carries the source device IDs. The path must
-            // contain at least one backslash, or the index becomes -1 and this throws outside the
-            // try block.
-            string[] HwDet1_ar = MW2ScriptFile.Split('\\');
+            // contain at least one folder separator, or the index becomes -1 and this throws
+            // outside the try block.
+            string[] HwDet1_ar = MW2ScriptFile.Split('\\', '/');
             HwDet_str = HwDet1_ar[HwDet1_ar.Count() - 2];
             if (Regex.IsMatch(HwDet_str, regex_PidVid))
             {
