@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Data;
 using System.Drawing.Printing;
 using System.IO;
@@ -10,6 +11,8 @@ using Xunit;
 
 namespace MW3.Tests
 {
+    using Button = System.Windows.Forms.Button;
+
     public class ClassesTests
     {
         /// <summary>
@@ -63,6 +66,57 @@ namespace MW3.Tests
             }).ToArray());
 
             Assert.Equal(new[] { @"C:\Tools\app.exe", @"C:\Program Files\Setup\setup.exe", Path.Combine(dir, "notes.txt") }, dropped);
+        }
+
+        /// <summary>
+        /// The old script in a source folder named after Keypad 6 (vendor 0x5F3, product 0x441).
+        /// </summary>
+        static string OldScript()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "mw3import", "Vid05F3Pid0441");
+            Directory.CreateDirectory(dir);
+            string mws = Path.Combine(dir, "Script_3.mws");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "Old.mws"), mws, true);
+            return mws;
+        }
+
+        [Fact]
+        public void ImportConvertsAnOldScriptIntoTheOfflineScriptOfTheChosenKeypad()
+        {
+            string mws = OldScript();
+            TestForm.On(f => f.BeginInvoke(new Action(() => TestForm.Call(f, "ImporttoolStripMenuItem_Click", null, EventArgs.Empty))));
+            Form wizard = WaitFor(f => Application.OpenForms.OfType<ScriptConverter>().FirstOrDefault());
+            Func<Button> next = () => (Button)TestForm.Get<Control>(wizard, "wizardCoverter").Controls["buttonNext"];
+            TestForm.On(f =>
+            {
+                next().PerformClick();
+                TestForm.Get<OpenFileDialog>(wizard, "openFileDialogScript").FileName = mws;
+                TestForm.Call(wizard, "openFileDialogScript_FileOk", null, new CancelEventArgs());
+                next().PerformClick();
+                TestForm.Get<ListBox>(wizard, "listBoxDevices").SelectedItem = "Keypad 6";
+            });
+            WaitFor(f => next().Enabled ? "" : null);
+            string report = TestForm.On(f => { next().PerformClick(); return TestForm.Get<TextBox>(wizard, "textBoxReport").Text; });
+            TestForm.On(f => { next().PerformClick(); next().PerformClick(); });
+            string script = WaitFor(f => { XKDevice d = FormMain.GetXKDevice(1089, -1, false); return d == null ? null : d.ScriptSource; });
+
+            Assert.Contains("MW3.sendUnicodeString(\"hello\")", script);
+            Assert.Contains("MW3.sendScanCode(\"29:1,46:1,46:0,29:0\")", script);
+            Assert.Contains("Case 1002 '", script.Substring(script.IndexOf("-m1m-") - 20));
+            Assert.Contains("Button ID: 1000\tMacro : Beep", report);
+        }
+
+        [Fact]
+        public void AnOldKeyIdGivesByteOffsetAndBitOfTheDestinationKey()
+        {
+            int[] cids = TestForm.On(f =>
+            {
+                var converter = new ScriptConverter(f);
+                typeof(ScriptConverter).GetField("PID_d", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(converter, 1089);
+                return new[] { "0", "5", "16" }.Select(id => (int)TestForm.Call(converter, "GetCID", id)).ToArray();
+            });
+            // Keypad 6 has its keys on byte 3, bits 0 to 5; "16" is byte 4, where it has none.
+            Assert.Equal(new[] { 1000, 1005, -1 }, cids);
         }
 
         [Fact]
