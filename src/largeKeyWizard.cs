@@ -156,7 +156,7 @@ namespace MW3
             // The key names come back from the label text that the tick built with
             // Environment.NewLine. The trailing newline leaves an empty last entry, which matches
             // no button name.
-            List<string> keyNames = new List<string>(System.Text.RegularExpressions.Regex.Split(labelButtons_add.Text, "\r\n"));
+            List<string> keyNames = new List<string>(System.Text.RegularExpressions.Regex.Split(labelButtons_add.Text, Environment.NewLine));
             List<int> keyCIDs = new List<int>();
             XKDevice xkDevice = FormMain.GetXKDevice(formMain.IM.actDevPID, formMain.IM.actDevUID, formMain.IM.actDevID);
             foreach (XKButton xkButton in xkDevice.XKControl.XKbutton)
@@ -210,7 +210,7 @@ namespace MW3
         {
             timerRemoveButton.Enabled = false;
 
-            List<string> keyNames = new List<string>(System.Text.RegularExpressions.Regex.Split(labelButtons_remove.Text, "\r\n"));
+            List<string> keyNames = new List<string>(System.Text.RegularExpressions.Regex.Split(labelButtons_remove.Text, Environment.NewLine));
             List<int> keyCIDs = new List<int>();
             XKDevice xkDevice = FormMain.GetXKDevice(formMain.IM.actDevPID, formMain.IM.actDevUID, formMain.IM.actDevID);
             foreach (XKButton xkButton in xkDevice.XKControl.XKbutton)
