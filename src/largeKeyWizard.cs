@@ -425,7 +425,7 @@ namespace MW3
             string msgRemove = string.Concat(
                     "1. Press and hold down all keys previously under the cap until they are listed in the", Environment.NewLine,
                     "    Pressed Keys window.", Environment.NewLine, Environment.NewLine,
-                    "2. Click the SET button.", Environment.NewLine, Environment.NewLine,
+                    "2. Click the UNSET button.", Environment.NewLine, Environment.NewLine,
                     "3. Click the Next button.");
             labelAddMsg.Text = msgAdd;
             labelRemoveMsg.Text = msgRemove;
