@@ -46,12 +46,14 @@ namespace MW3
                 window.Controls.Add(label);
                 window.Controls.Add(bar);
 
-                // The work starts once the window is up and closes it when it ends, failed or not.
+                // The work starts once the window is up and closes it when it ends; a failure is
+                // written to the error log, as nobody waits on this thread for it.
                 window.Shown += delegate
                 {
                     Thread worker = new Thread(delegate ()
                     {
                         try { work(); }
+                        catch (Exception ex) { ErrorLog.ErrorRoutine(FormMain.ErrLogType, ex, true); }
                         finally { window.BeginInvoke(new MethodInvoker(window.Close)); }
                     });
                     worker.IsBackground = true;
