@@ -30,8 +30,8 @@ namespace MW3
         /// </summary>
         private static string MW2ScriptFile = "";
         /// <summary>
-        /// Static result returned by ShowConverter. It keeps the last produced script across runs
-        /// and is reset to null only when a cancel is confirmed.
+        /// Static result returned by ShowConverter. Each run starts it empty; a confirmed cancel
+        /// sets it to null.
         /// </summary>
         private static string ConvertedScriptSource = "";
         private static ScriptConverter newConverter;
@@ -103,10 +103,11 @@ namespace MW3
 
         /// <summary>
         /// Shows the wizard modally and returns the converted script text. It returns null after a
-        /// confirmed cancel, and the previous run's text if this run produced none.
+        /// confirmed cancel, and an empty string if this run produced none.
         /// </summary>
         public static string ShowConverter(FormMain MainForm)
         {
+            ConvertedScriptSource = "";
             newConverter = new ScriptConverter(MainForm);
             newConverter.ShowDialog();
             return ConvertedScriptSource;
@@ -258,7 +259,7 @@ namespace MW3
                         App app = new App();
                         // "Pnr" means the global scope. Any other tag is used as both the
                         // application name and its match value.
-                        if (appname == "Pnr") app = new App("<Global>", "");
+                        if (appname == "Pnr") app = new App("", "");
                         else app = new App(appname, appname);
 
                         //set scope
@@ -1306,7 +1307,6 @@ namespace MW3
                                                         keys[k] = keys[k].Replace("Up", "CursorUp");
                                                         keys[k] = keys[k].Replace("Down", "CursorDown");
                                                         keys[k] = keys[k].Replace("Esc", "Escape");
-                                                        keys[k] = keys[k].Replace("Right", "CursorRight");
                                                     }
                                                     // Display joins the names with '+' inside square
                                                     // brackets, for example "[Ctrl+Shift+A]".
@@ -1445,7 +1445,7 @@ namespace MW3
                     int CID = GetCID(temp.Groups[1].Value);
                     string keystate = "Press";
                     //set scope
-                    Scope scope = new Scope(new Layer("<Default>", "", -1), new App("<Global>", ""));
+                    Scope scope = new Scope(new Layer("<Default>", "", -1), new App("", ""));
 
                     //convert it's macrolines
                     List<MacroLine> maclines = new List<MacroLine>();
@@ -1486,7 +1486,7 @@ namespace MW3
                     Match temp = Regex.Match(contents[shiftt], @"//([0-9]+)");
                     int CID = GetCID(temp.Groups[1].Value);
                     //set scope
-                    Scope scope = new Scope(new Layer("<Default>", "", -1), new App("<Global>", ""));
+                    Scope scope = new Scope(new Layer("<Default>", "", -1), new App("", ""));
 
                     //convert it's macrolines
                     List<MacroLine> maclines = new List<MacroLine>();
@@ -1497,7 +1497,7 @@ namespace MW3
 
                     MacroLine macline = new MacroLine();
                     Conversion conv = new Conversion("Shift Key", CID.ToString(), false);
-                    macline.Display = "Red Layer Toggle";
+                    macline.Display = "Red Layer Shift";
                     macline.Details = "";
                     macline.KeyboardCaptured = false;
                     macline.Scriplet = scr;
@@ -1878,8 +1878,7 @@ namespace MW3
                     }
                     result = formMain.AddMultiKey(PID_d, -1, result, cids);
                 }
-                // An empty result leaves ConvertedScriptSource unchanged, so an earlier run's
-                // script is still what ShowConverter returns.
+                // An empty result leaves ConvertedScriptSource as it is.
                 if (!string.IsNullOrEmpty(result)) ConvertedScriptSource = result;
             }
             PrintReport();

@@ -120,6 +120,38 @@ namespace MW3.Tests
         }
 
         [Fact]
+        public void TheLargeKeyWizardMakesTheHeldKeysOneKeyWithTheLowestAsMaster()
+        {
+            // A multi-key keypad whose first two keys are held down, with a script from the template.
+            XKDevice pad = TestForm.On(f =>
+            {
+                var d = new XKDevice { PID = 77, UID = 1, DevID = 9, DeviceName = "Pad 3" };
+                for (int i = 0; i < 3; i++)
+                    d.XKControl.XKbutton.Add(new XKButton { Name = "Button" + (i + 1), CID = (ushort)(1000 + i), BS = i < 2 ? ButtonState.Down : ButtonState.Up });
+                using (var template = new StreamReader(typeof(FormMain).Assembly.GetManifestResourceStream("MW3.ScripTemplate.mw3"), Encoding.Unicode))
+                    d.ScriptSource = (string)TestForm.Call(f, "FillScripTemplate", template, d, false);
+                FormMain.XKdevices.Add(d);
+                f.IM.actDevPID = 77; f.IM.actDevUID = 1; f.IM.actDevID = 9;
+                f.BeginInvoke(new Action(() => TestForm.Call(f, "LargeKeyWizardToolStripMenuItem_Click", null, EventArgs.Empty)));
+                return d;
+            });
+            Form wizard = WaitFor(f => Application.OpenForms.OfType<largeKeyWizard>().FirstOrDefault());
+            Func<Button> next = () => (Button)TestForm.Get<Control>(wizard, "wizardLargeKey").Controls["buttonNext"];
+            TestForm.On(f => { next().PerformClick(); TestForm.Get<RadioButton>(wizard, "rbAdd").Checked = true; next().PerformClick(); });
+            WaitFor(f => TestForm.Get<Control>(wizard, "buttonSet").Visible ? "" : null);
+            bool setMode = TestForm.On(f => { TestForm.Get<Button>(wizard, "buttonSet").PerformClick(); return FormMain.largeKeySetMode; });
+            TestForm.On(f => { next().PerformClick(); next().PerformClick(); });
+            WaitFor(f => Application.OpenForms.OfType<largeKeyWizard>().Any() ? null : "");
+
+            Assert.True(setMode);
+            Assert.False(FormMain.largeKeySetMode);
+            Assert.Contains("Case 1000 'Button1 -m1m-", pad.ScriptSource);
+            Assert.Contains("Case 1001 'Button2 -m1-", pad.ScriptSource);
+            Assert.DoesNotContain("Button3 -m", pad.ScriptSource);
+            TestForm.On(f => { FormMain.XKdevices.Remove(pad); f.IM.actDevPID = -1; f.IM.actDevUID = -1; f.IM.actDevID = -1; });
+        }
+
+        [Fact]
         public void PrintPreviewRendersTheMacroListOverSeveralPages()
         {
             int pages = 0;
