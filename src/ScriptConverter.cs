@@ -185,8 +185,6 @@ namespace MW3
             // A header looks like "void KeyDown_37_Red_Pnr()". Group 1 is Down or Up, group 2 is
             // the decimal key ID, group 3 is Red or Green, and group 4 is the application tag.
             string regex_func = "void Key(Down|Up)_([0-9]+)_(Red|Green)_([A-Za-z0-9]+)\\(\\)";
-            string regex_PidVid = "Vid([A-Za-z0-9]+)Pid([A-Za-z0-9]+)";
-            string regex_devicefilename = "Script_([0-9]+).mws";
             // The description is everything between the first and last quote after the marker:
             // //MWII: "Type hello" yields Type hello. A line without quotes gives an empty
             // description.
@@ -194,28 +192,6 @@ namespace MW3
             // Templates are searched for recursively below STARTDIR combined with MACROS_FOLDER,
             // and the first file with a matching name wins.
             string path = System.IO.Path.Combine(FormMain.STARTDIR, FormMain.MACROS_FOLDER);
-            string HwDet_str = "";
-            // The parent folder name of the script carries the source device IDs. The path must
-            // contain at least one folder separator, or the index becomes -1 and this throws
-            // outside the try block.
-            string[] HwDet1_ar = MW2ScriptFile.Split('\\', '/');
-            HwDet_str = HwDet1_ar[HwDet1_ar.Count() - 2];
-            if (Regex.IsMatch(HwDet_str, regex_PidVid))
-            {
-                Match m = Regex.Match(HwDet_str, regex_PidVid);
-                // Both IDs are parsed as hexadecimal, so "Pid00FF" gives 255. PID_s is set only
-                // when the vendor value equals 1523; any other vendor leaves it unchanged.
-                int Vid_s = Int32.Parse(m.Groups[1].Value, System.Globalization.NumberStyles.AllowHexSpecifier);
-                if (Vid_s == 1523) PID_s = Int32.Parse(m.Groups[2].Value, System.Globalization.NumberStyles.AllowHexSpecifier);
-            }
-            if (Regex.IsMatch(MW2ScriptFile, regex_devicefilename))
-            {
-                Match m = Regex.Match(MW2ScriptFile, regex_devicefilename);
-                // The number in "Script_<n>.mws" becomes the unit ID, so "Script_2.mws" gives 2. A
-                // number above the Int16 range throws outside the try block.
-                UID_s = Convert.ToInt16(m.Groups[1].Value);
-            }
-
             try
             {
                 // All results are rebuilt on every run, so going Back and Next again does not
@@ -1661,11 +1637,34 @@ namespace MW3
         }
 
         /// <summary>
-        /// ParseScript reads this static path, so it has to be copied before the confirm page runs.
+        /// ParseScript reads this static path, so it has to be copied before the confirm page runs;
+        /// the source device IDs in the path are read here, for the confirm page to show.
         /// </summary>
         private void wpBrowse_CloseFromNext(object sender, PageEventArgs e)
         {
             MW2ScriptFile = textBoxSourcePath.Text;
+            string regex_PidVid = "Vid([A-Za-z0-9]+)Pid([A-Za-z0-9]+)";
+            string regex_devicefilename = "Script_([0-9]+).mws";
+            string HwDet_str = "";
+            // The parent folder name of the script carries the source device IDs. The path must
+            // contain at least one folder separator, or the index becomes -1 and this throws.
+            string[] HwDet1_ar = MW2ScriptFile.Split('\\', '/');
+            HwDet_str = HwDet1_ar[HwDet1_ar.Count() - 2];
+            if (Regex.IsMatch(HwDet_str, regex_PidVid))
+            {
+                Match m = Regex.Match(HwDet_str, regex_PidVid);
+                // Both IDs are parsed as hexadecimal, so "Pid00FF" gives 255. PID_s is set only
+                // when the vendor value equals 1523; any other vendor leaves it unchanged.
+                int Vid_s = Int32.Parse(m.Groups[1].Value, System.Globalization.NumberStyles.AllowHexSpecifier);
+                if (Vid_s == 1523) PID_s = Int32.Parse(m.Groups[2].Value, System.Globalization.NumberStyles.AllowHexSpecifier);
+            }
+            if (Regex.IsMatch(MW2ScriptFile, regex_devicefilename))
+            {
+                Match m = Regex.Match(MW2ScriptFile, regex_devicefilename);
+                // The number in "Script_<n>.mws" becomes the unit ID, so "Script_2.mws" gives 2. A
+                // number above the Int16 range throws.
+                UID_s = Convert.ToInt16(m.Groups[1].Value);
+            }
         }
 
         private void UncheckAllradioButtons()

@@ -81,7 +81,7 @@ namespace MW3.Tests
         }
 
         [Fact]
-        public void ImportConvertsAnOldScriptIntoTheOfflineScriptOfTheChosenKeypad()
+        public void ImportConvertsAnOldScriptIntoTheOfflineScriptOfItsKeypad()
         {
             string mws = OldScript();
             TestForm.On(f => f.BeginInvoke(new Action(() => TestForm.Call(f, "ImporttoolStripMenuItem_Click", null, EventArgs.Empty))));
@@ -92,8 +92,8 @@ namespace MW3.Tests
                 next().PerformClick();
                 TestForm.Get<OpenFileDialog>(wizard, "openFileDialogScript").FileName = mws;
                 TestForm.Call(wizard, "openFileDialogScript_FileOk", null, new CancelEventArgs());
+                // The confirm page takes the destination from the source folder: Keypad 6.
                 next().PerformClick();
-                TestForm.Get<ListBox>(wizard, "listBoxDevices").SelectedItem = "Keypad 6";
             });
             WaitFor(f => next().Enabled ? "" : null);
             string report = TestForm.On(f => { next().PerformClick(); return TestForm.Get<TextBox>(wizard, "textBoxReport").Text; });
@@ -102,6 +102,7 @@ namespace MW3.Tests
 
             Assert.Contains("MW3.sendUnicodeString(\"hello\")", script);
             Assert.Contains("MW3.sendScanCode(\"29:1,46:1,46:0,29:0\")", script);
+            Assert.DoesNotContain("If AppName", script);
             Assert.Contains("Case 1002 '", script.Substring(script.IndexOf("-m1m-") - 20));
             Assert.Contains("Button ID: 1000\tMacro : Beep", report);
         }
