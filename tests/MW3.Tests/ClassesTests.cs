@@ -84,6 +84,8 @@ namespace MW3.Tests
         public void ImportConvertsAnOldScriptIntoTheOfflineScriptOfItsKeypad()
         {
             string mws = OldScript();
+            // No keypad is shown, so no offline script of another test is to be closed first.
+            TestForm.On(f => { f.IM.actDevPID = -1; f.IM.actDevUID = -1; f.IM.actDevID = -1; });
             TestForm.On(f => f.BeginInvoke(new Action(() => TestForm.Call(f, "ImporttoolStripMenuItem_Click", null, EventArgs.Empty))));
             Form wizard = WaitFor(f => Application.OpenForms.OfType<ScriptConverter>().FirstOrDefault());
             Func<Button> next = () => (Button)TestForm.Get<Control>(wizard, "wizardCoverter").Controls["buttonNext"];
@@ -98,7 +100,9 @@ namespace MW3.Tests
             WaitFor(f => next().Enabled ? "" : null);
             string report = TestForm.On(f => { next().PerformClick(); return TestForm.Get<TextBox>(wizard, "textBoxReport").Text; });
             TestForm.On(f => { next().PerformClick(); next().PerformClick(); });
-            string script = WaitFor(f => { XKDevice d = FormMain.GetXKDevice(1089, -1, false); return d == null ? null : d.ScriptSource; });
+            XKDevice offline = WaitFor(f => FormMain.GetXKDevice(1089, -1, false));
+            string script = offline.ScriptSource;
+            TestForm.On(f => { FormMain.XKdevices.Remove(offline); File.Delete(offline.ScriptPath); f.IM.actDevPID = -1; f.IM.actDevUID = -1; f.IM.actDevID = -1; });
 
             Assert.Contains("MW3.sendUnicodeString(\"hello\")", script);
             Assert.Contains("MW3.sendScanCode(\"29:1,46:1,46:0,29:0\")", script);
