@@ -1,0 +1,110 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using ControlLib;
+using PIETools.UI.Input;
+using Xunit;
+using static MW3.Tests.TestForm;
+
+namespace MW3.Tests
+{
+    /// <summary>
+    /// The macro panel of one key of a keypad with a red layer, opened as a double-click on the key opens it.
+    /// </summary>
+    public class MacroPanelTests
+    {
+        private static readonly string Script = string.Join("\r\n",
+            "\t\tSelect Case CID 'Button Check Start [MWTAG9]", "\t\tCase 1001 'Key1",
+            "\t\t\tIf State 'Pressed          [MWTAG10]", "\t\t\tElse 'Released             [MWTAG11]",
+            "\t\t\tEnd If 'Press-Release      [/MWTAG10/MWTAG11]", "\t\tEnd Select 'Button Check End [/MWTAG9]");
+
+        /// <summary>
+        /// Opens Key1's panel afresh; the Press box records.
+        /// </summary>
+        private static void Open(FormMain f)
+        {
+            if (Get<bool>(f, "programming")) Call(f, "BtnCancel_Click", null, null);
+            FormMain.XKdevices.RemoveAll(d => d.PID == 9999);
+            XKDevice xkd = new XKDevice { PID = 9999, UID = 1, DevID = -1, DeviceName = "Pad", ScriptSource = Script };
+            xkd.XKControl.XKbutton.Add(new XKButton { CID = 1001, Name = "Key1" });
+            xkd.XKControl.XKled.Add(new XKLed { Layer = "Red" });
+            FormMain.XKdevices.Add(xkd);
+            f.IM.actDevPID = 9999; f.IM.actDevUID = 1; f.IM.actDevID = -1;
+            f.SelecteDeviceLayers = (List<Layer>)Call(f, "GetLayersForDevice", 9999, 1, -1);
+            Call(f, "LoadDataGridView");
+            f.SetMacroPanel(9999, 1, -1, "Key1", "", "");
+        }
+
+        /// <summary>
+        /// Types keys as the keyboard hook reports them: (key, make code, extended, down).
+        /// </summary>
+        private static void Keys(FormMain f, params (PIKeyVirtualCodes, int, bool, bool)[] keys)
+        {
+            foreach (var (vk, scan, ext, down) in keys)
+            {
+                PIKeyEventArgs e = new PIKeyEventArgs(vk, scan, ext, down, '\0');
+                Call(f, "HandleKeyEvent", f.KeyboardGlobalHook, e);
+                Call(f, down ? "KeyboardGlobalHook_KeyDown" : "KeyboardGlobalHook_KeyUp", f.KeyboardGlobalHook, e);
+            }
+        }
+
+        private static List<MacroLine> Press(FormMain f)
+        {
+            var recorded = Get<SortedDictionary<Scope, SortedDictionary<string, List<MacroLine>>>>(f, "Recorded");
+            return recorded[Get<Scope>(f, "scope")]["Press"];
+        }
+
+        private static string PressText(FormMain f)
+        {
+            return Get<MWRichTextBox>(f, "textBox_press").Text;
+        }
+
+        [Fact]
+        public void KeystrokesRecordALine()
+        {
+            MacroLine line = On(f =>
+            {
+                Open(f);
+                Keys(f, (PIKeyVirtualCodes.A, 0x1E, false, true), (PIKeyVirtualCodes.A, 0x1E, false, true), (PIKeyVirtualCodes.A, 0x1E, false, false),
+                    (PIKeyVirtualCodes.RControl, 0x1D, true, true), (PIKeyVirtualCodes.C, 0x2E, false, true),
+                    (PIKeyVirtualCodes.C, 0x2E, false, false), (PIKeyVirtualCodes.RControl, 0x1D, true, false));
+                Assert.Equal("a[Ctrl+C]", PressText(f));
+                return Press(f).Single();
+            });
+            Assert.True(line.KeyboardCaptured);
+            Assert.Equal("a[Ctrl+C]", line.Display);
+            Assert.Equal("\"30:1,30:0,157:1,46:1,46:0,157:0\"", line.Details);
+        }
+
+        [Fact]
+        public void ClearAllEmptiesTheScope()
+        {
+            On(f =>
+            {
+                Open(f);
+                Keys(f, (PIKeyVirtualCodes.A, 0x1E, false, true), (PIKeyVirtualCodes.A, 0x1E, false, false));
+                Call(f, "buttonClearAll_Click", null, null);
+                Assert.Empty(Press(f));
+                Assert.Equal("", PressText(f));
+            });
+        }
+
+        [Fact]
+        public void EachLayerKeepsItsOwnMacros()
+        {
+            On(f =>
+            {
+                Open(f);
+                ComboBox layers = Get<ComboBoxEx>(f, "comboBoxLayers");
+                Keys(f, (PIKeyVirtualCodes.A, 0x1E, false, true), (PIKeyVirtualCodes.A, 0x1E, false, false));
+                layers.SelectedIndex = layers.Items.Cast<Layer>().ToList().FindIndex(l => l.DisplayName == "Red");
+                Assert.Equal("", PressText(f));
+                Keys(f, (PIKeyVirtualCodes.B, 0x30, false, true), (PIKeyVirtualCodes.B, 0x30, false, false));
+                Assert.Equal("Red", Get<Scope>(f, "scope").layer.DisplayName);
+                layers.SelectedIndex = layers.Items.Cast<Layer>().ToList().FindIndex(l => l.DisplayName == "<Default>");
+                Assert.Equal("a", PressText(f));
+                Assert.Equal("a", Press(f).Single().Display);
+            });
+        }
+    }
+}
