@@ -159,7 +159,7 @@ namespace MW3
                     try
                     {
                         string proc = Process.GetProcessById(w.ProcessID).ProcessName;
-                        if (!apps.Exists(a => a.ProcessName == proc)) apps.Add(new App(proc, w.Text));
+                        if (!apps.Exists(a => a.ProcessName == proc)) apps.Add(new App(proc, w.Text == "" ? proc : w.Text));
                     }
                     catch (ArgumentException) { }
                 }
