@@ -327,15 +327,20 @@ namespace MW3
         }
 
         /// <summary>
-        /// Checks (true) or unchecks (false) the radio button of recMode. A check from here is
-        /// tagged, so the button's handler does not start a new line of that mode.
+        /// Shows recMode on its radio button (true): the check is tagged, so the button's handler
+        /// does not start a new line of that mode. false leaves the buttons as they are and clears
+        /// the tag, so that the next click on the button starts a line.
         /// </summary>
         private void SetRadioButtonForRecMode(bool check)
         {
             RadioButton rb = RadioButtonOf(recMode);
-            if (rb.Checked == check) return;
-            if (check) rb.Tag = "ignore";
-            rb.Checked = check;
+            if (!check)
+                rb.Tag = null;
+            else if (!rb.Checked)
+            {
+                rb.Tag = "ignore";
+                rb.Checked = true;
+            }
         }
 
         /// <summary>
