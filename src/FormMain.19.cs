@@ -780,11 +780,13 @@ namespace MW3
             if(tb.Lines.Count() > 0)
                 charchount = tb.Lines[linecount].Length;
             int stopindex = startChIndx + charchount;
-            // When the line is not the first, the newline before it is included in the selection
-            // so removing it leaves no empty line behind.
+            // When the line is not the first, the newline before it is included in the selection,
+            // for the first line the newline after it, so removing it leaves no empty line behind.
             if (startChIndx > 0)
                 if (tb.Text[startChIndx - 1] == '\n')
                     startChIndx--;
+            if (startChIndx == 0 && stopindex < tb.Text.Length && tb.Text[stopindex] == '\n')
+                stopindex++;
             // evaluating and editing are raised around the rich text replacement so text-change
             // handlers can tell this removal from user edits; both are reset in reverse order.
             evaluating = true;
