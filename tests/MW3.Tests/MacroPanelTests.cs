@@ -77,6 +77,22 @@ namespace MW3.Tests
         }
 
         [Fact]
+        public void TextRecordsALine()
+        {
+            MacroLine line = On(f =>
+            {
+                Open(f);
+                Get<RadioButton>(f, "rb_text").Checked = true;
+                Control input = Get<ExtendedPanel>(f, "extendedPanelDetailView").Controls["txtInput_text"];
+                input.Text = "hello";
+                Assert.Equal("hello", PressText(f));
+                return Press(f).Single();
+            });
+            Assert.Equal("Text[hello]", line.Display);
+            Assert.Equal("MW3.sendUnicodeString(\"hello\")", line.Scriplet.sections[0].Code);
+        }
+
+        [Fact]
         public void ClearAllEmptiesTheScope()
         {
             On(f =>
