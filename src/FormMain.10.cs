@@ -828,11 +828,12 @@ namespace MW3
         }
 
         /// <summary>
-        /// Expand toggles the panel, so calling it while the panel is expanded collapses it.
+        /// Expand toggles the panel: a collapsed detail panel is opened again, so the function
+        /// controls shown after the key log are seen.
         /// </summary>
         private void HideCleanKeyLog()
         {
-            if (extendedPanelDetailView.State == ExtendedPanelState.Expanded)
+            if (extendedPanelDetailView.State == ExtendedPanelState.Collapsed)
             {
                 extendedPanelDetailView.Expand();
             }

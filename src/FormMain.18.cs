@@ -167,7 +167,9 @@ namespace MW3
             // replaces it.
             if ((textbox.Text.Length > 0) && (textbox.SelectedText.Length != textbox.Text.Length))
             {
+                evaluating = true;
                 textbox.Select((textbox.Text.Length) - 1, 1);
+                evaluating = false;
                 // typing is raised around the caret move so selection handlers can tell it apart
                 // from a user move.
                 typing = true;

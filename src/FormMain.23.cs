@@ -318,7 +318,8 @@ namespace MW3
         }
 
         /// <summary>
-        /// Takes the recording mode of the given line of the Press or Release box.
+        /// Takes the recording mode of the given line of the Press or Release box, so that the
+        /// line is edited in its own mode.
         /// </summary>
         private void UpdateRecMode_Line(string textBoxName, int line)
         {
@@ -689,6 +690,16 @@ namespace MW3
             if (e.RowIndex < 0) return;
             DataGridViewRow row = dgw.Rows[e.RowIndex];
             SetMacroPanel(IM.actDevPID, IM.actDevUID, IM.actDevID, Convert.ToString(row.Cells[0].Value), Convert.ToString(row.Cells[1].Value), Convert.ToString(row.Cells[2].Value));
+        }
+
+        /// <summary>
+        /// Mono's grid raises no RowHeaderMouseDoubleClick: a double-click on a row header is passed on to it.
+        /// </summary>
+        private void dataGridView_MouseDoubleClick(object sender, MouseEventArgs e)
+        {
+            DataGridView.HitTestInfo hit = dgw.HitTest(e.X, e.Y);
+            if (hit.Type == DataGridViewHitTestType.RowHeader)
+                dataGridView_RowHeaderMouseDoubleClick(sender, new DataGridViewCellMouseEventArgs(-1, hit.RowIndex, e.X, e.Y, e));
         }
 
         private void dataGridView_CellMouseClick(object sender, DataGridViewCellMouseEventArgs e)

@@ -156,6 +156,7 @@ namespace MW3 {
                 dgw.AlternatingRowsDefaultCellStyle.BackColor = Color.Beige;
 
                 dgw.RowHeaderMouseDoubleClick += new DataGridViewCellMouseEventHandler(dataGridView_RowHeaderMouseDoubleClick);
+                if (Type.GetType("Mono.Runtime") != null) dgw.MouseDoubleClick += new MouseEventHandler(dataGridView_MouseDoubleClick);
                 dgw.CellMouseClick += new DataGridViewCellMouseEventHandler(dataGridView_CellMouseClick);
 
                 tabPageListView.Controls.Add(dgw);
