@@ -138,22 +138,18 @@ namespace MW3
         private void PopulateApps(int pid, int uid, int devID, string keyName)
         {
             List<App> apps = new List<App> { new App(scope_def.app) };
-            XKDevice xkd = GetXKDevice(pid, uid, devID);
-            XKButton xkb = xkd == null ? null : GetXKButtonByName(xkd, keyName);
             if (ImageMap.guimode != GUIMode.Hardware)
             {
-                if (xkb != null && xkd.ScriptSource != null)
-                {
-                    List<string> lines = new List<string>(Regex.Split(xkd.ScriptSource, "\r\n"));
-                    int start = -1, end = -1;
-                    if (UpdateSectionIndexes(null, xkd, lines, xkb.CID, ref start, ref end))
-                        for (int i = start; i <= end; i++)
-                        {
-                            string proc = Regex.Match(lines[i], "AppName = \"([^\"]*)\"").Groups[1].Value;
-                            if (lines[i].Contains(MWTAG15) && proc != "" && !apps.Exists(a => a.ProcessName == proc))
-                                apps.Add(new App(proc, proc));
-                        }
-                }
+                XKDevice xkd = GetXKDevice(pid, uid, devID);
+                List<string> lines = new List<string>(Regex.Split(xkd.ScriptSource, "\r\n"));
+                int start = -1, end = -1;
+                if (UpdateSectionIndexes(null, xkd, lines, GetXKButtonByName(xkd, keyName).CID, ref start, ref end))
+                    for (int i = start; i <= end; i++)
+                    {
+                        string proc = Regex.Match(lines[i], "AppName = \"([^\"]*)\"").Groups[1].Value;
+                        if (lines[i].Contains(MWTAG15) && proc != "" && !apps.Exists(a => a.ProcessName == proc))
+                            apps.Add(new App(proc, proc));
+                    }
                 foreach (PIWindow w in PIWindow.OpenWindows)
                 {
                     try
@@ -265,7 +261,6 @@ namespace MW3
         private void UpdateRecorded(Scriplet s)
         {
             MWRichTextBox tb = activeTextBox;
-            if (tb == null) return;
             List<MacroLine> list = RecordedList(scope, tb.Tag.ToString());
             int line = tb.GetLineFromCharIndex(tb.GetFirstCharIndexOfCurrentLine());
             string text = line < tb.Lines.Length ? tb.Lines[line] : "";
@@ -467,10 +462,10 @@ namespace MW3
         private void LoadButtonMacros(int pid, int uid, int devID)
         {
             XKDevice xkd = GetXKDevice(pid, uid, devID);
-            XKButton xkb = xkd == null ? null : GetXKButtonByName(xkd, currentButton);
-            List<string> lines = new List<string>(Regex.Split(xkd == null || xkd.ScriptSource == null ? "" : xkd.ScriptSource, "\r\n"));
+            XKButton xkb = GetXKButtonByName(xkd, currentButton);
+            List<string> lines = new List<string>(Regex.Split(xkd.ScriptSource, "\r\n"));
             int start = -1, end = -1;
-            if (xkb != null && UpdateSectionIndexes(null, xkd, lines, xkb.CID, ref start, ref end))
+            if (UpdateSectionIndexes(null, xkd, lines, xkb.CID, ref start, ref end))
             {
                 bool hw = ImageMap.guimode == GUIMode.Hardware;
                 Layer layer = DefaultLayer();
@@ -728,7 +723,7 @@ namespace MW3
         /// </summary>
         private bool RecordingKeystrokes()
         {
-            return KeyboardGlobalHook.Enabled && programming && recMode == RecordingMode.KeyCapture && activeTextBox != null;
+            return KeyboardGlobalHook.Enabled && programming && recMode == RecordingMode.KeyCapture;
         }
 
         /// <summary>
