@@ -45,6 +45,8 @@ namespace MW3
                 bar.Style = ProgressBarStyle.Marquee;
                 window.Controls.Add(label);
                 window.Controls.Add(bar);
+                // Mono keeps a marquee's timer running after the bar is gone; it stops with the style.
+                window.FormClosing += delegate { bar.Style = ProgressBarStyle.Blocks; };
 
                 // The work starts once the window is up and closes it when it ends; a failure is
                 // written to the error log, as nobody waits on this thread for it.
