@@ -52,7 +52,7 @@ namespace MW3.Tests
             Assert.Equal("0", xkd.InputType.InputReport["GeneralData"][2]);
             Assert.Equal(16, xkd.OutputType.OutputReport["SetLed"][0].Value);
             XKButton key3 = xkd.XKControl.XKbutton[2];
-            Assert.Equal(new object[] { "Key3", 1002, 3, 2, 2 }, new object[] { key3.Name, (int)key3.CID, (int)key3.Byte, (int)key3.Bit, (int)key3.ScanCode });
+            Assert.Equal(new object[] { "Button3", 1002, 3, 2, 2 }, new object[] { key3.Name, (int)key3.CID, (int)key3.Byte, (int)key3.Bit, (int)key3.ScanCode });
             Assert.Equal(3002, xkd.XKControl.XKled.Single().CID);
             Assert.EndsWith("Keypad6.png", xkd.DeviceImgPath);
         }
@@ -61,7 +61,7 @@ namespace MW3.Tests
         public void KeyReportsOfTheUnitSetTheKeyState()
         {
             XKDevice pad = Keypad(1089);
-            XKButton key3 = pad.XKControl.XKbutton.Single(b => b.Name == "Key3");
+            XKButton key3 = pad.XKControl.XKbutton.Single(b => b.Name == "Button3");
             Action<int, byte> report = (uid, keys) => TestForm.Form.HandlePIEHidData(new byte[] { 0, (byte)uid, 0, keys }.Concat(new byte[30]).ToArray(), Interface(pad), 0);
             report(pad.UID + 1, 4);
             Assert.Equal(ButtonState.Up, key3.BS);
