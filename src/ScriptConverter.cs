@@ -30,8 +30,8 @@ namespace MW3
         /// </summary>
         private static string MW2ScriptFile = "";
         /// <summary>
-        /// Static result returned by ShowConverter. It keeps the last produced script across runs
-        /// and is reset to null only when a cancel is confirmed.
+        /// Static result returned by ShowConverter. Each run starts it empty; a confirmed cancel
+        /// sets it to null.
         /// </summary>
         private static string ConvertedScriptSource = "";
         private static ScriptConverter newConverter;
@@ -103,10 +103,11 @@ namespace MW3
 
         /// <summary>
         /// Shows the wizard modally and returns the converted script text. It returns null after a
-        /// confirmed cancel, and the previous run's text if this run produced none.
+        /// confirmed cancel, and an empty string if this run produced none.
         /// </summary>
         public static string ShowConverter(FormMain MainForm)
         {
+            ConvertedScriptSource = "";
             newConverter = new ScriptConverter(MainForm);
             newConverter.ShowDialog();
             return ConvertedScriptSource;
@@ -184,8 +185,6 @@ namespace MW3
             // A header looks like "void KeyDown_37_Red_Pnr()". Group 1 is Down or Up, group 2 is
             // the decimal key ID, group 3 is Red or Green, and group 4 is the application tag.
             string regex_func = "void Key(Down|Up)_([0-9]+)_(Red|Green)_([A-Za-z0-9]+)\\(\\)";
-            string regex_PidVid = "Vid([A-Za-z0-9]+)Pid([A-Za-z0-9]+)";
-            string regex_devicefilename = "Script_([0-9]+).mws";
             // The description is everything between the first and last quote after the marker:
             // //MWII: "Type hello" yields Type hello. A line without quotes gives an empty
             // description.
@@ -193,28 +192,6 @@ namespace MW3
             // Templates are searched for recursively below STARTDIR combined with MACROS_FOLDER,
             // and the first file with a matching name wins.
             string path = System.IO.Path.Combine(FormMain.STARTDIR, FormMain.MACROS_FOLDER);
-            string HwDet_str = "";
-            // The parent folder name of the script carries the source device IDs. The path must
-            // contain at least one backslash, or the index becomes -1 and this throws outside the
-            // try block.
-            string[] HwDet1_ar = MW2ScriptFile.Split('\\');
-            HwDet_str = HwDet1_ar[HwDet1_ar.Count() - 2];
-            if (Regex.IsMatch(HwDet_str, regex_PidVid))
-            {
-                Match m = Regex.Match(HwDet_str, regex_PidVid);
-                // Both IDs are parsed as hexadecimal, so "Pid00FF" gives 255. PID_s is set only
-                // when the vendor value equals 1523; any other vendor leaves it unchanged.
-                int Vid_s = Int32.Parse(m.Groups[1].Value, System.Globalization.NumberStyles.AllowHexSpecifier);
-                if (Vid_s == 1523) PID_s = Int32.Parse(m.Groups[2].Value, System.Globalization.NumberStyles.AllowHexSpecifier);
-            }
-            if (Regex.IsMatch(MW2ScriptFile, regex_devicefilename))
-            {
-                Match m = Regex.Match(MW2ScriptFile, regex_devicefilename);
-                // The number in "Script_<n>.mws" becomes the unit ID, so "Script_2.mws" gives 2. A
-                // number above the Int16 range throws outside the try block.
-                UID_s = Convert.ToInt16(m.Groups[1].Value);
-            }
-
             try
             {
                 // All results are rebuilt on every run, so going Back and Next again does not
@@ -258,7 +235,7 @@ namespace MW3
                         App app = new App();
                         // "Pnr" means the global scope. Any other tag is used as both the
                         // application name and its match value.
-                        if (appname == "Pnr") app = new App("<Global>", "");
+                        if (appname == "Pnr") app = new App("", "");
                         else app = new App(appname, appname);
 
                         //set scope
@@ -1306,7 +1283,6 @@ namespace MW3
                                                         keys[k] = keys[k].Replace("Up", "CursorUp");
                                                         keys[k] = keys[k].Replace("Down", "CursorDown");
                                                         keys[k] = keys[k].Replace("Esc", "Escape");
-                                                        keys[k] = keys[k].Replace("Right", "CursorRight");
                                                     }
                                                     // Display joins the names with '+' inside square
                                                     // brackets, for example "[Ctrl+Shift+A]".
@@ -1445,7 +1421,7 @@ namespace MW3
                     int CID = GetCID(temp.Groups[1].Value);
                     string keystate = "Press";
                     //set scope
-                    Scope scope = new Scope(new Layer("<Default>", "", -1), new App("<Global>", ""));
+                    Scope scope = new Scope(new Layer("<Default>", "", -1), new App("", ""));
 
                     //convert it's macrolines
                     List<MacroLine> maclines = new List<MacroLine>();
@@ -1486,7 +1462,7 @@ namespace MW3
                     Match temp = Regex.Match(contents[shiftt], @"//([0-9]+)");
                     int CID = GetCID(temp.Groups[1].Value);
                     //set scope
-                    Scope scope = new Scope(new Layer("<Default>", "", -1), new App("<Global>", ""));
+                    Scope scope = new Scope(new Layer("<Default>", "", -1), new App("", ""));
 
                     //convert it's macrolines
                     List<MacroLine> maclines = new List<MacroLine>();
@@ -1497,7 +1473,7 @@ namespace MW3
 
                     MacroLine macline = new MacroLine();
                     Conversion conv = new Conversion("Shift Key", CID.ToString(), false);
-                    macline.Display = "Red Layer Toggle";
+                    macline.Display = "Red Layer Shift";
                     macline.Details = "";
                     macline.KeyboardCaptured = false;
                     macline.Scriplet = scr;
@@ -1661,11 +1637,34 @@ namespace MW3
         }
 
         /// <summary>
-        /// ParseScript reads this static path, so it has to be copied before the confirm page runs.
+        /// ParseScript reads this static path, so it has to be copied before the confirm page runs;
+        /// the source device IDs in the path are read here, for the confirm page to show.
         /// </summary>
         private void wpBrowse_CloseFromNext(object sender, PageEventArgs e)
         {
             MW2ScriptFile = textBoxSourcePath.Text;
+            string regex_PidVid = "Vid([A-Za-z0-9]+)Pid([A-Za-z0-9]+)";
+            string regex_devicefilename = "Script_([0-9]+).mws";
+            string HwDet_str = "";
+            // The parent folder name of the script carries the source device IDs. The path must
+            // contain at least one folder separator, or the index becomes -1 and this throws.
+            string[] HwDet1_ar = MW2ScriptFile.Split('\\', '/');
+            HwDet_str = HwDet1_ar[HwDet1_ar.Count() - 2];
+            if (Regex.IsMatch(HwDet_str, regex_PidVid))
+            {
+                Match m = Regex.Match(HwDet_str, regex_PidVid);
+                // Both IDs are parsed as hexadecimal, so "Pid00FF" gives 255. PID_s is set only
+                // when the vendor value equals 1523; any other vendor leaves it unchanged.
+                int Vid_s = Int32.Parse(m.Groups[1].Value, System.Globalization.NumberStyles.AllowHexSpecifier);
+                if (Vid_s == 1523) PID_s = Int32.Parse(m.Groups[2].Value, System.Globalization.NumberStyles.AllowHexSpecifier);
+            }
+            if (Regex.IsMatch(MW2ScriptFile, regex_devicefilename))
+            {
+                Match m = Regex.Match(MW2ScriptFile, regex_devicefilename);
+                // The number in "Script_<n>.mws" becomes the unit ID, so "Script_2.mws" gives 2. A
+                // number above the Int16 range throws.
+                UID_s = Convert.ToInt16(m.Groups[1].Value);
+            }
         }
 
         private void UncheckAllradioButtons()
@@ -1878,8 +1877,7 @@ namespace MW3
                     }
                     result = formMain.AddMultiKey(PID_d, -1, result, cids);
                 }
-                // An empty result leaves ConvertedScriptSource unchanged, so an earlier run's
-                // script is still what ShowConverter returns.
+                // An empty result leaves ConvertedScriptSource as it is.
                 if (!string.IsNullOrEmpty(result)) ConvertedScriptSource = result;
             }
             PrintReport();

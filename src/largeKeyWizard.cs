@@ -156,7 +156,7 @@ namespace MW3
             // The key names come back from the label text that the tick built with
             // Environment.NewLine. The trailing newline leaves an empty last entry, which matches
             // no button name.
-            List<string> keyNames = new List<string>(System.Text.RegularExpressions.Regex.Split(labelButtons_add.Text, "\r\n"));
+            List<string> keyNames = new List<string>(System.Text.RegularExpressions.Regex.Split(labelButtons_add.Text, Environment.NewLine));
             List<int> keyCIDs = new List<int>();
             XKDevice xkDevice = FormMain.GetXKDevice(formMain.IM.actDevPID, formMain.IM.actDevUID, formMain.IM.actDevID);
             foreach (XKButton xkButton in xkDevice.XKControl.XKbutton)
@@ -210,7 +210,7 @@ namespace MW3
         {
             timerRemoveButton.Enabled = false;
 
-            List<string> keyNames = new List<string>(System.Text.RegularExpressions.Regex.Split(labelButtons_remove.Text, "\r\n"));
+            List<string> keyNames = new List<string>(System.Text.RegularExpressions.Regex.Split(labelButtons_remove.Text, Environment.NewLine));
             List<int> keyCIDs = new List<int>();
             XKDevice xkDevice = FormMain.GetXKDevice(formMain.IM.actDevPID, formMain.IM.actDevUID, formMain.IM.actDevID);
             foreach (XKButton xkButton in xkDevice.XKControl.XKbutton)
@@ -425,7 +425,7 @@ namespace MW3
             string msgRemove = string.Concat(
                     "1. Press and hold down all keys previously under the cap until they are listed in the", Environment.NewLine,
                     "    Pressed Keys window.", Environment.NewLine, Environment.NewLine,
-                    "2. Click the SET button.", Environment.NewLine, Environment.NewLine,
+                    "2. Click the UNSET button.", Environment.NewLine, Environment.NewLine,
                     "3. Click the Next button.");
             labelAddMsg.Text = msgAdd;
             labelRemoveMsg.Text = msgRemove;
