@@ -53,7 +53,7 @@ namespace MW3.Tests
             Assert.Equal(16, xkd.OutputType.OutputReport["SetLed"][0].Value);
             XKButton key3 = xkd.XKControl.XKbutton[2];
             Assert.Equal(new object[] { "Button3", 1002, 3, 2, 2 }, new object[] { key3.Name, (int)key3.CID, (int)key3.Byte, (int)key3.Bit, (int)key3.ScanCode });
-            Assert.Equal(3002, xkd.XKControl.XKled.Single().CID);
+            Assert.Equal(new[] { 3002, 3001 }, xkd.XKControl.XKled.Select(l => (int)l.CID).ToArray());
             Assert.EndsWith("Keypad6.png", xkd.DeviceImgPath);
         }
 
