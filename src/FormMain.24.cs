@@ -355,10 +355,9 @@ namespace MW3
 
         private void redoToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            TextBoxBase tb = EditTarget();
-            // A plain text box keeps one undo step, which a second Undo takes back.
-            if (tb is RichTextBox) ((RichTextBox)tb).Redo();
-            else if (tb != null) tb.Undo();
+            // Only a rich text box can redo; a plain text box has nothing to redo.
+            RichTextBox tb = EditTarget() as RichTextBox;
+            if (tb != null) tb.Redo();
         }
 
         private void cutToolStripMenuItem_Click(object sender, EventArgs e)

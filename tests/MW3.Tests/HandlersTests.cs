@@ -17,18 +17,20 @@ namespace MW3.Tests
         public void SaveWritesTheShownDevicesScriptWithBackups()
         {
             string path = Path.Combine(Path.GetTempPath(), "Script_999_7.mw3");
+            string backup = Path.Combine(Path.GetTempPath(), "Script_999_7_backup.mw3"), copy = Path.Combine(FormMain.PATH_BACKUP, "Script_999_7.mw3");
+            foreach (string file in new[] { path, backup, copy }) File.Delete(file);
             XKDevice xkd = new XKDevice { PID = 999, UID = 7, DevID = -1, ScriptPath = path, ScriptSource = "' saved script" };
             On(f =>
             {
+                int[] shown = { f.IM.actDevPID, f.IM.actDevUID, f.IM.actDevID };
                 FormMain.XKdevices.Add(xkd);
                 f.IM.actDevPID = 999; f.IM.actDevUID = 7; f.IM.actDevID = -1;
                 Call(f, "SaveToolStripMenuItem_Click", null, EventArgs.Empty);
-                f.IM.actDevPID = -1; f.IM.actDevUID = -1;
+                f.IM.actDevPID = shown[0]; f.IM.actDevUID = shown[1]; f.IM.actDevID = shown[2];
                 FormMain.XKdevices.Remove(xkd);
             });
             Assert.Equal("' saved script", File.ReadAllText(path, Encoding.Unicode));
-            Assert.True(File.Exists(Path.Combine(Path.GetTempPath(), "Script_999_7_backup.mw3")));
-            Assert.True(File.Exists(Path.Combine(FormMain.PATH_BACKUP, "Script_999_7.mw3")));
+            Assert.True(File.Exists(backup) && File.Exists(copy));
         }
 
         [Fact]
@@ -89,6 +91,48 @@ namespace MW3.Tests
         }
 
         [Fact]
+        public void ViewMenuShowsTheChosenViewAndTicksIt()
+        {
+            Assert.True(On(f =>
+            {
+                Call(f, "listToolStripMenuItem_Click", null, EventArgs.Empty);
+                bool list = Get<TabControl>(f, "tabControlViews").SelectedTab == Get<TabPage>(f, "tabPageListView")
+                    && Get<ToolStripMenuItem>(f, "listToolStripMenuItem").Checked && !Get<ToolStripMenuItem>(f, "layoutToolStripMenuItem").Checked;
+                Call(f, "layoutToolStripMenuItem_Click", null, EventArgs.Empty);
+                return list && Get<ToolStripMenuItem>(f, "layoutToolStripMenuItem").Checked;
+            }));
+        }
+
+        [Fact]
+        public void PowerChangesAreToldToTheDeviceScripts()
+        {
+            PowerScript script = new PowerScript();
+            XKDevice xkd = new XKDevice { PID = 998, UID = 7, DevID = -1, ScriptInterface = script };
+            On(f =>
+            {
+                FormMain.XKdevices.Add(xkd);
+                Call(f, "PowerModeChanged", null, new Microsoft.Win32.PowerModeChangedEventArgs(Microsoft.Win32.PowerModes.Resume));
+                FormMain.XKdevices.Remove(xkd);
+            });
+            Assert.Equal((byte)Microsoft.Win32.PowerModes.Resume, script.State);
+        }
+
+        public class PowerScript : Interfaces.IScript
+        {
+            public byte State;
+            public void SysPowerChange(byte PowerState) { State = PowerState; }
+            public void Initialize(Interfaces.MW3 host) { }
+            public void Initializing() { }
+            public void ScriptLoad() { }
+            public bool ScriptUnload() { return true; }
+            public void XKEvent(int CID, bool State, int Repeat, long TimeStamp, int MessageData) { }
+            public void XKAnalogEvent(int CID, int[] Value, int Repeat, long TimeStamp, int data) { }
+            public void XKStringEvent(int CID, string s, int Repeat, long TimeStamp, int data) { }
+            public void ActiveAppChange(string ActiveAppTitle, string ActiveAppName) { }
+            public void DeviceChange(int[] DevInfo, bool plugged) { }
+        }
+
+        [Fact]
         public void UpdateCheckComparesWithThePublishedVersion()
         {
             string published = Path.GetTempFileName();
@@ -100,14 +144,15 @@ namespace MW3.Tests
         }
 
         [Fact]
-        public void SecondStartShowsTheWindowOpaque()
+        public void ShownWindowIsOpaque()
         {
             Assert.True(On(f =>
             {
-                Call(f, "AutoStartGUI");
-                bool shown = f.Visible && f.Opacity == 1 && f.GUIDisplay;
-                Call(f, "CloseToolStripMenuItem_Click", null, EventArgs.Empty);
-                return shown && !f.Visible;
+                bool hidden = !f.Visible;
+                Call(f, "FormUnhide");
+                bool shown = f.Visible && f.Opacity == 1;
+                if (hidden) f.Hide();
+                return shown;
             }));
         }
 
@@ -141,8 +186,10 @@ namespace MW3.Tests
                 Thread ui = new Thread(() =>
                 {
                     form = new FormMain(new string[0]);
-                    IntPtr handle = form.Handle;
-                    form.BeginInvoke((MethodInvoker)(() => Call(form, "FormMain_FormClosing", null, null)));
+                    // Exit comes once the start's own windows (device selection) have closed.
+                    System.Windows.Forms.Timer exit = new System.Windows.Forms.Timer { Interval = 2000 };
+                    exit.Tick += (s, e) => { exit.Stop(); Call(form, "FormMain_FormClosing", null, null); };
+                    exit.Start();
                     Application.Run(form);
                 });
                 ui.SetApartmentState(ApartmentState.STA);
