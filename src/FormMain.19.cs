@@ -994,8 +994,10 @@ namespace MW3
             // Recording stops before hiding, so the keyboard hook is not left capturing while the
             // window is gone.
             Record(false);
-            this.Hide();
+            // The taskbar flag changes first: Mono remakes the window for it and would map a
+            // hidden one again.
             ShowInTaskbar = false;
+            this.Hide();
             GUIDisplay = false;
             timerGUI.Start();
         }
