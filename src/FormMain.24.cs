@@ -40,23 +40,16 @@ namespace MW3
         }
 
         /// <summary>
-        /// Shows the window. When it shows no device yet, the first connected device is selected.
+        /// Shows the window (a second start of the program, the tray icon). When it shows no device
+        /// yet, the first connected device is selected.
         /// </summary>
-        private void ShowGUI()
+        private void AutoStartGUI()
         {
             FormUnhide();
             // FormUnhide leaves GUIDisplay false in invisible mode.
             if (!GUIDisplay || IM.actDevPID != -1) return;
             XKDevice xkd = XKdevices.Find(d => d.DevID >= 0);
             if (xkd != null) SimulateDevSelect(xkd.PID, xkd.UID, xkd.DevID);
-        }
-
-        /// <summary>
-        /// A second start of the program shows the running one's window.
-        /// </summary>
-        private void AutoStartGUI()
-        {
-            ShowGUI();
         }
 
         private void FormMain_Shown(object sender, EventArgs e)
@@ -150,12 +143,12 @@ namespace MW3
         private void sysTrayIcon_MouseClick(object sender, MouseEventArgs e)
         {
             // The right button opens the tray menu.
-            if (e.Button == MouseButtons.Left) ShowGUI();
+            if (e.Button == MouseButtons.Left) AutoStartGUI();
         }
 
         private void sysTrayIcon_MouseDoubleClick(object sender, MouseEventArgs e)
         {
-            if (e.Button == MouseButtons.Left) ShowGUI();
+            if (e.Button == MouseButtons.Left) AutoStartGUI();
         }
 
         private void toolStripMenuItem_About_Click(object sender, EventArgs e)
@@ -450,8 +443,8 @@ namespace MW3
         }
 
         /// <summary>
-        /// Keeps the font in the settings file and restyles the macro boxes with it, as
-        /// LoadUserAppSetting does at start.
+        /// Keeps the font in the settings file and restyles the macro boxes with it, by
+        /// loading the settings again as at start.
         /// </summary>
         private void SetMacroFont(string font)
         {
@@ -459,13 +452,7 @@ namespace MW3
             string path = Path.Combine(STARTDIR, APPSETTINGS_PATH);
             if (!File.Exists(path)) path = Path.Combine(LOCALAPPDATADIR, APPSETTINGS_PATH);
             ObjectXMLSerializer<AppSettings>.Save(appSettings, path);
-
-            ff = new Font(font, 8.25F);
-            f = new Font(font, 8.25F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
-            textBox_press.Font = f;
-            textBox_release.Font = f;
-            textBox_press_descriptor.Font = f;
-            textBox_release_descriptor.Font = f;
+            LoadUserAppSetting();
         }
 
         /// <summary>
