@@ -54,7 +54,8 @@ namespace ControlLib
 
         public ImageMap()
         {
-            DoubleBuffered = true;
+            // Mono leaves a double-buffered map blank in a scrolling panel (Caption View).
+            DoubleBuffered = Type.GetType("Mono.Runtime") == null;
         }
 
         /// <summary>
