@@ -287,8 +287,10 @@ namespace MW3
                 // case.
                 if( !programming || (programming && forceEndProgramming))
                 {
-                    HideForm();
+                    // The taskbar flag changes first: Mono remakes the window for it and would map a
+                    // hidden one again.
                     Taskbar(false);
+                    HideForm();
                     GUIDisplay = false;
                     ResetSelectedDev();
                     ResetActiveDev();

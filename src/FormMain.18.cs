@@ -410,8 +410,9 @@ namespace MW3
             for (int i = 0; i < XKdevices.Count(); i++)
             {
                 // Matching is by PID only, so several units of the same model are each checked;
-                // GetUnitID returning -1 marks the one no longer reachable.
-                if (XKdevices[i].PID == val && XKdevices[i].Online)
+                // GetUnitID returning -1 marks the one no longer reachable. A unit kept from an
+                // earlier unplug has no device index and was told of then.
+                if (XKdevices[i].PID == val && XKdevices[i].Online && XKdevices[i].DevID >= 0)
                 {
                     if (GetUnitID(XKdevices[i]) == -1)
                     {

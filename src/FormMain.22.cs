@@ -485,13 +485,14 @@ namespace MW3
         }
 
         /// <summary>
-        /// Shows the hardware macros of the shown keypad's script (all layers) on its picture.
+        /// Shows the hardware macros of the shown keypad's script (all layers) on its picture. It
+        /// runs on a ProgA thread while the window may be made anew (shown, hidden).
         /// </summary>
         private void FScr_gettoolwares_AL()
         {
             XKDevice xkd = GetXKDevice(IM.actDevPID, IM.actDevUID, IM.actDevID);
             if (xkd != null && xkd.ScriptSource != null)
-                Invoke(new Action<XKDevice>(LoadMacros_HW_Script), xkd);
+                SynchronizationContext.Current.Send(delegate { LoadMacros_HW_Script(xkd); }, null);
         }
 
         /// <summary>
@@ -509,15 +510,19 @@ namespace MW3
         }
 
         /// <summary>
-        /// The device-list pick of a Type 2 keypad in hardware mode: switches it to software mode
-        /// and reads its memory into its script.
+        /// The device-list pick of a Type 2 keypad in hardware mode: switches it to software mode,
+        /// reads its memory into its script and shows it.
         /// </summary>
         private void FConvertSw_gettoolwares_AL()
         {
             ConvertFirmwareDev(LastConvertedDevice.PID);
             GetDevices();
             if (DeviceSingleton.Instance.IsConnected(LastConvertedDevice.DevID))
+            {
                 GetMemoryData(LastConvertedDevice.ScriptPath, false);
+                XKDevice xkd = LastConvertedDevice;
+                Invoke(new MethodInvoker(() => SimulateDevSelect(xkd.PID, xkd.UID, xkd.DevID)));
+            }
         }
 
         /// <summary>

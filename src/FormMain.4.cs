@@ -855,7 +855,7 @@ namespace MW3
 
 		/// <summary>
 		/// Returns -1 in hardware mode, when no device index is set for types 0 and 1, or when no
-		/// GeneralData report arrives within the read limit.
+		/// GeneralData report can be read within the read limit.
 		/// </summary>
 		private int GetUnitID(XKDevice xkd)
 		{
@@ -880,8 +880,9 @@ namespace MW3
 						break;
 					}
 				}
-				// A c of 1 here means the loop stopped at the limit without a GeneralData report.
-				if (c == 1)
+				// A c other than 0 here means no GeneralData report was read: the loop stopped at
+				// the limit, or the keypad could not be read.
+				if (c != 0)
 					UID = -1;
 				else
 					UID = _tmpByte[xkd.Ammo.unitIDByte];

@@ -8,12 +8,15 @@ namespace MW3
 {
     /// <summary>
     /// Runs a piece of work while a small window shows its messages and a running bar. Prog is
-    /// the thread entry: it returns once the work has finished and the window has closed.
+    /// the thread entry: it runs the work and returns once it has finished. The window belongs
+    /// to the thread that made the ProgA, which shows it and closes it after the work; Mono's
+    /// Windows Forms has one driver for all threads, so a second message loop is not safe.
     /// </summary>
     public class ProgA
     {
         private List<string> messages;
         private ThreadStart work;
+        private SynchronizationContext ui = SynchronizationContext.Current;
 
         /// <summary>
         /// The third argument is not used; the callers pass null.
@@ -26,8 +29,10 @@ namespace MW3
 
         public void Prog()
         {
-            using (Form window = new Form())
+            Form window = null;
+            ui.Post(delegate
             {
+                window = new Form();
                 window.Text = FormMain.APPNAME;
                 window.FormBorderStyle = FormBorderStyle.FixedToolWindow;
                 window.ControlBox = false;
@@ -47,22 +52,16 @@ namespace MW3
                 window.Controls.Add(bar);
                 // Mono keeps a marquee's timer running after the bar is gone; it stops with the style.
                 window.FormClosing += delegate { bar.Style = ProgressBarStyle.Blocks; };
+                window.Show();
+            }, null);
 
-                // The work starts once the window is up and closes it when it ends; a failure is
-                // written to the error log, as nobody waits on this thread for it.
-                window.Shown += delegate
-                {
-                    Thread worker = new Thread(delegate ()
-                    {
-                        try { work(); }
-                        catch (Exception ex) { ErrorLog.ErrorRoutine(FormMain.ErrLogType, ex, true); }
-                        finally { window.BeginInvoke(new MethodInvoker(window.Close)); }
-                    });
-                    worker.IsBackground = true;
-                    worker.Start();
-                };
-                Application.Run(window);
-            }
+            // The work can hand window work to the thread that made the ProgA through
+            // SynchronizationContext.Current, whether or not the main window has a handle then.
+            SynchronizationContext.SetSynchronizationContext(ui);
+            // A failure is written to the error log, as nobody waits on this thread for it.
+            try { work(); }
+            catch (Exception ex) { ErrorLog.ErrorRoutine(FormMain.ErrLogType, ex, true); }
+            finally { ui.Post(delegate { window.Close(); }, null); }
         }
     }
 }
