@@ -82,7 +82,8 @@ namespace ControlLib
             try
             {
                 int start = SelectionStart;
-                int removed = SelectionLength;
+                // Mono counts one character more for a selection that runs to the end.
+                int removed = Math.Min(SelectionLength, known.Length - start);
                 int before = known.Length;
                 SelectedText = text;
                 known = Text;

@@ -102,8 +102,8 @@ namespace ControlLib
         }
 
         /// <summary>
-        /// Also asks for a number from initial to 255, with hint shown above it; value gets the
-        /// number entered.
+        /// Also asks for a number from initial to 255, with hint shown above it, starting at value
+        /// (at least initial); value gets the number entered.
         /// </summary>
         public static string ShowBox(string text, string caption, string button1, string button2, string button3, string button4, string hint, int initial, ref int value)
         {
@@ -116,9 +116,13 @@ namespace ControlLib
                 NumericUpDown number = new NumericUpDown();
                 number.Minimum = Math.Min(initial, 255);
                 number.Maximum = 255;
-                number.Value = Math.Min(initial, 255);
+                number.Value = Math.Min(Math.Max(initial, value), 255);
                 box.AddInput(number);
                 string result = box.ShowModal();
+                // Mono's NumericUpDown can miss a typed number; the text shown is the number entered.
+                decimal typed;
+                if (decimal.TryParse(number.Text, out typed))
+                    number.Value = Math.Max(number.Minimum, Math.Min(number.Maximum, typed));
                 value = (int)number.Value;
                 return result;
             }

@@ -340,17 +340,32 @@ namespace MW3
             return controlFocused as TextBoxBase ?? activeTextBox;
         }
 
+        /// <summary>
+        /// The plain text box of the last Undo and its text before it, which Redo gives back: a
+        /// plain text box has no redo of its own.
+        /// </summary>
+        private TextBoxBase undoneBox;
+        private string undoneText;
+
         private void undoToolStripMenuItem_Click(object sender, EventArgs e)
         {
             TextBoxBase tb = EditTarget();
-            if (tb != null) tb.Undo();
+            if (tb == null) return;
+            undoneBox = tb;
+            undoneText = tb.Text;
+            tb.Undo();
         }
 
         private void redoToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            // Only a rich text box can redo; a plain text box has nothing to redo.
-            RichTextBox tb = EditTarget() as RichTextBox;
-            if (tb != null) tb.Redo();
+            TextBoxBase tb = EditTarget();
+            if (tb is RichTextBox)
+                ((RichTextBox)tb).Redo();
+            else if (tb != null && tb == undoneBox)
+            {
+                tb.Text = undoneText;
+                tb.Select(tb.TextLength, 0);
+            }
         }
 
         private void cutToolStripMenuItem_Click(object sender, EventArgs e)
