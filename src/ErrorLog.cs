@@ -179,10 +179,10 @@ namespace MW3
         {
             try
             {
-                // The directory is the text before the last backslash, so "C:\logs\err.txt" gives
-                // "C:\logs". With no backslash, Substring gets -1 and throws, so false is
+                // The directory is the text before the last separator, so "C:\logs\err.txt" gives
+                // "C:\logs". With no separator, Substring gets -1 and throws, so false is
                 // returned.
-                int iLastIndex = strLogPath.Trim().LastIndexOf("\\");
+                int iLastIndex = strLogPath.Trim().LastIndexOf(Path.DirectorySeparatorChar);
                 String strDirectoryName = strLogPath.Trim().Substring(0, iLastIndex);
                 if (!Directory.Exists(strDirectoryName))
                     Directory.CreateDirectory(strDirectoryName);

@@ -76,6 +76,8 @@ namespace MW3
         private void SetupPrinting()
         {
             MyPrintDocument.DocumentName = APPNAME + " Macros - " + IM.actDevName;
+            // Mono's preview leaves its own controller in the document and keeps one that is there.
+            MyPrintDocument.PrintController = new StandardPrintController();
             MyDataGridViewPrinter = new DataGridViewPrinter(dgw, MyPrintDocument, MyPrintDocument.DocumentName);
         }
     }

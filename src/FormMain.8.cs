@@ -136,8 +136,8 @@ namespace MW3
                 if (Directory.Exists(scriptPath))
                 {
                     if (File.Exists(offlineDevice.ScriptPath)) File.Delete(offlineDevice.ScriptPath);
-                    // For PID 5 and UID 2 this is "Script_5_2_backup.mw3" in the scripts folder.
-                    string backupFile = Path.Combine(scriptPath, "Script_" + offlineDevice.PID.ToString() + "_" + offlineDevice.UID.ToString() + "_backup.mw3");
+                    // For PID 5 and UID 2 this is "Offline_5_2_backup.mw3" in the scripts folder.
+                    string backupFile = Path.Combine(scriptPath, "Offline_" + offlineDevice.PID.ToString() + "_" + offlineDevice.UID.ToString() + "_backup.mw3");
                     if (File.Exists(backupFile)) File.Delete(backupFile);
                 }
 
