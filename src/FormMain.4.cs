@@ -806,8 +806,14 @@ namespace MW3
 										int success = WriteDevUID(detecteDevices[i].xkDevice, (byte)UID);
 										if (success == 0)
 											detecteDevices[i].xkDevice.UID = UID;
-										// The other keypad took the new ID, so this one keeps its own.
-										if (detecteDevices[i].xkDevice != xkd) UID = originalUID1;
+										// The other keypad took the new ID, so this one keeps its own. The
+										// other one is listed and runs the script of its old ID: once this
+										// start is over, all keypads are built anew.
+										if (detecteDevices[i].xkDevice != xkd)
+										{
+											UID = originalUID1;
+											SynchronizationContext.Current.Post(delegate { mDeviceCount = 0; ReGetDevices(); }, null);
+										}
 									}
 								}
 							}

@@ -308,6 +308,14 @@ namespace PIEHid32Net
             while (reports.Count > 64) reports.Dequeue();
         }
 
+        /// <summary>
+        /// An interface opened anew reads only the reports that come after it.
+        /// </summary>
+        internal void DropReports()
+        {
+            lock (sync) reports.Clear();
+        }
+
         internal byte[] Read(bool newest)
         {
             lock (sync)

@@ -65,6 +65,7 @@ namespace PIEHid32Net
         public int SetupInterface()
         {
             closed = false;
+            keypad.DropReports();
             return Open ? 0 : NotConnected;
         }
 
