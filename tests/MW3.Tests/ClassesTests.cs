@@ -176,5 +176,26 @@ namespace MW3.Tests
 
             Assert.InRange(pages, 2, 10);
         }
+
+        [Fact]
+        public void ErrorLogIsMadeInItsOwnFolderOnFirstFault()
+        {
+            string saved = ErrorLog.LogFilePath;
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "ErrorLog.txt");
+            ErrorLog.LogFilePath = path;
+            try
+            {
+                throw new InvalidOperationException("first fault");
+            }
+            catch (Exception ex)
+            {
+                Assert.True(ErrorLog.ErrorRoutine("1", ex, true));
+            }
+            finally
+            {
+                ErrorLog.LogFilePath = saved;
+            }
+            Assert.Contains("first fault", File.ReadAllText(path));
+        }
     }
 }

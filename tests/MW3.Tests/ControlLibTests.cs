@@ -172,6 +172,18 @@ namespace MW3.Tests
             Assert.Equal("2", MyMessageBox.ShowBox("Pick", "T", "", "Apply", "Cancel", "", new List<string> { "a", "b" }, ref selected));
             Assert.Equal("b", shown);
             Assert.Equal("a", selected);
+
+            int value = 3;
+            decimal start = -1;
+            ClickLater("button1", box =>
+            {
+                var number = box.Controls.OfType<NumericUpDown>().Single();
+                start = number.Value;
+                number.Text = "7";
+            });
+            Assert.Equal("1", MyMessageBox.ShowBox("ID?", "T", "OK", "Cancel", "", "", "(0 - 255)", 0, ref value));
+            Assert.Equal(3, start);
+            Assert.Equal(7, value);
         }
     }
 }

@@ -83,6 +83,21 @@ namespace MW3.Tests
         }
 
         [Fact]
+        public void AKeypadThatCannotBeReadHasNoUnitId()
+        {
+            XKDevice pad = Keypad(1089);
+            Interface(pad).CloseInterface();
+            try
+            {
+                Assert.Equal(-1, TestForm.Call(TestForm.Form, "GetUnitID", pad));
+            }
+            finally
+            {
+                Interface(pad).SetupInterface();
+            }
+        }
+
+        [Fact]
         public void HardwareKeypadMemoryHoldsItsMacroTable()
         {
             FormMain f = TestForm.Form;

@@ -92,6 +92,50 @@ namespace MW3.Tests
             Assert.Equal("MW3.sendUnicodeString(\"hello\")", line.Scriplet.sections[0].Code);
         }
 
+        /// <summary>
+        /// Records a Text line with input text, as typing into the Text box does; each call
+        /// starts a new line.
+        /// </summary>
+        private static TextBox TextLine(FormMain f, string text)
+        {
+            Get<RadioButton>(f, "rb_keycapture").Checked = true;
+            Get<RadioButton>(f, "rb_text").Checked = true;
+            TextBox input = (TextBox)Get<ExtendedPanel>(f, "extendedPanelDetailView").Controls["txtInput_text"];
+            input.Text = text;
+            return input;
+        }
+
+        [Fact]
+        public void ClearLineRemovesTheLastLine()
+        {
+            On(f =>
+            {
+                Open(f);
+                TextLine(f, "k");
+                TextLine(f, "tt");
+                Call(f, "buttonClearLine_Click", null, null);
+                Assert.Equal("k", PressText(f));
+                Assert.Equal("Text[k]", Press(f).Single().Display);
+            });
+        }
+
+        [Fact]
+        public void RedoGivesBackWhatUndoTookFromTheTextBox()
+        {
+            On(f =>
+            {
+                Open(f);
+                TextBox input = TextLine(f, "k");
+                input.Select(1, 0);
+                input.Paste("tt");
+                Call(f, "undoToolStripMenuItem_Click", null, null);
+                Assert.NotEqual("ktt", input.Text);
+                Call(f, "redoToolStripMenuItem_Click", null, null);
+                Assert.Equal("ktt", input.Text);
+                Assert.Equal("ktt", PressText(f));
+            });
+        }
+
         [Fact]
         public void ClearAllEmptiesTheScope()
         {
