@@ -12,6 +12,10 @@ namespace MW3.Tests
 {
     using Button = System.Windows.Forms.Button;
 
+    /// <summary>
+    /// Controls that show a window are made on the thread of the program's window: Mono's Windows
+    /// Forms has one driver for all threads.
+    /// </summary>
     public class ControlLibTests
     {
         static void Mouse(Control c, string method, int x, int y)
@@ -81,65 +85,71 @@ namespace MW3.Tests
         [Fact]
         public void WizardFollowsRedirectsGoesBackAndFinishes()
         {
-            var pages = new[] { new WizardPage(), new WizardPage(), new WizardPage { IsFinishPage = true } };
-            var wizard = new Wizard { Dock = DockStyle.Fill };
-            wizard.Pages.AddRange(pages);
-            var form = new Form();
-            form.Controls.Add(wizard);
-            var log = new List<string>();
-            pages[0].CloseFromNext += (s, e) => { log.Add("close0"); e.Page = pages[2]; };
-            pages[2].ShowFromNext += (s, e) => log.Add("next2");
-            pages[0].ShowFromBack += (s, e) => log.Add("back0");
-            wizard.CloseFromCancel += (s, e) => { log.Add("cancel"); e.Cancel = true; };
-            Func<string, Button> button = name => (Button)wizard.Controls.Find(name, false)[0];
-            form.Show();
-            try
+            TestForm.On(f =>
             {
-                button("buttonNext").PerformClick();
-                Assert.True(pages[2].Visible && !pages[0].Visible && !pages[1].Visible);
-                button("buttonBack").PerformClick();
-                Assert.True(pages[0].Visible && !pages[2].Visible);
-                button("buttonCancel").PerformClick();
-                Assert.True(form.Visible);
-                button("buttonNext").PerformClick();
-                button("buttonNext").PerformClick();
-                Assert.Equal(DialogResult.OK, form.DialogResult);
-                Assert.Equal(new[] { "close0", "next2", "back0", "cancel", "close0", "next2" }, log);
-            }
-            finally
-            {
-                form.Dispose();
-            }
+                var pages = new[] { new WizardPage(), new WizardPage(), new WizardPage { IsFinishPage = true } };
+                var wizard = new Wizard { Dock = DockStyle.Fill };
+                wizard.Pages.AddRange(pages);
+                var form = new Form();
+                form.Controls.Add(wizard);
+                var log = new List<string>();
+                pages[0].CloseFromNext += (s, e) => { log.Add("close0"); e.Page = pages[2]; };
+                pages[2].ShowFromNext += (s, e) => log.Add("next2");
+                pages[0].ShowFromBack += (s, e) => log.Add("back0");
+                wizard.CloseFromCancel += (s, e) => { log.Add("cancel"); e.Cancel = true; };
+                Func<string, Button> button = name => (Button)wizard.Controls.Find(name, false)[0];
+                form.Show();
+                try
+                {
+                    button("buttonNext").PerformClick();
+                    Assert.True(pages[2].Visible && !pages[0].Visible && !pages[1].Visible);
+                    button("buttonBack").PerformClick();
+                    Assert.True(pages[0].Visible && !pages[2].Visible);
+                    button("buttonCancel").PerformClick();
+                    Assert.True(form.Visible);
+                    button("buttonNext").PerformClick();
+                    button("buttonNext").PerformClick();
+                    Assert.Equal(DialogResult.OK, form.DialogResult);
+                    Assert.Equal(new[] { "close0", "next2", "back0", "cancel", "close0", "next2" }, log);
+                }
+                finally
+                {
+                    form.Dispose();
+                }
+            });
         }
 
         [Fact]
         public void RichTextBoxInsertsColouredTextAndKnowsTheColumn()
         {
-            var form = new Form();
-            var box = new MWRichTextBox();
-            form.Controls.Add(box);
-            form.Show();
-            try
+            TestForm.On(f =>
             {
-                int moves = 0;
-                box.CursorPositionChanged += (s, e) => moves++;
-                box.InsertTextAsRtf("[Ctrl]", box.Font, RtfColor.Blue, RtfColor.White);
-                Assert.Equal(1, moves);
-                box.InsertTextAsRtf("x");
-                box.InsertTextAsRtf(Environment.NewLine + "ab", box.Font, RtfColor.Black, RtfColor.LightGreen);
-                Assert.Equal(3, box.CurrentColumn);
-                box.Select(5, 1);
-                Assert.Equal(Color.Blue, box.SelectionColor);
-                Assert.Equal(Color.White, box.SelectionBackColor);
-                box.Select(6, 1);
-                Assert.Equal(Color.Black, box.SelectionColor);
-                box.Select(box.TextLength - 1, 1);
-                Assert.Equal(Color.LightGreen, box.SelectionBackColor);
-            }
-            finally
-            {
-                form.Dispose();
-            }
+                var form = new Form();
+                var box = new MWRichTextBox();
+                form.Controls.Add(box);
+                form.Show();
+                try
+                {
+                    int moves = 0;
+                    box.CursorPositionChanged += (s, e) => moves++;
+                    box.InsertTextAsRtf("[Ctrl]", box.Font, RtfColor.Blue, RtfColor.White);
+                    Assert.Equal(1, moves);
+                    box.InsertTextAsRtf("x");
+                    box.InsertTextAsRtf(Environment.NewLine + "ab", box.Font, RtfColor.Black, RtfColor.LightGreen);
+                    Assert.Equal(3, box.CurrentColumn);
+                    box.Select(5, 1);
+                    Assert.Equal(Color.Blue, box.SelectionColor);
+                    Assert.Equal(Color.White, box.SelectionBackColor);
+                    box.Select(6, 1);
+                    Assert.Equal(Color.Black, box.SelectionColor);
+                    box.Select(box.TextLength - 1, 1);
+                    Assert.Equal(Color.LightGreen, box.SelectionBackColor);
+                }
+                finally
+                {
+                    form.Dispose();
+                }
+            });
         }
 
         static void ClickLater(string button, Action<MyMessageBox> before = null)
@@ -159,31 +169,34 @@ namespace MW3.Tests
         [Fact]
         public void MessageBoxReturnsThePressedButtonsPosition()
         {
-            ClickLater("button3");
-            Assert.Equal("3", MyMessageBox.ShowBox("Remove?", "T", "", "Remove", "Cancel", ""));
-
-            string selected = "b", shown = null;
-            ClickLater("button2", box =>
+            TestForm.On(f =>
             {
-                var list = box.Controls.OfType<ComboBox>().Single();
-                shown = (string)list.SelectedItem;
-                list.SelectedIndex = 0;
-            });
-            Assert.Equal("2", MyMessageBox.ShowBox("Pick", "T", "", "Apply", "Cancel", "", new List<string> { "a", "b" }, ref selected));
-            Assert.Equal("b", shown);
-            Assert.Equal("a", selected);
+                ClickLater("button3");
+                Assert.Equal("3", MyMessageBox.ShowBox("Remove?", "T", "", "Remove", "Cancel", ""));
 
-            int value = 3;
-            decimal start = -1;
-            ClickLater("button1", box =>
-            {
-                var number = box.Controls.OfType<NumericUpDown>().Single();
-                start = number.Value;
-                number.Text = "7";
+                string selected = "b", shown = null;
+                ClickLater("button2", box =>
+                {
+                    var list = box.Controls.OfType<ComboBox>().Single();
+                    shown = (string)list.SelectedItem;
+                    list.SelectedIndex = 0;
+                });
+                Assert.Equal("2", MyMessageBox.ShowBox("Pick", "T", "", "Apply", "Cancel", "", new List<string> { "a", "b" }, ref selected));
+                Assert.Equal("b", shown);
+                Assert.Equal("a", selected);
+
+                int value = 3;
+                decimal start = -1;
+                ClickLater("button1", box =>
+                {
+                    var number = box.Controls.OfType<NumericUpDown>().Single();
+                    start = number.Value;
+                    number.Text = "7";
+                });
+                Assert.Equal("1", MyMessageBox.ShowBox("ID?", "T", "OK", "Cancel", "", "", "(0 - 255)", 0, ref value));
+                Assert.Equal(3, start);
+                Assert.Equal(7, value);
             });
-            Assert.Equal("1", MyMessageBox.ShowBox("ID?", "T", "OK", "Cancel", "", "", "(0 - 255)", 0, ref value));
-            Assert.Equal(3, start);
-            Assert.Equal(7, value);
         }
     }
 }

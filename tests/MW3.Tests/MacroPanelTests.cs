@@ -11,8 +11,22 @@ namespace MW3.Tests
     /// <summary>
     /// The macro panel of one key of a keypad with a red layer, opened as a double-click on the key opens it.
     /// </summary>
-    public class MacroPanelTests
+    public class MacroPanelTests : System.IDisposable
     {
+        /// <summary>
+        /// Each test ends with the panel closed, as Cancel closes it, and the keypad gone, so that
+        /// the tests of other parts find no keypad shown without a connection.
+        /// </summary>
+        public void Dispose()
+        {
+            On(f =>
+            {
+                if (Get<bool>(f, "programming")) Call(f, "BtnCancel_Click", null, null);
+                FormMain.XKdevices.RemoveAll(d => d.PID == 9999);
+                f.IM.actDevPID = -1; f.IM.actDevUID = -1; f.IM.actDevID = -1;
+            });
+        }
+
         private static readonly string Script = string.Join("\r\n",
             "\t\tSelect Case CID 'Button Check Start [MWTAG9]", "\t\tCase 1001 'Key1",
             "\t\t\tIf State 'Pressed          [MWTAG10]", "\t\t\tElse 'Released             [MWTAG11]",

@@ -8,8 +8,22 @@ using Xunit;
 
 namespace MW3.Tests
 {
-    public class ScriptTests
+    public class ScriptTests : System.IDisposable
     {
+        /// <summary>
+        /// Each test ends with its keypads gone, none shown and nothing recorded, so that the
+        /// tests of other parts find no keypad shown without a connection.
+        /// </summary>
+        public void Dispose()
+        {
+            TestForm.On(f =>
+            {
+                FormMain.XKdevices.RemoveAll(d => d.PID == 9901 || d.PID == 9902);
+                f.IM.actDevPID = -1; f.IM.actDevUID = -1; f.IM.actDevID = -1;
+                TestForm.Call(f, "InitializeRecorded");
+            });
+        }
+
         /// <summary>
         /// A keypad with keys 1001 and 1002 whose script FormMain makes from the embedded template.
         /// </summary>
