@@ -535,6 +535,8 @@ namespace MW3
             XKDevice xkd = NewConvertedDevice;
             if (xkd == null || xkd.DevID < 0) return;
             WriteMemoryTable(xkd);
+            // Its return in hardware mode is no new conversion (OnDeviceArrived).
+            LastConvertedDevice = null;
             GetSendAsyncHW(xkd, STATUS_BAR.DONT_USE);
         }
         #endregion

@@ -1060,7 +1060,9 @@ namespace MW3
 
                             Thread thread = new Thread(tsrd);
                             thread.Name = "ReadDeviceThread for DevID:" + temp_xkd.DevID + " PID:" + temp_xkd.PID;
-                            thread.Start();
+                            // Starts once this pick is done: under Mono, FormUnhide below remakes the
+                            // window's handle, and the read's Invoke calls would find none meanwhile.
+                            BeginInvoke(new MethodInvoker(thread.Start));
                         }
 
 

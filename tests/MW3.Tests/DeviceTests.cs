@@ -112,9 +112,13 @@ namespace MW3.Tests
             TestForm.Call(f, "PDFilter", sw);
             var table = TestForm.Get<SortedDictionary<int, SortedDictionary<string, SortedDictionary<ControlLib.KeyState, string>>>>(f, "HWMACROS_Dev");
             Assert.Equal("04 05 ", table[1001]["Layer_1"][ControlLib.KeyState.Press]);
-            TestForm.Call(f, "GetSendAsyncHW", sw, STATUS_BAR.DONT_USE);
+            // Sent back as the device list's "Device back to Hardware Mode?" does: its return is no new conversion.
+            Assert.Same(sw, f.NewConvertedDevice);
+            TestForm.Call(f, "FConvertHW_scr_getactivelayer");
+            f.NewConvertedDevice = null;
             for (int i = 0; i < 50 && !TestForm.On(form => FormMain.XKdevices.Any(d => d.PID == 1091 && d.DevID >= 0)); i++) Thread.Sleep(100);
             Assert.Equal(FormMain.DeviceMode.Hardware, Keypad(1091).DeviceMode);
+            Assert.Null(f.NewConvertedDevice);
         }
     }
 }
