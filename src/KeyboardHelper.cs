@@ -29,9 +29,9 @@ namespace MW3
                 return string.Empty;
             }
 
-            byte[] bytes = new byte[255];
+            byte[] bytes = new byte[256];
 
-            // Get the state of the 255 virtual keys.  There are 255,
+            // Get the state of the 256 virtual keys.  There are 256,
             // the bits indicate 0 for up and 1 for down.
             if (!GetKeyboardState(bytes))
                 return string.Empty;
@@ -41,7 +41,8 @@ namespace MW3
             // Flag 0 lets ToUnicodeEx change the layout's dead-key state.
             int rc = ToUnicodeEx((uint)VKCode, (uint)scanCode, bytes, sb, sb.Capacity, 0, x);
 
-            return sb.ToString();
+            // rc is the count of characters written; a dead key (-1) or no character (0) gives none.
+            return rc > 0 ? sb.ToString(0, rc) : string.Empty;
         }  
 
 

@@ -53,10 +53,11 @@ namespace MW3
             return (short)(((state & 0x80) << 8) | (state & 0x01));
         }
 
+        /// <summary>Writes all 256 key states, as user32 does, whatever the length of lpKeyState.</summary>
         internal static bool GetKeyboardState(byte[] lpKeyState)
         {
             lock (keyState)
-                Array.Copy(keyState, lpKeyState, Math.Min(keyState.Length, lpKeyState.Length));
+                Array.Copy(keyState, lpKeyState, keyState.Length);
             return true;
         }
 
