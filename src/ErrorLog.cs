@@ -45,7 +45,7 @@ namespace MW3
                     // Looking up or creating an event source can throw without administrative
                     // rights. The catch below turns that into false.
                     if (!EventLog.SourceExists(sSource))
-                        EventLog.CreateEventSource(objException.Message, sSource);
+                        EventLog.CreateEventSource(sSource, "Application");
                     EventLog Log = new EventLog();
                     Log.Source = sSource;
 
@@ -110,7 +110,8 @@ namespace MW3
 
         /// <summary>
         /// Appends one block per error, then closes the writer. A null Source, TargetSite or
-        /// StackTrace, as on an exception that was never thrown, throws here and yields false.
+        /// StackTrace, as on an exception that was never thrown, throws here and yields false;
+        /// the writer is closed either way.
         /// </summary>
         private static bool WriteErrorLog(String strPathName, System.Exception objException, bool handled)
         {
@@ -143,6 +144,11 @@ namespace MW3
             catch (Exception)
             {
                 functionReturnValue = false;
+            }
+            finally
+            {
+                // A failed write still releases the file.
+                if (sw != null) sw.Close();
             }
             return functionReturnValue;
         }

@@ -190,6 +190,9 @@ namespace MW3.Tests
             catch (Exception ex)
             {
                 Assert.True(ErrorLog.ErrorRoutine("1", ex, true));
+                // An exception never thrown has no stack trace: its block fails, and the file is released.
+                Assert.False(ErrorLog.ErrorRoutine("1", new InvalidOperationException("not thrown"), true));
+                Assert.True(ErrorLog.ErrorRoutine("1", ex, true));
             }
             finally
             {
