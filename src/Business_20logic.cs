@@ -41,9 +41,9 @@ namespace MW3
     public class Typer
     {
         /// <summary>
-        /// Static: every new Typer overwrites the code seen by all existing ones.
+        /// The code this event was made with; each Typer keeps its own.
         /// </summary>
-        public static object _code;
+        public object _code;
         public ButtonState _KeyState;
         public int[] _DevInfo;
         public int _CID;

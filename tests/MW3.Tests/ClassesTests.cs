@@ -200,5 +200,13 @@ namespace MW3.Tests
             }
             Assert.Contains("first fault", File.ReadAllText(path));
         }
+
+        [Fact]
+        public void EachTyperKeepsTheCodeItWasMadeWith()
+        {
+            var first = new Typer(new[] { 1089, 0, 1 }, 1000, null, "first");
+            new Typer(new[] { 1089, 0, 1 }, 1001, null, "second");
+            Assert.Equal("first", TestForm.Get<object>(first, "_code"));
+        }
     }
 }
