@@ -288,11 +288,11 @@ namespace MW3
                                             // IndexOutOfRangeException, and this applies to every
                                             // template load in this method.
                                             scr = MW3.XML.ObjectXMLSerializer<MW3.Scriplet>.Load(scrFiles[0]);
+                                            tranlatedString = tranlatedString.Insert(0, "\"");
+                                            tranlatedString = tranlatedString.Insert(tranlatedString.Length, "\"");
                                             foreach (Section sction in scr.sections)
                                             {
                                                 Section s = sction;
-                                                tranlatedString = tranlatedString.Insert(0, "\"");
-                                                tranlatedString = tranlatedString.Insert(tranlatedString.Length, "\"");
                                                 s.Code = s.Code.Replace("text", tranlatedString);
                                             }
                                             MacroLine macline = new MacroLine();
@@ -348,7 +348,7 @@ namespace MW3
                                             }
                                             else if (functiontoexecute == "Play/Pause Media")
                                             {
-                                                string[] scrFiles = Directory.GetFiles(path, "Stop.xml", SearchOption.AllDirectories);
+                                                string[] scrFiles = Directory.GetFiles(path, "Play Pause.xml", SearchOption.AllDirectories);
                                                 scr = MW3.XML.ObjectXMLSerializer<MW3.Scriplet>.Load(scrFiles[0]);
                                                 macline.Display = scr.macroname;
                                                 macline.Scriplet = scr;
@@ -1107,7 +1107,8 @@ namespace MW3
                                                             {
                                                                 // The case-insensitive enum lookup is tried first.
                                                                 // Only an ArgumentException falls back to the keypad
-                                                                // names, and any other exception leaves this method.
+                                                                // and MW2 key names, and any other exception leaves
+                                                                // this method.
                                                                 keycode = (PIKeyVirtualCodes)Enum.Parse(typeof(PIKeyVirtualCodes), temp, true);
                                                             }
                                                             catch(ArgumentException)
@@ -1119,7 +1120,16 @@ namespace MW3
                                                                     case "# -": keycode = PIKeyVirtualCodes.VK_Subtract; break;
                                                                     case "# +": keycode = PIKeyVirtualCodes.VK_Add; break;
                                                                     case "# .": keycode = PIKeyVirtualCodes.VK_Decimal; break;
-                                                                    default: break;
+                                                                    case "Pg Up": keycode = PIKeyVirtualCodes.VK_Prior; break;
+                                                                    case "Pg Dn": keycode = PIKeyVirtualCodes.VK_Next; break;
+                                                                    case "Return": keycode = PIKeyVirtualCodes.VK_Return; break;
+                                                                    case "Esc": keycode = PIKeyVirtualCodes.VK_Escape; break;
+                                                                    case "CAPS": keycode = PIKeyVirtualCodes.VK_Capital; break;
+                                                                    case "Num Lock": keycode = PIKeyVirtualCodes.VK_NumLock; break;
+                                                                    case "Scroll Lock": keycode = PIKeyVirtualCodes.VK_Scroll; break;
+                                                                    case "Applications": keycode = PIKeyVirtualCodes.VK_Apps; break;
+                                                                    case "Snapshot": keycode = PIKeyVirtualCodes.VK_PrintScreen; break;
+                                                                    default: if (Regex.IsMatch(temp, "^#[0-9]$")) keycode = PIKeyVirtualCodes.VK_NumPad0 + (temp[1] - '0'); break;
                                                                 }
                                                             }
                                                             finally
@@ -1135,10 +1145,11 @@ namespace MW3
                                                             PIKeyVirtualCodes keycode = 0;
                                                             try
                                                             {
-                                                                // When the enum name does not match, a single
+                                                                // A digit is looked up as its key (D0 to D9), not as
+                                                                // a number. When the enum name does not match, a single
                                                                 // punctuation character is mapped to its key. A name
                                                                 // found in neither place is skipped.
-                                                                keycode = (PIKeyVirtualCodes)Enum.Parse(typeof(PIKeyVirtualCodes), keys[k], true);
+                                                                keycode = (PIKeyVirtualCodes)Enum.Parse(typeof(PIKeyVirtualCodes), Regex.IsMatch(keys[k], "^[0-9]$") ? "D" + keys[k] : keys[k], true);
                                                             }
                                                             catch(ArgumentException)
                                                             {
@@ -1194,7 +1205,16 @@ namespace MW3
                                                                     case "# -": keycode = PIKeyVirtualCodes.VK_Subtract; break;
                                                                     case "# +": keycode = PIKeyVirtualCodes.VK_Add; break;
                                                                     case "# .": keycode = PIKeyVirtualCodes.VK_Decimal; break;
-                                                                    default: break;
+                                                                    case "Pg Up": keycode = PIKeyVirtualCodes.VK_Prior; break;
+                                                                    case "Pg Dn": keycode = PIKeyVirtualCodes.VK_Next; break;
+                                                                    case "Return": keycode = PIKeyVirtualCodes.VK_Return; break;
+                                                                    case "Esc": keycode = PIKeyVirtualCodes.VK_Escape; break;
+                                                                    case "CAPS": keycode = PIKeyVirtualCodes.VK_Capital; break;
+                                                                    case "Num Lock": keycode = PIKeyVirtualCodes.VK_NumLock; break;
+                                                                    case "Scroll Lock": keycode = PIKeyVirtualCodes.VK_Scroll; break;
+                                                                    case "Applications": keycode = PIKeyVirtualCodes.VK_Apps; break;
+                                                                    case "Snapshot": keycode = PIKeyVirtualCodes.VK_PrintScreen; break;
+                                                                    default: if (Regex.IsMatch(temp, "^#[0-9]$")) keycode = PIKeyVirtualCodes.VK_NumPad0 + (temp[1] - '0'); break;
                                                                 }
                                                             }
                                                             finally
@@ -1207,7 +1227,7 @@ namespace MW3
                                                             PIKeyVirtualCodes keycode = 0;
                                                             try
                                                             {
-                                                                keycode = (PIKeyVirtualCodes)Enum.Parse(typeof(PIKeyVirtualCodes), keys[k], true);
+                                                                keycode = (PIKeyVirtualCodes)Enum.Parse(typeof(PIKeyVirtualCodes), Regex.IsMatch(keys[k], "^[0-9]$") ? "D" + keys[k] : keys[k], true);
                                                             }
                                                             catch(ArgumentException)
                                                             {
@@ -1278,11 +1298,11 @@ namespace MW3
                                                     else if (Regex.IsMatch(keys[k], @"^<(.+)>$"))
                                                     {
                                                         keys[k] = Regex.Match(keys[k], @"^<(.+)>$").Groups[1].Value;
-                                                        keys[k] = keys[k].Replace("Right", "CursorRight");
-                                                        keys[k] = keys[k].Replace("Left", "CursorLeft");
-                                                        keys[k] = keys[k].Replace("Up", "CursorUp");
-                                                        keys[k] = keys[k].Replace("Down", "CursorDown");
-                                                        keys[k] = keys[k].Replace("Esc", "Escape");
+                                                        keys[k] = Regex.Replace(keys[k], "^Right$", "CursorRight");
+                                                        keys[k] = Regex.Replace(keys[k], "^Left$", "CursorLeft");
+                                                        keys[k] = Regex.Replace(keys[k], "^Up$", "CursorUp");
+                                                        keys[k] = Regex.Replace(keys[k], "^Down$", "CursorDown");
+                                                        keys[k] = Regex.Replace(keys[k], "^Esc$", "Escape");
                                                     }
                                                     // Display joins the names with '+' inside square
                                                     // brackets, for example "[Ctrl+Shift+A]".
@@ -1337,11 +1357,11 @@ namespace MW3
                                         Scriplet scr = new Scriplet();
                                         string[] scrFiles = Directory.GetFiles(path, "Shortcut.xml", SearchOption.AllDirectories);
                                         scr = MW3.XML.ObjectXMLSerializer<MW3.Scriplet>.Load(scrFiles[0]);
+                                        tranlatedString = tranlatedString.Insert(0, "\"");
+                                        tranlatedString = tranlatedString.Insert(tranlatedString.Length, "\"");
                                         foreach (Section sction in scr.sections)
                                         {
                                             Section s = sction;
-                                            tranlatedString = tranlatedString.Insert(0, "\"");
-                                            tranlatedString = tranlatedString.Insert(tranlatedString.Length, "\"");
                                             s.Code = s.Code.Replace("Path", tranlatedString);
                                             s.Code = s.Code.Replace("Switch", "\"\"");
                                         }
@@ -1578,8 +1598,11 @@ namespace MW3
                     }
                 }
             }
-            catch (IOException)
+            catch (IOException ex)
             {
+                // An unreadable file builds nothing, and the user is told why.
+                Converted = null;
+                MyMessageBox.ShowBox("Can not read the script file!" + Environment.NewLine + Environment.NewLine + ex.Message, "Script Not Read", "", "OK", "", "");
             }
         }
 

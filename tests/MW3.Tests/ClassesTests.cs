@@ -84,28 +84,48 @@ namespace MW3.Tests
         public void ImportConvertsAnOldScriptIntoTheOfflineScriptOfItsKeypad()
         {
             string mws = OldScript();
-            // No keypad is shown, so no offline script of another test is to be closed first.
-            TestForm.On(f => { f.IM.actDevPID = -1; f.IM.actDevUID = -1; f.IM.actDevID = -1; });
-            TestForm.On(f => f.BeginInvoke(new Action(() => TestForm.Call(f, "ImporttoolStripMenuItem_Click", null, EventArgs.Empty))));
-            Form wizard = WaitFor(f => Application.OpenForms.OfType<ScriptConverter>().FirstOrDefault());
-            Func<Button> next = () => (Button)TestForm.Get<Control>(wizard, "wizardCoverter").Controls["buttonNext"];
-            TestForm.On(f =>
+            // Text and Shortcut templates of two sections: the text and the path are quoted once in each.
+            string lib = Path.Combine(FormMain.STARTDIR, "Macros", "Keyboard");
+            var templates = new[] { "Text.xml", "Shortcut.xml" }.ToDictionary(n => Path.Combine(lib, n), n => File.ReadAllText(Path.Combine(lib, n)));
+            foreach (var t in templates)
+                File.WriteAllText(t.Key, System.Text.RegularExpressions.Regex.Replace(t.Value, "(?s)(<Section .*</Section>)", "$1$1"));
+            string report, script;
+            try
             {
-                next().PerformClick();
-                TestForm.Get<OpenFileDialog>(wizard, "openFileDialogScript").FileName = mws;
-                TestForm.Call(wizard, "openFileDialogScript_FileOk", null, new CancelEventArgs());
-                // The confirm page takes the destination from the source folder: Keypad 6.
-                next().PerformClick();
-            });
-            WaitFor(f => next().Enabled ? "" : null);
-            string report = TestForm.On(f => { next().PerformClick(); return TestForm.Get<TextBox>(wizard, "textBoxReport").Text; });
-            TestForm.On(f => { next().PerformClick(); next().PerformClick(); });
-            XKDevice offline = WaitFor(f => FormMain.GetXKDevice(1089, -1, false));
-            string script = offline.ScriptSource;
-            TestForm.On(f => { FormMain.XKdevices.Remove(offline); File.Delete(offline.ScriptPath); f.IM.actDevPID = -1; f.IM.actDevUID = -1; f.IM.actDevID = -1; });
+                // No keypad is shown, so no offline script of another test is to be closed first.
+                TestForm.On(f => { f.IM.actDevPID = -1; f.IM.actDevUID = -1; f.IM.actDevID = -1; });
+                TestForm.On(f => f.BeginInvoke(new Action(() => TestForm.Call(f, "ImporttoolStripMenuItem_Click", null, EventArgs.Empty))));
+                Form wizard = WaitFor(f => Application.OpenForms.OfType<ScriptConverter>().FirstOrDefault());
+                Func<Button> next = () => (Button)TestForm.Get<Control>(wizard, "wizardCoverter").Controls["buttonNext"];
+                TestForm.On(f =>
+                {
+                    next().PerformClick();
+                    TestForm.Get<OpenFileDialog>(wizard, "openFileDialogScript").FileName = mws;
+                    TestForm.Call(wizard, "openFileDialogScript_FileOk", null, new CancelEventArgs());
+                    // The confirm page takes the destination from the source folder: Keypad 6.
+                    next().PerformClick();
+                });
+                WaitFor(f => next().Enabled ? "" : null);
+                report = TestForm.On(f => { next().PerformClick(); return TestForm.Get<TextBox>(wizard, "textBoxReport").Text; });
+                TestForm.On(f => { next().PerformClick(); next().PerformClick(); });
+                XKDevice offline = WaitFor(f => FormMain.GetXKDevice(1089, -1, false));
+                script = offline.ScriptSource;
+                TestForm.On(f => { FormMain.XKdevices.Remove(offline); File.Delete(offline.ScriptPath); f.IM.actDevPID = -1; f.IM.actDevUID = -1; f.IM.actDevID = -1; });
+            }
+            finally
+            {
+                foreach (var t in templates)
+                    File.WriteAllText(t.Key, t.Value);
+            }
 
             Assert.Contains("MW3.sendUnicodeString(\"hello\")", script);
             Assert.Contains("MW3.sendScanCode(\"29:1,46:1,46:0,29:0\")", script);
+            Assert.DoesNotContain("\"\"hello", script);
+            Assert.Contains("MW3.runShortcut(\"C:\\Windows\\notepad.exe\", \"\")", script);
+            Assert.DoesNotContain("\"\"C:", script);
+            Assert.Contains("MW3.sendScanCode(\"162:1,162:0\")", script);
+            Assert.Contains("MW3.sendScanCode(\"29:1,201:1,201:0,29:0\")", script);
+            Assert.Contains("MW3.sendScanCode(\"29:1,2:1,2:0,29:0\")", script);
             Assert.DoesNotContain("If AppName", script);
             Assert.Contains("Case 1002 '", script.Substring(script.IndexOf("-m1m-") - 20));
             Assert.Contains("Button ID: 1000\tMacro : Beep", report);
