@@ -81,7 +81,7 @@ namespace MW3
         void DisplayRCs(List<string> RCs,int pid)
         {
             // Any type other than 1 is labelled as template scripts.
-            string extrainfo = Type == 1 ? " configuration files " : " template scripts ";
+            string extrainfo = Type == 1 ? " configuration " : " template script ";
             labelmsg.Text = "There are " + RCs.Count() + extrainfo+"files detected matching the device with PID: " + pid + Environment.NewLine + "Please select a file from the list below." + Environment.NewLine + Environment.NewLine + "Click the link to display the file in its folder.";
             Size rbtnSize = new Size(314, 17);
             int xdim = 10;
