@@ -119,9 +119,9 @@ namespace MW3
                         nc = textBox.Lines[nCurrentLine].Length;
                     int end_index = char_index + nc;
 
-                    // Delete acts only when the cursor is on the current line, from its start
-                    // through its end inclusive.
-                    if (prev_cursor_loc >= char_index && prev_cursor_loc <= end_index)
+                    // Delete acts only when the cursor is on the current line, before its end, so
+                    // it never joins this line with the next one.
+                    if (prev_cursor_loc >= char_index && prev_cursor_loc < end_index)
                     {                       
                         evaluating = true;
                         this.Focus();
@@ -286,7 +286,7 @@ namespace MW3
                 {
                     for (int cc = i; cc < ListView_KeyLog.Items.Count; cc++)
                     {
-                        if (ListView_KeyLog.Items[cc + 1].SubItems[1].Text != str23j && ListView_KeyLog.Items[cc + 1].SubItems[2].Text != "Up")
+                        if (cc + 1 < ListView_KeyLog.Items.Count && ListView_KeyLog.Items[cc + 1].SubItems[1].Text != str23j && ListView_KeyLog.Items[cc + 1].SubItems[2].Text != "Up")
                         {
                             if ((asdf.Count() < 1))
                                 modGroupListStartIndex = cc;
@@ -310,8 +310,9 @@ namespace MW3
                 }
                 // The end index assumes each key in the group has a Down row and an Up row, laid
                 // out as one contiguous run. For example, a group of Ctrl and C starting at row 4
-                // spans rows 4 through 7 (4 + 2*2 - 1).
-                modGroupListEndIndex = modGroupListStartIndex + asdf.Count() * 2 - 1;
+                // spans rows 4 through 7 (4 + 2*2 - 1). A group whose Up rows are missing ends
+                // at the last row.
+                modGroupListEndIndex = Math.Min(modGroupListStartIndex + asdf.Count() * 2 - 1, ListView_KeyLog.Items.Count - 1);
                 #endregion
 
                 if (itismod)
@@ -412,7 +413,7 @@ namespace MW3
                             // aligned with the tokens actually shown.
                             if (len == 1)
                                 pr = index + 1;
-                            else
+                            else if (index > 0 && index + len < line.Length)
                             {
                                 if (line[index - 1] == '<' && line[index + len] == '>')
                                     pr = index + len + 1;

@@ -150,6 +150,38 @@ namespace MW3.Tests
             });
         }
 
+        /// <summary>
+        /// With recording paused, Delete and Backspace take the token at the caret with its key
+        /// rows (Ctrl+C still held at the pause has no Up rows) and never a line break; an
+        /// imported Esc line, shown as the text Escape, keeps its rows.
+        /// </summary>
+        [Fact]
+        public void DeleteAndBackspaceTakeTheTokenAtTheCaret()
+        {
+            On(f =>
+            {
+                Open(f);
+                Keys(f, (PIKeyVirtualCodes.A, 0x1E, false, true), (PIKeyVirtualCodes.A, 0x1E, false, false),
+                    (PIKeyVirtualCodes.RControl, 0x1D, true, true), (PIKeyVirtualCodes.C, 0x2E, false, true));
+                Press(f).Add(new MacroLine { KeyboardCaptured = true, Display = "Escape", Details = "\"1:1,1:0\"" });
+                Call(f, "ShowRecorded");
+                MWRichTextBox tb = Get<MWRichTextBox>(f, "textBox_press");
+                System.Action<int, System.Windows.Forms.Keys> key = (at, k) =>
+                {
+                    tb.Select(at, 0);
+                    f.KeyboardGlobalHook.Enabled = false;
+                    Call(f, "textBox_KeyDown", tb, new KeyEventArgs(k));
+                };
+                key(9, System.Windows.Forms.Keys.Delete);
+                Assert.Equal("a[Ctrl+C]\nEscape", PressText(f));
+                key(1, System.Windows.Forms.Keys.Delete);
+                Assert.Equal("a\nEscape", PressText(f));
+                Assert.Equal("\"30:1,30:0\"", Press(f)[0].Details);
+                key(tb.TextLength, System.Windows.Forms.Keys.Back);
+                Assert.Equal("\"1:1,1:0\"", Press(f)[1].Details);
+            });
+        }
+
         [Fact]
         public void ClearAllEmptiesTheScope()
         {
