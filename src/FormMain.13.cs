@@ -932,8 +932,8 @@ namespace MW3
             foreach (int CID in MultiKeyCIDS)
             {
                 // Step 1: if a selected key is the master of a group, that group's master tag and
-                // all its slave tags are removed. A selected slave's own "-m#-" tag is not removed
-                // here.
+                // all its slave tags are removed. A selected slave's own "-m#-" tag is removed, so
+                // the key leaves its old group.
                 int i = scriptLines.FindIndex(0, new stringMatcher("Case " + CID).Match);
                 string scriptLine = scriptLines[i];
 
@@ -964,6 +964,11 @@ namespace MW3
                             scriptLines[j] = scriptLines[j].TrimEnd(' ');
                         }
                     }
+                }
+                else if (Regex.IsMatch(scriptLine, @"-m[0-9]+-"))
+                {
+                    Match match = Regex.Match(scriptLine, @"-m[0-9]+-");
+                    scriptLines[i] = scriptLines[i].Remove(match.Index, match.Length).TrimEnd(' ');
                 }
             }
            
@@ -1012,8 +1017,7 @@ namespace MW3
                 if (CID != k)
                 {
                     int j = scriptLines.FindIndex(0, new stringMatcher("Case " + CID).Match);
-                    // A selected slave that already belonged to another group keeps its old "-m#-"
-                    // tag, and the new one is appended after it.
+                    // Step 1 removed any old tag of the key, so the new one is its only tag.
                     scriptLines[j] = scriptLines[j] + " -m" + cntr + "-";
                     MW3.FormMain.GetXKButtonByCID(xkd, (ushort)CID).MultiKey = "-m" + cntr + "-";
                 }

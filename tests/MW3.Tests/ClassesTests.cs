@@ -153,6 +153,9 @@ namespace MW3.Tests
             Assert.Contains("Case 1000 'Button1 -m1m-", pad.ScriptSource);
             Assert.Contains("Case 1001 'Button2 -m1-", pad.ScriptSource);
             Assert.DoesNotContain("Button3 -m", pad.ScriptSource);
+            // A slave grouped again leaves its old group.
+            TestForm.On(f => f.AddMultiKey(pad, new[] { 1001, 1002 }, 1002));
+            Assert.Contains("Case 1001 'Button2 -m2-\r\n", pad.ScriptSource);
             TestForm.On(f => { FormMain.XKdevices.Remove(pad); f.IM.actDevPID = -1; f.IM.actDevUID = -1; f.IM.actDevID = -1; });
         }
 
