@@ -256,10 +256,17 @@ namespace MW3
                             try
                             {
                                 // Values outside -128..127 make ToSByte throw. The empty catch
-                                // then leaves x at 0, so an out-of-range move is sent as no move.
-                                // An in-range negative value keeps its two's-complement bits
-                                // through the byte cast: -5 becomes byte 251.
+                                // then leaves that coordinate at 0, so an out-of-range move is
+                                // sent as no move along it; the other coordinate is converted on
+                                // its own. An in-range negative value keeps its two's-complement
+                                // bits through the byte cast: -5 becomes byte 251.
                                 x = (byte)System.Convert.ToSByte(System.Convert.ToInt16(CleanInput(HWCommandArgs2[0])));
+                            }
+                            catch
+                            {
+                            }
+                            try
+                            {
                                 y = (byte)System.Convert.ToSByte(System.Convert.ToInt16(CleanInput(HWCommandArgs2[1])));
                             }
                             catch
@@ -305,9 +312,10 @@ namespace MW3
                             {
                                 // The device counts delay in 10 ms units, and integer division
                                 // drops the remainder: 250 ms gives 25, and 255 ms also gives 25.
-                                // Anything from 2560 ms up, or any negative value, fails ToByte
-                                // and leaves the delay at 0.
-                                delay = System.Convert.ToByte(System.Convert.ToInt16(CleanInput(HWCommandArgs2[0])) / 10);//hid units are 10 ms
+                                // Anything from 2560 ms up gets the longest delay a step holds,
+                                // 255 (2550 ms); a negative value fails ToByte and leaves the
+                                // delay at 0.
+                                delay = System.Convert.ToByte(System.Math.Min(System.Convert.ToInt16(CleanInput(HWCommandArgs2[0])) / 10, 255));//hid units are 10 ms
                             }
                             catch
                             {
