@@ -382,7 +382,9 @@ namespace MW3
                     else
                     {
                         index = line.IndexOf(sb.ToString(), pr);
-                        pr = index + sb.Length;
+                        // A token not found in the line leaves pr where it was.
+                        if (index != -1)
+                            pr = index + sb.Length;
                         if (nCursor == index && sb.ToString() == selection)
                         {
                             for (int j = modGroupListStartIndex; j <= modGroupListEndIndex; j++)

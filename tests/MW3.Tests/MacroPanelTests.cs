@@ -153,7 +153,8 @@ namespace MW3.Tests
         /// <summary>
         /// With recording paused, Delete and Backspace take the token at the caret with its key
         /// rows (Ctrl+C still held at the pause has no Up rows) and never a line break; an
-        /// imported Esc line, shown as the text Escape, keeps its rows.
+        /// imported Esc line, shown as the text Escape, keeps its rows; a letter after capitals
+        /// typed with overlapping keys under Shift takes its own rows.
         /// </summary>
         [Fact]
         public void DeleteAndBackspaceTakeTheTokenAtTheCaret()
@@ -179,6 +180,10 @@ namespace MW3.Tests
                 Assert.Equal("\"30:1,30:0\"", Press(f)[0].Details);
                 key(tb.TextLength, System.Windows.Forms.Keys.Back);
                 Assert.Equal("\"1:1,1:0\"", Press(f)[1].Details);
+                Press(f).Add(new MacroLine { KeyboardCaptured = true, Display = "ENd", Details = "\"42:1,18:1,49:1,18:0,49:0,42:0,32:1,32:0\"" });
+                Call(f, "ShowRecorded");
+                key(tb.TextLength, System.Windows.Forms.Keys.Back);
+                Assert.Equal("\"42:1,18:1,49:1,18:0,49:0,42:0\"", Press(f)[2].Details);
             });
         }
 
