@@ -91,13 +91,16 @@ namespace MW3
                 for (int i = mouse_layer_start; i < secEnd; i++)
                 {
                     // The block ends on the line before the first app check, layer check or state
-                    // tag, so app_lyr_end stays -1 when none of those tags follow.
+                    // tag; app_lyr_end stays -1 when none of those tags follow and no hardware
+                    // block starts here.
                     if (lines[i].Contains(MWTAG10) || lines[i].Contains(MWTAG15) || lines[i].Contains(MWTAG16))
                     {
                         app_lyr_end = i - 1;
                         break;
                     }
                 }
+                // A hardware block that no such tag follows runs to the end of the section.
+                if (app_lyr_end == -1 && (lines[mouse_layer_start].Contains(HWTAG1) || lines[mouse_layer_start].Contains(HWTAG4))) app_lyr_end = secEnd;
             }
 
             // In software mode everything after the hardware/layer block, or the whole body when

@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using ControlLib;
 using MW3.XML;
 using Xunit;
 
@@ -39,26 +41,46 @@ namespace MW3.Tests
             return xkd;
         }
 
+        /// <summary>
+        /// Saves the key's macro from one recorded Press line, as Save does, in the given mode.
+        /// </summary>
+        private static void Save(XKDevice xkd, string key, MacroLine line, GUIMode mode)
+        {
+            TestForm.On(f =>
+            {
+                f.IM.actDevPID = xkd.PID; f.IM.actDevUID = xkd.UID; f.IM.actDevID = xkd.DevID;
+                var press = new SortedDictionary<string, List<MacroLine>> { { "Press", new List<MacroLine> { line } } };
+                typeof(FormMain).GetField("Recorded", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(f,
+                    new SortedDictionary<Scope, SortedDictionary<string, List<MacroLine>>> { { new Scope(new Layer("<Default>", "", -1), new App("", "")), press } });
+                ImageMap.guimode = mode;
+                try { f.ConstructScript(key); } finally { ImageMap.guimode = GUIMode.Software; }
+            });
+        }
+
         [Fact]
         public void SavedTextMacroTypesOnKeyPress()
         {
             XKDevice xkd = Keypad(9901);
             string log = Path.Combine(FormMain.STARTDIR, "Keystrokes.log");
             File.Delete(log);
-            TestForm.On(f =>
-            {
-                f.IM.actDevPID = xkd.PID; f.IM.actDevUID = xkd.UID; f.IM.actDevID = xkd.DevID;
-                Scriplet text = (Scriplet)TestForm.Call(f, "LookupScriplet", (object)new[] { "Text[abc]", "MW3.sendUnicodeString(\"abc\")" });
-                var press = new SortedDictionary<string, List<MacroLine>> { { "Press", new List<MacroLine> { new MacroLine { Display = "Text[abc]", Scriplet = text } } } };
-                typeof(FormMain).GetField("Recorded", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(f,
-                    new SortedDictionary<Scope, SortedDictionary<string, List<MacroLine>>> { { new Scope(new Layer("<Default>", "", -1), new App("", "")), press } });
-                f.ConstructScript("Button1");
-            });
+            // Both keys hold a hardware macro and no software one.
+            string hw = "\t\t'Layer_1\t[HWTAG1]\r\n\t\t\t'Press\t[HWTAG2]\r\n\t\t\t\t'HW.sendScanCode(\"30:1,30:0\")\r\n";
+            xkd.ScriptSource = Regex.Replace(xkd.ScriptSource, @"(Case 100[12] '\w+\r\n)(.*\r\n){3}", "$1" + hw);
+            Scriplet text = TestForm.On(f => (Scriplet)TestForm.Call(f, "LookupScriplet", (object)new[] { "Text[abc]", "MW3.sendUnicodeString(\"abc\")" }));
+            Save(xkd, "Button1", new MacroLine { Display = "Text[abc]", Scriplet = text }, GUIMode.Software);
             string saved = File.ReadAllText(xkd.ScriptPath);
+            Assert.Contains("Case 1001 'Button1\r\n" + hw + "\t\t\tIf State", saved);
             Assert.Contains("\t\t\t\tMW3.sendUnicodeString(\"abc\")\r\n", saved);
             xkd.ScriptInterface.XKEvent(1001, true, 0, 0, 0);
             xkd.ScriptInterface.XKEvent(1001, false, 0, 0, 0);
             Assert.Equal(new[] { "down 0x1E A", "up 0x1E A", "down 0x30 B", "up 0x30 B", "down 0x2E C", "up 0x2E C" }, File.ReadAllLines(log));
+
+            // A hardware macro saved anew replaces the old one.
+            Save(xkd, "Button2", new MacroLine { Display = "b", Details = "\"48:1,48:0\"", KeyboardCaptured = true }, GUIMode.Hardware);
+            saved = File.ReadAllText(xkd.ScriptPath);
+            string key2 = saved.Substring(saved.IndexOf("Case 1002"), saved.IndexOf("[/MWTAG9]") - saved.IndexOf("Case 1002"));
+            Assert.Single(Regex.Matches(key2, "HWTAG1"));
+            Assert.Contains("48:1,48:0", key2);
         }
 
         [Fact]
