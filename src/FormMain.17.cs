@@ -692,6 +692,8 @@ namespace MW3
         public void UpdateRecorded_Scriplet(SortedList<string, string> paramVals, bool NoParamScriplet)
         {
             ControlLib.MWRichTextBox rtbActive = activeTextBox;
+            // The box's Tag names its key state; only the sections written for that state, or for
+            // both, take the values, as GetScripletCode picks them.
             string key = rtbActive.Tag.ToString();
             // This is the line index of the caret within the active text box, and it selects the
             // matching MacroLine for the key named in the box's Tag.
@@ -699,13 +701,13 @@ namespace MW3
 
             List<MacroLine> ml = Recorded[scope][key];  
             MacroLine mlActive = null;
-            // When the caret is past the last macro line, mlActive stays null, and the parameter
-            // branch below would then throw a NullReferenceException.
+            // When the caret is past the last macro line, mlActive stays null and no line is
+            // updated.
             if (ml.Count() - 1 >= lineNumber)
                 mlActive = ml[lineNumber];
 
 
-            if (ml != null)
+            if (mlActive != null)
             {
                 if (paramVals != null)
                 {
@@ -717,10 +719,10 @@ namespace MW3
                         {
                             foreach (Section section in mlActive.Scriplet.sections)
                             {
-                                if (section.methods != null && section.methods.Count() > 0)
+                                if (section.methods != null && section.methods.Count() > 0 && (string.IsNullOrEmpty(section.subsection) || string.Compare(section.subsection, key, true) == 0))
                                 {
                                     string code = section.Code;
-                                    string ScopedCode = "";
+                                    string ScopedCode = code;
                                     foreach (Method method in section.methods)
                                     {
                                         string name = method.name;
@@ -734,7 +736,7 @@ namespace MW3
                                                 sValue += parameter.name + ',';
                                             else
                                             {
-                                                if (!string.IsNullOrEmpty(parameter.val))
+                                                if (!string.IsNullOrEmpty(parameter.val) || parameter.DataType == "string")
                                                 {
                                                     if (string.IsNullOrEmpty(parameter.val) && parameter.DataType == "string") // for <empty_string> string
                                                     {
@@ -752,18 +754,17 @@ namespace MW3
                                         sValue += ')';
 
                                         // The pattern is greedy, so "name(...)" runs to the last
-                                        // ')' on the line. ScopedCode is rebuilt from the original
-                                        // code for each method, so with several methods only the
-                                        // last replacement is kept.
+                                        // ')' on the line. Each method's call is replaced in the
+                                        // code as the methods before it left it.
                                         Regex r = new Regex(name + @"\((.+)\)");
-                                        ScopedCode = r.Replace(code, sValue);
+                                        ScopedCode = r.Replace(ScopedCode, sValue);
                                     }
                                     section.Code = ScopedCode;
                                 }
                             }                            
                             foreach (Section section in mlActive.Scriplet.sections)
                             {
-                                if (section.methods != null && section.methods.Count() > 0)
+                                if (section.methods != null && section.methods.Count() > 0 && (string.IsNullOrEmpty(section.subsection) || string.Compare(section.subsection, key, true) == 0))
                                 {
 
                                     foreach (Method method in section.methods)
@@ -804,10 +805,10 @@ namespace MW3
                             // and HWCode.
                             foreach (Section section in mlActive.Scriplet.sections)
                             {
-                                if (section.hwmethods != null && section.hwmethods.Count() > 0)
+                                if (section.hwmethods != null && section.hwmethods.Count() > 0 && (string.IsNullOrEmpty(section.subsection) || string.Compare(section.subsection, key, true) == 0))
                                 {
                                     string code = section.HWCode;
-                                    string ScopedCode = "";
+                                    string ScopedCode = code;
                                     foreach (Method method in section.hwmethods)
                                     {
                                         string name = method.name;
@@ -818,7 +819,7 @@ namespace MW3
                                                 sValue += parameter.name + ',';
                                             else
                                             {
-                                                if (!string.IsNullOrEmpty(parameter.val))
+                                                if (!string.IsNullOrEmpty(parameter.val) || parameter.DataType == "string")
                                                 {
                                                     if (string.IsNullOrEmpty(parameter.val) && parameter.DataType == "string") // for <empty_string> string
                                                     {
@@ -836,7 +837,7 @@ namespace MW3
                                         sValue += ')';
 
                                         Regex r = new Regex(name + @"\((.+)\)");
-                                        ScopedCode = r.Replace(code, sValue);
+                                        ScopedCode = r.Replace(ScopedCode, sValue);
                                     }
                                     section.HWCode = ScopedCode;
                                 }
@@ -844,7 +845,7 @@ namespace MW3
                             //replace parameters with values
                             foreach (Section section in mlActive.Scriplet.sections)
                             {
-                                if (section.hwmethods != null && section.hwmethods.Count() > 0)
+                                if (section.hwmethods != null && section.hwmethods.Count() > 0 && (string.IsNullOrEmpty(section.subsection) || string.Compare(section.subsection, key, true) == 0))
                                 {
 
                                     foreach (Method method in section.hwmethods)

@@ -32,7 +32,7 @@ namespace MW3
             }
             else
             {
-                List<CustomControl> ccList = new List<CustomControl>();
+                List<CustomControl> ccList;
                 scriplet = ObjectXMLSerializer<Scriplet>.Load(ScripletPath);
 
                 bool proceed = true;
@@ -89,6 +89,8 @@ namespace MW3
                 {
                     foreach (Section sec in scriplet.sections)
                     {
+                        // Each section's edit box shows only that section's parameters.
+                        ccList = new List<CustomControl>();
                         List<Parameter> pl = GetGUIParams(sec);
 
                         // Sections with GUI parameters open an edit box; sections without them are

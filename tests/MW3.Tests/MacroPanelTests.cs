@@ -104,6 +104,42 @@ namespace MW3.Tests
             });
             Assert.Equal("Text[hello]", line.Display);
             Assert.Equal("MW3.sendUnicodeString(\"hello\")", line.Scriplet.sections[0].Code);
+
+            On(f =>
+            {
+                Control.ControlCollection panel = Get<ExtendedPanel>(f, "extendedPanelDetailView").Controls;
+                // A delay on press and one on release: the release's box shows its own alone.
+                Open(f);
+                Function(f, Section("press", "MW3.insertDelay(delay)", Delay) + Section("release", "MW3.insertDelay(delay)", Delay.Replace("100", "200")));
+                Assert.Equal("200", panel.Cast<Control>().Single(c => c.Name == "txtInput_delay").Text);
+                Assert.Equal("MW3.insertDelay(\"100\")", Press(f).Single().Scriplet.sections[0].Code);
+                // Each call of a section takes its values; a string argument with none is empty.
+                Open(f);
+                Function(f, Section("", "MW3.insertDelay(delay)\nMW3.runShortcut(Path, args)", Delay + "<Method name=\"runShortcut\"><Parameters><Parameter name=\"Path\" "
+                    + "GUIControl=\"TextBox\" DataType=\"string\" order=\"0\" /><Parameter name=\"args\" GUIControl=\"\" DataType=\"string\" order=\"1\" /></Parameters></Method>"));
+                panel["txtInput_Path"].Text = "/x";
+                panel["txtInput_delay"].Text = "300";
+                Assert.Equal("MW3.insertDelay(\"300\")\nMW3.runShortcut(\"/x\",\"\")", Press(f).Single().Scriplet.sections[0].Code);
+            });
+        }
+
+        private const string Delay = "<Method name=\"insertDelay\"><Parameters><Parameter name=\"delay\" title=\"Delay\" GUIControl=\"TrackBar\" "
+            + "DataType=\"int\" order=\"0\" val=\"100\" min=\"10\" max=\"2550\" /></Parameters></Method>";
+
+        private static string Section(string subsection, string code, string methods)
+        {
+            return "<Section subsection=\"" + subsection + "\" userinput=\"true\"><Code>" + code + "</Code><Methods>" + methods + "</Methods></Section>";
+        }
+
+        /// <summary>
+        /// Adds a library function of these sections, as a double-click on it in the tree does.
+        /// </summary>
+        private static void Function(FormMain f, string sections)
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Function.xml");
+            System.IO.File.WriteAllText(file, "<Scriplet macroname=\"F\" display=\"F\" type=\"button\" multiallowed=\"true\"><Sections>" + sections + "</Sections></Scriplet>");
+            Get<RadioButton>(f, "rb_function").Checked = true;
+            f.HandleDragDrop(file);
         }
 
         /// <summary>
