@@ -712,7 +712,7 @@ namespace MW3
         public void BrowseButton_Click(object sender, EventArgs e)
         {
             string filePath = "";
-            Button btn = (Button)sender;
+            System.Windows.Forms.Button btn = (System.Windows.Forms.Button)sender;
             if (btn.Name == "BrowseFileButton")
             {
                 OpenFileDialog form = new OpenFileDialog();
@@ -729,9 +729,10 @@ namespace MW3
                     filePath = dirDialog.SelectedPath;
                 }
             }
+            // A cancelled dialog leaves the boxes as they are.
             foreach (Control ctrl in extendedPanelDetailView.Controls)
             {
-                if (ctrl is TextBox && ctrl.Name.Contains(SCRPLT_TXTINPUT))
+                if (ctrl is TextBox && ctrl.Name.Contains(SCRPLT_TXTINPUT) && filePath != "")
                 {
                     ctrl.Text = filePath;
                 }

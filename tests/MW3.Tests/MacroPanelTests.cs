@@ -120,6 +120,11 @@ namespace MW3.Tests
                 panel["txtInput_Path"].Text = "/x";
                 panel["txtInput_delay"].Text = "300";
                 Assert.Equal("MW3.insertDelay(\"300\")\nMW3.runShortcut(\"/x\",\"\")", Press(f).Single().Scriplet.sections[0].Code);
+                // File... opens the file dialog, here closed unanswered.
+                Timer close = new Timer { Interval = 500 };
+                close.Tick += (s, e) => { close.Stop(); Application.OpenForms.Cast<Form>().Last().Close(); };
+                close.Start();
+                ((System.Windows.Forms.Button)panel["BrowseFileButton"]).PerformClick();
             });
         }
 
