@@ -131,8 +131,8 @@ namespace MW3
                 if (device.ReflectorModePID > 0) ncid = device.ReflectorModePID;
                 else { foreach (Mode mode in device.modes) { if (mode.Default) ncid = mode.PID; } }
             } else {
-                // Tests ReflectorModePID but stores SoftwareModePID.
-                if (device.ReflectorModePID > 0) ncid = device.SoftwareModePID;
+                // Other devices take their software mode PID, else the default mode's PID.
+                if (device.SoftwareModePID > 0) ncid = device.SoftwareModePID;
                 else { foreach (Mode mode in device.modes) { if (mode.Default) ncid = mode.PID; } }
             }
             // These three lists supply the Case entries inserted further down.

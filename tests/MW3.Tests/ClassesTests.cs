@@ -109,6 +109,12 @@ namespace MW3.Tests
             Assert.DoesNotContain("If AppName", script);
             Assert.Contains("Case 1002 '", script.Substring(script.IndexOf("-m1m-") - 20));
             Assert.Contains("Button ID: 1000\tMacro : Beep", report);
+
+            // A model with a reflector mode but no software mode PID is written with its default mode's PID.
+            Device model = new Device { Type = 0, ReflectorModePID = 1090 };
+            model.modes.Add(new Mode { PID = 1089, Default = true });
+            using (var template = new StreamReader(typeof(FormMain).Assembly.GetManifestResourceStream("MW3.ScripTemplate.mw3"), Encoding.Unicode))
+                Assert.Contains("{1089, -1, 3}", (string)TestForm.On(f => TestForm.Call(f, "FillScripTemplate", template, model, 3, true)));
         }
 
         [Fact]
