@@ -427,12 +427,17 @@ namespace MW3
                             {
                                 //returns true if it has listener
                                 bool unload = xd.ScriptInterface.ScriptUnload();
+                                // The next unit moves up to i, so i is checked again.
                                 if (!unload)
+                                {
                                     XKdevices.Remove(xd);
+                                    i--;
+                                }
                             }
                             else
                             {
                                 XKdevices.Remove(xd);
+                                i--;
                             }
                         }
 
@@ -809,7 +814,7 @@ namespace MW3
 
                     }
 
-                    foreach (Control c in _oFormUI.Controls)
+                    foreach (Control c in extendedPanelDetailView.Controls)
                     {
                         if (c is RadioButton)
                             locded++;
