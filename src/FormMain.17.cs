@@ -898,11 +898,11 @@ namespace MW3
         /// <summary>
         /// Strips one pair of surrounding quotes, replaces double quotes with single quotes, and
         /// turns CRLF into " | " so the value fits on one display line. Example: "a\r\nb" becomes a
-        /// | b. The lone string "\"" throws on the second Remove.
+        /// | b. The lone string "\"" is no pair, so nothing is stripped from it.
         /// </summary>
         private string RemoveDoubleQuotes(string s)
         {
-            if (StringDoubleQuoted(s))
+            if (StringDoubleQuoted(s) && s.Length > 1)
             {
                 s = s.Remove(0, 1);
                 s = s.Remove(s.Length - 1, 1);

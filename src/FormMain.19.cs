@@ -854,20 +854,25 @@ namespace MW3
                 RegistryKey appPathForCurrURL = internetApp_key.OpenSubKey(@"shell\open\command");
                 // A browser key without shell\open\command gives a null key here and throws.
                 b.Path = (string)appPathForCurrURL.GetValue(null);
+                appPathForCurrURL.Close();
 
 
                 RegistryKey iconPath_key = internetApp_key.OpenSubKey("DefaultIcon");
                 if (iconPath_key != null)
+                {
                     b.IconPath = (string)iconPath_key.GetValue(null);
+                    iconPath_key.Close();
+                }
+                internetApp_key.Close();
 
                 // Entries without a display name are skipped, and a browser listed twice under the
                 // same name is only added once.
                 if (string.IsNullOrEmpty(b.Name))
                     continue;
                 // The default browser is matched by its executable file name within the command
-                // path and marked with a trailing " *", which listBox_SelectedIndexChanged trims
-                // off.
-                if (b.Path.Contains(defbrowser))
+                // path, case aside, and marked with a trailing " *", which
+                // listBox_SelectedIndexChanged trims off.
+                if (b.Path.ToLower().Contains(defbrowser))
                 {
                     b.DefaultBrowser = true;
                     b.Name += " *";
@@ -885,6 +890,7 @@ namespace MW3
                     items.Add(b);
 
             }
+            browser_key.Close();
 
             return items;
         }
