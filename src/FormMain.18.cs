@@ -32,7 +32,7 @@ namespace MW3
             }
             else
             {
-                List<CustomControl> ccList = new List<CustomControl>();
+                List<CustomControl> ccList;
                 scriplet = ObjectXMLSerializer<Scriplet>.Load(ScripletPath);
 
                 bool proceed = true;
@@ -89,6 +89,8 @@ namespace MW3
                 {
                     foreach (Section sec in scriplet.sections)
                     {
+                        // Each section's edit box shows only that section's parameters.
+                        ccList = new List<CustomControl>();
                         List<Parameter> pl = GetGUIParams(sec);
 
                         // Sections with GUI parameters open an edit box; sections without them are
@@ -425,12 +427,17 @@ namespace MW3
                             {
                                 //returns true if it has listener
                                 bool unload = xd.ScriptInterface.ScriptUnload();
+                                // The next unit moves up to i, so i is checked again.
                                 if (!unload)
+                                {
                                     XKdevices.Remove(xd);
+                                    i--;
+                                }
                             }
                             else
                             {
                                 XKdevices.Remove(xd);
+                                i--;
                             }
                         }
 
@@ -807,7 +814,7 @@ namespace MW3
 
                     }
 
-                    foreach (Control c in _oFormUI.Controls)
+                    foreach (Control c in extendedPanelDetailView.Controls)
                     {
                         if (c is RadioButton)
                             locded++;
