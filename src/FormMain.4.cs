@@ -761,9 +761,9 @@ namespace MW3
 							}
 							else if (result1.Equals("2"))
 							{
-								// The postfix decrement assigns useUID to originalUID2 before
-								// useUID is lowered.
-								originalUID2 = useUID--;
+								// useUID was moved past the existing script's ID above, so the
+								// prefix decrement gives originalUID2 that script's ID.
+								originalUID2 = --useUID;
 								break;
 							}
 						}
@@ -781,9 +781,9 @@ namespace MW3
 					if (xkd.DevID < PIEdevices.Count())
 						PIEdevices[xkd.DevID].callNever = false;
 
-                    // Shows the clashing ID: the candidate minus the user's skip, or minus one
-                    // when no skip was entered.
-                    string contn = "Another connected " + xkd.DeviceName + " is detected with identical Unit ID: " + (skipCount > 0 ? originalUID2 - skipCount : originalUID2 - 1) + Environment.NewLine
+                    // Shows the clashing ID: one below the candidate, less the user's skip when
+                    // one was entered.
+                    string contn = "Another connected " + xkd.DeviceName + " is detected with identical Unit ID: " + (originalUID2 - skipCount - 1) + Environment.NewLine
                                                     + "MW3 must assign a new Unit ID to one of these devices." + Environment.NewLine
                         + "Please press a button on the X-keys which will receive the new Unit ID." + Environment.NewLine
                         + "An indicator (if avaliable) will flash on the X-keys you select." + Environment.NewLine

@@ -152,7 +152,7 @@ namespace MW3.Tests
             });
         }
 
-        static void ClickLater(string button, Action<MyMessageBox> before = null)
+        internal static void ClickLater(string button, Action<MyMessageBox> before = null)
         {
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>

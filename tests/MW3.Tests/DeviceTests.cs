@@ -80,6 +80,21 @@ namespace MW3.Tests
             TestForm.On(f => TestForm.Call(f, "SetUnitID", args));
             Assert.Equal(7, pad.UID);
             Assert.Equal(7, TestForm.Call(TestForm.Form, "GetUnitID", pad));
+
+            // Another keypad has ID 7 and a script has 8: No takes 8 for the script, Cancel keeps it.
+            XKDevice other = new XKDevice { PID = 1089, UID = 7, DevID = pad.DevID };
+            string script = System.IO.Path.Combine(FormMain.PATH_MYSCRIPTS, "Script_1089_8.mw3"), told = null;
+            System.IO.File.WriteAllText(script, "");
+            TestForm.On(f =>
+            {
+                FormMain.XKdevices.Add(other);
+                ControlLibTests.ClickLater("button2", b => ControlLibTests.ClickLater("button2", box => told = box.Controls.OfType<Label>().First().Text));
+                TestForm.Call(f, "SetUnitID", args);
+                FormMain.XKdevices.Remove(other);
+            });
+            System.IO.File.Delete(script);
+            Assert.Contains("identical Unit ID: 7", told);
+            Assert.Equal(new object[] { 8, 8, false }, new object[] { pad.UID, TestForm.Call(TestForm.Form, "GetUnitID", pad), TestForm.Get<bool>(TestForm.Form, "ignoreMe") });
         }
 
         [Fact]
