@@ -306,11 +306,10 @@ namespace MW3
                             {
                                 if (s.Name == "Message Length")
                                 {
-                                    // The length is read from the triggering entry's byte and not
-                                    // from the entry named "Message Length". The framing only
-                                    // works when the trigger is that entry.
-                                    val = data[str.Byte];
-                                    valLenByte = str.Byte;
+                                    // The length is read from the entry named "Message Length",
+                                    // whichever string entry changed.
+                                    val = data[s.Byte];
+                                    valLenByte = s.Byte;
                                 }
                                 else if (s.Name == "Message Start")
                                     valStart = s.Value;

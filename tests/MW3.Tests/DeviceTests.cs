@@ -69,6 +69,25 @@ namespace MW3.Tests
             Assert.Equal(ButtonState.Down, key3.BS);
             report(pad.UID, 0);
             Assert.Equal(ButtonState.Up, key3.BS);
+
+            // A text message: its length in byte 4, then the text up to the stop value 13. A second
+            // one of the same length changes only text bytes.
+            HandlersTests.PowerScript script = new HandlersTests.PowerScript();
+            Interfaces.IScript own = pad.ScriptInterface;
+            pad.ScriptInterface = script;
+            pad.XKControl.XKString.AddRange(new[] { new XKString { Name = "Message Length", Byte = 4 }, new XKString { Name = "Message Stop", Value = 13 } }
+                .Concat(new byte[] { 5, 6, 7 }.Select(b => new XKString { Name = "Text", Byte = b, CID = 5000 })));
+            Func<string, string> message = text =>
+            {
+                TestForm.Form.HandlePIEHidData(new byte[] { 0, (byte)pad.UID, 0, 0, 3 }.Concat(System.Text.Encoding.ASCII.GetBytes(text)).Concat(new byte[30]).ToArray(), Interface(pad), 0);
+                for (int i = 0; i < 50 && script.Text != text; i++) Thread.Sleep(100);
+                return script.Text;
+            };
+            string[] told = { message("AB\r"), message("CD\r") };
+            pad.XKControl.XKString.Clear();
+            pad.ScriptInterface = own;
+            report(pad.UID, 0);
+            Assert.Equal(new[] { "AB\r", "CD\r" }, told);
         }
 
         [Fact]

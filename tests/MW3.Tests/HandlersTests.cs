@@ -120,6 +120,7 @@ namespace MW3.Tests
         public class PowerScript : Interfaces.IScript
         {
             public byte State;
+            public string Text;
             public void SysPowerChange(byte PowerState) { State = PowerState; }
             public void Initialize(Interfaces.MW3 host) { }
             public void Initializing() { }
@@ -127,7 +128,7 @@ namespace MW3.Tests
             public bool ScriptUnload() { return true; }
             public void XKEvent(int CID, bool State, int Repeat, long TimeStamp, int MessageData) { }
             public void XKAnalogEvent(int CID, int[] Value, int Repeat, long TimeStamp, int data) { }
-            public void XKStringEvent(int CID, string s, int Repeat, long TimeStamp, int data) { }
+            public void XKStringEvent(int CID, string s, int Repeat, long TimeStamp, int data) { Text = s; }
             public void ActiveAppChange(string ActiveAppTitle, string ActiveAppName) { }
             public void DeviceChange(int[] DevInfo, bool plugged) { }
         }
