@@ -547,16 +547,15 @@ namespace MW3
             }
             else
             {
-                // A negative min, max or val leaves that property unchanged. Value is set before
-                // Minimum and Maximum, so it must already fit the old range or the assignment
-                // throws.
+                // A negative min, max or val leaves that property unchanged. Value is set after
+                // Minimum and Maximum, so it is checked against the new range.
                 toolStripProgressBar1.Visible = visible;
-                if (val >= 0)
-                    toolStripProgressBar1.Value = val;
                 if (min >= 0)
                     toolStripProgressBar1.Minimum = min;
                 if (max >= 0)
                     toolStripProgressBar1.Maximum = max;
+                if (val >= 0)
+                    toolStripProgressBar1.Value = val;
             }
         }
 

@@ -143,6 +143,8 @@ namespace MW3.Tests
             new byte[] { 0x03, 0xE9, 1, 0, 2, 0x04, 0x05 }.CopyTo(page, 0);
             TestForm.Call(f, "UpdateMemoryPage", sw.PID, sw.UID, sw.DevID, 0, page);
             TestForm.Call(f, "GetMemoryLegacy", sw.PID, sw.UID, sw.DevID, STATUS_BAR.DONT_USE);
+            // The status bar's progress takes a range wider than its last one, as a larger memory gives.
+            Assert.Equal(150, TestForm.On(form => { TestForm.Call(form, "SetProgressBar", 0, 200, 150, false); return TestForm.Get<ToolStripProgressBar>(form, "toolStripProgressBar1").Value; }));
             TestForm.Call(f, "PDFilter", sw);
             var table = TestForm.Get<SortedDictionary<int, SortedDictionary<string, SortedDictionary<ControlLib.KeyState, string>>>>(f, "HWMACROS_Dev");
             Assert.Equal("04 05 ", table[1001]["Layer_1"][ControlLib.KeyState.Press]);
