@@ -320,15 +320,16 @@ namespace MW3 {
         private void ListView_SelectRow(string KeyName)
         {
             DataTable dt = (System.Data.DataTable)dgw.DataSource;
-            for (int i = 0; i < dt.Rows.Count; i++)
+            // The grid has the table's rows only once it has been made (the list view shown), so
+            // no row is selected before that.
+            for (int i = 0; i < dt.Rows.Count && i < dgw.Rows.Count; i++)
             {
-                // Compares with == on object-typed cells, which is reference equality, not string
-                // value equality; a match depends on the cell and the argument being the same
-                // string instance. The loop does not stop at the first match, so the last matching
-                // row wins.
-                if (dt.Rows[i][0] == KeyName &&
-                    dt.Rows[i][1] == scope_def.layer.DisplayName &&
-                    dt.Rows[i][2] == scope_def.app.DisplayName)
+                // Compares the cells' text with the key and the default scope; the Application
+                // column holds the process name, as LoadMacroTable fills it. The loop does not stop
+                // at the first match, so the last matching row wins.
+                if (dt.Rows[i][0].Equals(KeyName) &&
+                    dt.Rows[i][1].Equals(scope_def.layer.DisplayName) &&
+                    dt.Rows[i][2].Equals(scope_def.app.ProcessName))
                 {
                     dgw.CurrentCell = dgw.Rows[i].Cells[1];
                     dgwCurrRow = i;

@@ -120,6 +120,24 @@ namespace MW3.Tests
         }
 
         [Fact]
+        public void OpeningAKeySelectsItsRowInTheList()
+        {
+            On(f =>
+            {
+                Open(f);
+                DataGridView grid = Get<DataGridView>(f, "dgw");
+                var table = (System.Data.DataTable)grid.DataSource;
+                // Rows as read from a script: text made at run time, the global application as "".
+                foreach (string key in new[] { "Key0", "Key1" })
+                    table.Rows.Add(new string(key.ToCharArray()), new string("<Default>".ToCharArray()), "", "Down", "\"a\"");
+                System.IntPtr shown = grid.Handle;
+                f.SetMacroPanel(9999, 1, -1, "Key1", "", "");
+                f.SetMacroPanel(9999, 1, -1, "Key1", "", "");
+                Assert.Equal(table.Rows.Count - 1, grid.CurrentCell?.RowIndex ?? -1);
+            });
+        }
+
+        [Fact]
         public void ClearLineRemovesTheLastLine()
         {
             On(f =>
