@@ -273,11 +273,11 @@ namespace MW3
 
                     try
                     {
-                        Process p = new Process();
-                        p = Process.GetProcessById(PID);
-                        string myprocess = p.ProcessName;
-                        titleBar = myprocess;
-                        p.Dispose();
+                        using (Process p = Process.GetProcessById(PID))
+                        {
+                            string myprocess = p.ProcessName;
+                            titleBar = myprocess;
+                        }
                     }
                     catch (Exception ex)
                     {
@@ -304,8 +304,8 @@ namespace MW3
                     }
                 }
                 //there may be no active window as they are all minimized to the system tray
-                //but we still want to emulate progman
-                else if (LastActiveWindowTitle != title && String.IsNullOrEmpty(title) && PID > 0 && minimized == true)
+                //but we still want to emulate progman, once until the title changes again
+                else if (LastActiveWindowTitle != "Program Manager" && String.IsNullOrEmpty(title) && PID > 0 && minimized == true)
                 {
                     LastActiveWindowTitle = "Program Manager";
 
