@@ -647,16 +647,16 @@ namespace MW3
             }
 
             //calculate number of reports & fixed bytes
-            if (msglen > msgDataStartByte[0]) numDataReports++;                                 //figure out if the text fits in the last write
+            if (msglen > 0) numDataReports++;                                                  //any text starts in the first write
             // Reports after the first carry msgDataStartByte[1] characters each. Example: a
             // 50-character message, 20 in the first report and 30 in later ones, gives ceil(30/30)
             // = 1 extra report, so two reports are sent. When the message fits in the first
             // report, the ceiling is zero or negative and only the first report is counted.
             double val = Math.Ceiling((msglen - msgDataStartByte[0]) / (double)msgDataStartByte[1]);
-            numDataReports += (int)val; //get the number of reports to write
-            // The remainder decides where the stop byte goes in the last report. With a
-            // 50-character message, 20 in the first and 30 in later ones, it is 0. When the
-            // message fits in the first report, the remainder is zero or negative.
+            numDataReports += Math.Max(0, (int)val); //get the number of reports to write
+            // The remainder decides where the stop byte goes in a later last report. With a
+            // 50-character message, 20 in the first and 30 in later ones, it is 0: that report is
+            // full and gets none. When the message fits in the first report, it is not used.
             remainder = (msglen - msgDataStartByte[0]) % msgDataStartByte[1]; //find the remainder in bytes that do not fill a whole report
 
             // Each pass builds one report and consumes characters from the front of msgBytes. The
@@ -675,11 +675,10 @@ namespace MW3
                         writeDataBuff[i + (writeLength - msgDataStartByte[0])] = msgBytes[0];
                         msgBytes.Remove(msgBytes[0]);
 
-                        // The stop byte lands at remainder + msgLengthByte + 1, counted from the
-                        // length byte and not from the data start. Which slot it hits depends on
-                        // the configured offsets.
+                        // A message that ends in the first report gets its stop byte right after
+                        // its last character, when the report has room for it.
                         if (msgBytes.Count() < 1) {
-                            writeDataBuff[remainder + msgLengthByte + 1] = stopByte; //if last write
+                            if (i + 1 < msgDataStartByte[0]) writeDataBuff[i + 1 + (writeLength - msgDataStartByte[0])] = stopByte; //if last write
                             break;
                         }
                     }
@@ -689,7 +688,7 @@ namespace MW3
                         msgBytes.Remove(msgBytes[0]);
 
                         if (msgBytes.Count() < 1) {
-                            writeDataBuff[remainder + msgLengthByte + 1] = stopByte; //if last write
+                            if (remainder > 0) writeDataBuff[remainder + msgLengthByte + 1] = stopByte; //if last write
                             break;
                         }
                     }
