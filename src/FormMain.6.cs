@@ -600,8 +600,7 @@ namespace MW3
         }
 
         /// <summary>
-        /// Errors from sending or from the progress bar are swallowed; the caller gets no signal
-        /// that it failed.
+        /// Errors from sending or from the progress bar go to the error log.
         /// </summary>
         private void SendLEDSausage(XKDevice device, List<string> messages, bool read)
         {
@@ -610,8 +609,9 @@ namespace MW3
                 PIEdevices[device.DevID].SendLEDSausage();
                 StartProgressBar(this, device, messages, read);
             }
-            catch
+            catch (Exception ex)
             {
+                ErrorLog.ErrorRoutine(ErrLogType, ex, true);
             }
         }
 

@@ -755,6 +755,12 @@ namespace MW3
                     previoustring.Text = xkd.DeviceName + " | " + xkd.DeviceModeDisplay;
                 if (!CheckSysTrayForItem(previoustring.Name))
                     contextMenuStripSysTray.Items.Insert(menuIndex + 1, previoustring);
+                else
+                {
+                    // The keypad has its entry already: this one and its picture go.
+                    previoustring.Image.Dispose();
+                    previoustring.Dispose();
+                }
 
                 Item item = new Item(xkd.DeviceName, xkd.PID, xkd.UID, xkd.DevID, xkd.DeviceModeDisplay);
                 if(!DevList.Contains(item))
@@ -791,7 +797,11 @@ namespace MW3
                 // not skipped.
                 if (contextMenuStripSysTray.Items[i].Name.StartsWith("XKDevice") || contextMenuStripSysTray.Items[i].Name == TXT_NODEVICE)
                 {
+                    // The entry and its picture (the placeholder has none) go with it.
+                    ToolStripItem entry = contextMenuStripSysTray.Items[i];
                     contextMenuStripSysTray.Items.RemoveAt(i);
+                    if (entry.Image != null) entry.Image.Dispose();
+                    entry.Dispose();
                     --i;
                 }
             }
@@ -1003,7 +1013,8 @@ namespace MW3
                 }
                 else
                 {
-                    // Cancel returns with the wait cursor still set.
+                    // Cancel returns with the default cursor.
+                    SetMouseCursor(this, Cursors.Default);
                     return;
                 }
             }
