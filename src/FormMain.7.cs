@@ -306,11 +306,10 @@ namespace MW3
                             {
                                 if (s.Name == "Message Length")
                                 {
-                                    // The length is read from the triggering entry's byte and not
-                                    // from the entry named "Message Length". The framing only
-                                    // works when the trigger is that entry.
-                                    val = data[str.Byte];
-                                    valLenByte = str.Byte;
+                                    // The length is read from the entry named "Message Length",
+                                    // whichever string entry changed.
+                                    val = data[s.Byte];
+                                    valLenByte = s.Byte;
                                 }
                                 else if (s.Name == "Message Start")
                                     valStart = s.Value;
@@ -548,16 +547,15 @@ namespace MW3
             }
             else
             {
-                // A negative min, max or val leaves that property unchanged. Value is set before
-                // Minimum and Maximum, so it must already fit the old range or the assignment
-                // throws.
+                // A negative min, max or val leaves that property unchanged. Value is set after
+                // Minimum and Maximum, so it is checked against the new range.
                 toolStripProgressBar1.Visible = visible;
-                if (val >= 0)
-                    toolStripProgressBar1.Value = val;
                 if (min >= 0)
                     toolStripProgressBar1.Minimum = min;
                 if (max >= 0)
                     toolStripProgressBar1.Maximum = max;
+                if (val >= 0)
+                    toolStripProgressBar1.Value = val;
             }
         }
 
@@ -757,6 +755,12 @@ namespace MW3
                     previoustring.Text = xkd.DeviceName + " | " + xkd.DeviceModeDisplay;
                 if (!CheckSysTrayForItem(previoustring.Name))
                     contextMenuStripSysTray.Items.Insert(menuIndex + 1, previoustring);
+                else
+                {
+                    // The keypad has its entry already: this one and its picture go.
+                    previoustring.Image.Dispose();
+                    previoustring.Dispose();
+                }
 
                 Item item = new Item(xkd.DeviceName, xkd.PID, xkd.UID, xkd.DevID, xkd.DeviceModeDisplay);
                 if(!DevList.Contains(item))
@@ -793,7 +797,11 @@ namespace MW3
                 // not skipped.
                 if (contextMenuStripSysTray.Items[i].Name.StartsWith("XKDevice") || contextMenuStripSysTray.Items[i].Name == TXT_NODEVICE)
                 {
+                    // The entry and its picture (the placeholder has none) go with it.
+                    ToolStripItem entry = contextMenuStripSysTray.Items[i];
                     contextMenuStripSysTray.Items.RemoveAt(i);
+                    if (entry.Image != null) entry.Image.Dispose();
+                    entry.Dispose();
                     --i;
                 }
             }
@@ -1005,7 +1013,8 @@ namespace MW3
                 }
                 else
                 {
-                    // Cancel returns with the wait cursor still set.
+                    // Cancel returns with the default cursor.
+                    SetMouseCursor(this, Cursors.Default);
                     return;
                 }
             }

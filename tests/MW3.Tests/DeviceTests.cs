@@ -69,6 +69,25 @@ namespace MW3.Tests
             Assert.Equal(ButtonState.Down, key3.BS);
             report(pad.UID, 0);
             Assert.Equal(ButtonState.Up, key3.BS);
+
+            // A text message: its length in byte 4, then the text up to the stop value 13. A second
+            // one of the same length changes only text bytes.
+            HandlersTests.PowerScript script = new HandlersTests.PowerScript();
+            Interfaces.IScript own = pad.ScriptInterface;
+            pad.ScriptInterface = script;
+            pad.XKControl.XKString.AddRange(new[] { new XKString { Name = "Message Length", Byte = 4 }, new XKString { Name = "Message Stop", Value = 13 } }
+                .Concat(new byte[] { 5, 6, 7 }.Select(b => new XKString { Name = "Text", Byte = b, CID = 5000 })));
+            Func<string, string> message = text =>
+            {
+                TestForm.Form.HandlePIEHidData(new byte[] { 0, (byte)pad.UID, 0, 0, 3 }.Concat(System.Text.Encoding.ASCII.GetBytes(text)).Concat(new byte[30]).ToArray(), Interface(pad), 0);
+                for (int i = 0; i < 50 && script.Text != text; i++) Thread.Sleep(100);
+                return script.Text;
+            };
+            string[] told = { message("AB\r"), message("CD\r") };
+            pad.XKControl.XKString.Clear();
+            pad.ScriptInterface = own;
+            report(pad.UID, 0);
+            Assert.Equal(new[] { "AB\r", "CD\r" }, told);
         }
 
         [Fact]
@@ -80,6 +99,21 @@ namespace MW3.Tests
             TestForm.On(f => TestForm.Call(f, "SetUnitID", args));
             Assert.Equal(7, pad.UID);
             Assert.Equal(7, TestForm.Call(TestForm.Form, "GetUnitID", pad));
+
+            // Another keypad has ID 7 and a script has 8: No takes 8 for the script, Cancel keeps it.
+            XKDevice other = new XKDevice { PID = 1089, UID = 7, DevID = pad.DevID };
+            string script = System.IO.Path.Combine(FormMain.PATH_MYSCRIPTS, "Script_1089_8.mw3"), told = null;
+            System.IO.File.WriteAllText(script, "");
+            TestForm.On(f =>
+            {
+                FormMain.XKdevices.Add(other);
+                ControlLibTests.ClickLater("button2", b => ControlLibTests.ClickLater("button2", box => told = box.Controls.OfType<Label>().First().Text));
+                TestForm.Call(f, "SetUnitID", args);
+                FormMain.XKdevices.Remove(other);
+            });
+            System.IO.File.Delete(script);
+            Assert.Contains("identical Unit ID: 7", told);
+            Assert.Equal(new object[] { 8, 8, false }, new object[] { pad.UID, TestForm.Call(TestForm.Form, "GetUnitID", pad), TestForm.Get<bool>(TestForm.Form, "ignoreMe") });
         }
 
         [Fact]
@@ -109,6 +143,8 @@ namespace MW3.Tests
             new byte[] { 0x03, 0xE9, 1, 0, 2, 0x04, 0x05 }.CopyTo(page, 0);
             TestForm.Call(f, "UpdateMemoryPage", sw.PID, sw.UID, sw.DevID, 0, page);
             TestForm.Call(f, "GetMemoryLegacy", sw.PID, sw.UID, sw.DevID, STATUS_BAR.DONT_USE);
+            // The status bar's progress takes a range wider than its last one, as a larger memory gives.
+            Assert.Equal(150, TestForm.On(form => { TestForm.Call(form, "SetProgressBar", 0, 200, 150, false); return TestForm.Get<ToolStripProgressBar>(form, "toolStripProgressBar1").Value; }));
             TestForm.Call(f, "PDFilter", sw);
             var table = TestForm.Get<SortedDictionary<int, SortedDictionary<string, SortedDictionary<ControlLib.KeyState, string>>>>(f, "HWMACROS_Dev");
             Assert.Equal("04 05 ", table[1001]["Layer_1"][ControlLib.KeyState.Press]);
