@@ -21,9 +21,9 @@ namespace MW3
     public partial class FormMain : Form, PIEDataHandler, PIEErrorHandler, Interfaces.MW3
     {
         /// <summary>
-        /// Removes the offline-mode device and its script files unless the user cancels or an
-        /// assignment is refused. Returns false only in those two cases, so the caller should keep
-        /// the script open.
+        /// Removes the offline-mode device and its script files unless the user cancels (the box or
+        /// the save) or nothing is assigned. Returns false only in those cases, so the caller
+        /// should keep the script open.
         /// </summary>
         private bool RemoveOfflineDevices(Item SelectedItm)
         {
@@ -75,6 +75,7 @@ namespace MW3
                                     _oFormScript.ScriptBuild(device.PID, device.UID, device.DevID, device.ScriptSource);
                                     if (GUIDisplay) SimulateDevSelect(device.PID, device.UID, device.DevID);
                                 }
+                                else return false;
                             }
                             else
                             {
@@ -86,6 +87,7 @@ namespace MW3
                                 if (mismatchResult.Equals("2")) return false;
                             }
                         }
+                        else return false;
                     }
                     else if (result.Equals("2"))
                     {
@@ -101,6 +103,7 @@ namespace MW3
                                 writer.Write(offlineDevice.ScriptSource);
                             }
                         }
+                        else return false;
                     }
                     else if (result.Equals("4"))
                     {
@@ -128,6 +131,7 @@ namespace MW3
                                 writer.Write(offlineDevice.ScriptSource);
                             }
                         }
+                        else return false;
                     }
                     else if (result.Equals("4")) return false;
                 }

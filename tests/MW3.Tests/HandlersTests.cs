@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -31,6 +33,41 @@ namespace MW3.Tests
             });
             Assert.Equal("' saved script", File.ReadAllText(path, Encoding.Unicode));
             Assert.True(File.Exists(backup) && File.Exists(copy));
+        }
+
+        /// <summary>
+        /// Clicks the buttons with these texts in turn, each on the modal window shown then.
+        /// </summary>
+        static void ClickLater(params string[] texts)
+        {
+            int next = 0;
+            Func<Control, IEnumerable<Control>> all = null;
+            all = c => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x)));
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var b = Application.OpenForms.Cast<Form>().Where(w => w.Visible && w.Modal).SelectMany(all).OfType<System.Windows.Forms.Button>().FirstOrDefault(x => x.Text == texts[next]);
+                if (b == null) return;
+                if (++next == texts.Length) timer.Dispose();
+                b.PerformClick();
+            };
+            timer.Start();
+        }
+
+        [Fact]
+        public void AnOfflineScriptIsKeptUntilItIsAssignedSavedOrDiscarded()
+        {
+            string path = Path.Combine(FormMain.PATH_MYSCRIPTS, "Offline_1089_5.mw3");
+            Func<string[], bool> close = buttons => On(f => { ClickLater(buttons); return (bool)Call(f, "RemoveOfflineDevices", (object)null); });
+            int[] shown = On(f => new[] { f.IM.actDevPID, f.IM.actDevUID, f.IM.actDevID });
+            On(f => Call(f, "InitializeDevice_Offline", 1089, 5, "' offline script"));
+            // Assign with no keypad picked in the list, and Save As left in its dialog.
+            Assert.False(close(new[] { "Assign" }));
+            Assert.False(close(new[] { "Save As", "Cancel" }));
+            Assert.True(File.Exists(path));
+            Assert.True(close(new[] { "Discard" }));
+            Assert.False(File.Exists(path));
+            On(f => { f.IM.actDevPID = shown[0]; f.IM.actDevUID = shown[1]; f.IM.actDevID = shown[2]; });
         }
 
         [Fact]
