@@ -361,7 +361,7 @@ namespace MW3
 
                                     // The script window and GUI are closed because the device
                                     // reconnects in a new mode.
-                                    if (_oFormScript != null && _oFormScript.Visible) _oFormScript.Close();   //close script window for convert, leave mode mode open
+                                    if (_oFormScript != null && _oFormScript.Visible) Invoke(new MethodInvoker(_oFormScript.Close));   //close script window for convert, leave mode mode open
                                     if (GUIDisplay) FormGUIDestroy();
 
                                     Thread.Sleep(10);
@@ -370,7 +370,7 @@ namespace MW3
                                     progMode = ProgrammingMode.Off;
                                     try
                                     {
-                                        _oFormScript.Close();   //close script window for convert, leave mode mode open
+                                        Invoke(new MethodInvoker(_oFormScript.Close));   //close script window for convert, leave mode mode open
                                     }
                                     catch (Exception ex)
                                     {

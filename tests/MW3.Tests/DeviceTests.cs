@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -119,6 +120,41 @@ namespace MW3.Tests
             for (int i = 0; i < 50 && !TestForm.On(form => FormMain.XKdevices.Any(d => d.PID == 1091 && d.DevID >= 0)); i++) Thread.Sleep(100);
             Assert.Equal(FormMain.DeviceMode.Hardware, Keypad(1091).DeviceMode);
             Assert.Null(f.NewConvertedDevice);
+        }
+
+        [Fact]
+        public void AHardwareKeypadPickedFromTheTrayClosesTheScriptWindowOnItsOwnThread()
+        {
+            FormMain f = TestForm.Form;
+            Form script = TestForm.Get<Form>(f, "_oFormScript");
+            typeof(FormMain).GetField("HWMACROS_Dev", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(f, null);
+            // As the framework does under a debugger: a window touched from another thread throws.
+            Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                TestForm.On(form =>
+                {
+                    script.Show();
+                    ToolStripItem item = TestForm.Get<ContextMenuStrip>(form, "contextMenuStripSysTray").Items.Cast<ToolStripItem>().First(i => i.Text == "Keypad 4M | HW Mode");
+                    form.BeginInvoke(new Action(() => TestForm.Call(form, "SelectDevice_taskbar", item, EventArgs.Empty)));
+                });
+                // OK to "Device in Hardware Mode!", then the read on the worker thread.
+                System.Windows.Forms.Button ok = null;
+                for (int i = 0; i < 50 && (ok = TestForm.On(form => Application.OpenForms.Cast<Form>().Where(w => w.Text == "Device in Hardware Mode!")
+                    .SelectMany(w => w.Controls.OfType<System.Windows.Forms.Button>()).FirstOrDefault(b => b.Text == "OK"))) == null; i++) Thread.Sleep(100);
+                TestForm.On(form => ok.PerformClick());
+                for (int i = 0; i < 100 && TestForm.On(form => TestForm.Get<object>(form, "HWMACROS_Dev")) == null; i++) Thread.Sleep(100);
+            }
+            finally
+            {
+                Control.CheckForIllegalCrossThreadCalls = false;
+            }
+            Assert.Equal(1092, f.LastConvertedDevice.PID);
+            Assert.False(TestForm.On(form => script.Visible));
+            f.NewConvertedDevice = f.LastConvertedDevice;
+            TestForm.Call(f, "FConvertHW_scr_getactivelayer");
+            f.NewConvertedDevice = null;
+            for (int i = 0; i < 50 && !TestForm.On(form => FormMain.XKdevices.Any(d => d.PID == 1091 && d.DevID >= 0)); i++) Thread.Sleep(100);
         }
     }
 }
