@@ -247,9 +247,9 @@ namespace MW3
                                         // "5_2_backup*.mw3".
                                         string devExt = LastConvertedDevice.PID.ToString() + "_" + LastConvertedDevice.UID.ToString() + "_";
                                         string[] files = Directory.GetFiles(scriptPath, devExt + "backup*.mw3");
-                                        try
+                                        foreach (string file in files)
                                         {
-                                            foreach (string file in files)
+                                            try
                                             {
                                                 //delete entire file name
                                                 string str = file;
@@ -284,7 +284,7 @@ namespace MW3
                                                 int sec = Convert.ToInt16(str2_m.Substring(4, 2));
                                                 DateTime newfiletime = new DateTime(year, month, day, hour, minute, sec);
                                                 TimeSpan ts = DateTime.Now.Subtract(newfiletime);
-                                                int minutes = Convert.ToInt16(ts.TotalMinutes);
+                                                int minutes = Convert.ToInt32(ts.TotalMinutes);
                                                 //check for auto backup
                                                 if ((file.EndsWith("backup.mw3") && minutes < 1440) || (file.EndsWith("backup_auto.mw3") && minutes < 60))
                                                 {
@@ -329,7 +329,19 @@ namespace MW3
                                                             }
                                                         }
                                                         else
+                                                        {
                                                             backupFile = Encoding.Unicode.GetString(Encryption.Encrypt(tmp));
+                                                            // Any other image is written whole, page p from
+                                                            // byte p * 0x80 on.
+                                                            for (int p = 0; p < tmp.Length / 0x80; p++)
+                                                            {
+                                                                for (int i = 0; i < 0x80; i++)
+                                                                {
+                                                                    newpage[i] = tmp[i + p * 0x80];
+                                                                }
+                                                                UpdateMemoryPage(LastConvertedDevice.PID, LastConvertedDevice.UID, LastConvertedDevice.DevID, p, newpage);
+                                                            }
+                                                        }
                                                     }
                                                     // A restored backup is deleted, so it is applied
                                                     // only once.
@@ -340,10 +352,15 @@ namespace MW3
                                                     File.Delete(file);
                                                 }
                                             }
-
-                                            byte[] backupdata = Encoding.Unicode.GetBytes(backupFile);
+                                            // A file that cannot be read is logged and left; the others
+                                            // are still restored or cleaned up.
+                                            catch (Exception ex)
+                                            {
+                                                ErrorLog.ErrorRoutine(ErrLogType, ex, true);
+                                            }
                                         }
-                                        catch { }
+
+                                        byte[] backupdata = Encoding.Unicode.GetBytes(backupFile);
                                     }
 
                                     // The device list is refreshed after the device is back in
