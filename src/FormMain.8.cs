@@ -721,7 +721,7 @@ namespace MW3
                         }
                         else if ((mods & 0x08) == 0x08)
                         {
-                            readable.Append("LAlt");
+                            readable.Append("LWin");
                             if (writeable == null)
                             {
                                 writeable = new StringBuilder();
@@ -789,7 +789,7 @@ namespace MW3
                         }
                         else if ((mods & 0x80) == 0x80)
                         {
-                            readable.Append("RAlt");
+                            readable.Append("RWin");
                             if (writeable == null)
                             {
                                 writeable = new StringBuilder();
