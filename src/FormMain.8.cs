@@ -21,9 +21,9 @@ namespace MW3
     public partial class FormMain : Form, PIEDataHandler, PIEErrorHandler, Interfaces.MW3
     {
         /// <summary>
-        /// Removes the offline-mode device and its script files unless the user cancels or an
-        /// assignment is refused. Returns false only in those two cases, so the caller should keep
-        /// the script open.
+        /// Removes the offline-mode device and its script files unless the user cancels (the box or
+        /// the save) or nothing is assigned. Returns false only in those cases, so the caller
+        /// should keep the script open.
         /// </summary>
         private bool RemoveOfflineDevices(Item SelectedItm)
         {
@@ -75,6 +75,7 @@ namespace MW3
                                     _oFormScript.ScriptBuild(device.PID, device.UID, device.DevID, device.ScriptSource);
                                     if (GUIDisplay) SimulateDevSelect(device.PID, device.UID, device.DevID);
                                 }
+                                else return false;
                             }
                             else
                             {
@@ -86,6 +87,7 @@ namespace MW3
                                 if (mismatchResult.Equals("2")) return false;
                             }
                         }
+                        else return false;
                     }
                     else if (result.Equals("2"))
                     {
@@ -101,6 +103,7 @@ namespace MW3
                                 writer.Write(offlineDevice.ScriptSource);
                             }
                         }
+                        else return false;
                     }
                     else if (result.Equals("4"))
                     {
@@ -128,6 +131,7 @@ namespace MW3
                                 writer.Write(offlineDevice.ScriptSource);
                             }
                         }
+                        else return false;
                     }
                     else if (result.Equals("4")) return false;
                 }
@@ -243,9 +247,9 @@ namespace MW3
                                         // "5_2_backup*.mw3".
                                         string devExt = LastConvertedDevice.PID.ToString() + "_" + LastConvertedDevice.UID.ToString() + "_";
                                         string[] files = Directory.GetFiles(scriptPath, devExt + "backup*.mw3");
-                                        try
+                                        foreach (string file in files)
                                         {
-                                            foreach (string file in files)
+                                            try
                                             {
                                                 //delete entire file name
                                                 string str = file;
@@ -280,7 +284,7 @@ namespace MW3
                                                 int sec = Convert.ToInt16(str2_m.Substring(4, 2));
                                                 DateTime newfiletime = new DateTime(year, month, day, hour, minute, sec);
                                                 TimeSpan ts = DateTime.Now.Subtract(newfiletime);
-                                                int minutes = Convert.ToInt16(ts.TotalMinutes);
+                                                int minutes = Convert.ToInt32(ts.TotalMinutes);
                                                 //check for auto backup
                                                 if ((file.EndsWith("backup.mw3") && minutes < 1440) || (file.EndsWith("backup_auto.mw3") && minutes < 60))
                                                 {
@@ -325,7 +329,19 @@ namespace MW3
                                                             }
                                                         }
                                                         else
+                                                        {
                                                             backupFile = Encoding.Unicode.GetString(Encryption.Encrypt(tmp));
+                                                            // Any other image is written whole, page p from
+                                                            // byte p * 0x80 on.
+                                                            for (int p = 0; p < tmp.Length / 0x80; p++)
+                                                            {
+                                                                for (int i = 0; i < 0x80; i++)
+                                                                {
+                                                                    newpage[i] = tmp[i + p * 0x80];
+                                                                }
+                                                                UpdateMemoryPage(LastConvertedDevice.PID, LastConvertedDevice.UID, LastConvertedDevice.DevID, p, newpage);
+                                                            }
+                                                        }
                                                     }
                                                     // A restored backup is deleted, so it is applied
                                                     // only once.
@@ -336,10 +352,15 @@ namespace MW3
                                                     File.Delete(file);
                                                 }
                                             }
-
-                                            byte[] backupdata = Encoding.Unicode.GetBytes(backupFile);
+                                            // A file that cannot be read is logged and left; the others
+                                            // are still restored or cleaned up.
+                                            catch (Exception ex)
+                                            {
+                                                ErrorLog.ErrorRoutine(ErrLogType, ex, true);
+                                            }
                                         }
-                                        catch { }
+
+                                        byte[] backupdata = Encoding.Unicode.GetBytes(backupFile);
                                     }
 
                                     // The device list is refreshed after the device is back in
@@ -357,7 +378,7 @@ namespace MW3
 
                                     // The script window and GUI are closed because the device
                                     // reconnects in a new mode.
-                                    if (_oFormScript != null && _oFormScript.Visible) _oFormScript.Close();   //close script window for convert, leave mode mode open
+                                    if (_oFormScript != null && _oFormScript.Visible) Invoke(new MethodInvoker(_oFormScript.Close));   //close script window for convert, leave mode mode open
                                     if (GUIDisplay) FormGUIDestroy();
 
                                     Thread.Sleep(10);
@@ -366,7 +387,7 @@ namespace MW3
                                     progMode = ProgrammingMode.Off;
                                     try
                                     {
-                                        _oFormScript.Close();   //close script window for convert, leave mode mode open
+                                        Invoke(new MethodInvoker(_oFormScript.Close));   //close script window for convert, leave mode mode open
                                     }
                                     catch (Exception ex)
                                     {
@@ -700,7 +721,7 @@ namespace MW3
                         }
                         else if ((mods & 0x08) == 0x08)
                         {
-                            readable.Append("LAlt");
+                            readable.Append("LWin");
                             if (writeable == null)
                             {
                                 writeable = new StringBuilder();
@@ -768,7 +789,7 @@ namespace MW3
                         }
                         else if ((mods & 0x80) == 0x80)
                         {
-                            readable.Append("RAlt");
+                            readable.Append("RWin");
                             if (writeable == null)
                             {
                                 writeable = new StringBuilder();
