@@ -490,7 +490,7 @@ namespace MW3
                         unitid = Convert.ToInt16(menudata[3]);
                         IM.actDevUID = unitid;
                         IMFull.actDevUID = unitid;
-                        comboBoxSelectValue(comboBoxDevices, devicename + IM.actDevID + unitid);
+                        comboBoxSelectValue(comboBoxDevices, devicename + IM.actDevID + "_" + unitid);
                     }
                 }
                 else

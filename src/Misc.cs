@@ -59,9 +59,9 @@ namespace MW3
             this.DevID = devID;
             this.PID = pid;
             this.DevModeDisplay = DevModeDisp;
-            // Value joins name, device ID and unit ID with no separator, e.g. "Pad" with 3 and 12
-            // gives "Pad312", so distinct pairs can yield the same text ("Pad" 31 and 2 too).
-            this.value = name + devID + uid;
+            // Value joins name, device ID and unit ID, the two IDs apart, e.g. "Pad" with 3 and 12
+            // gives "Pad3_12", so distinct pairs ("Pad" 31 and 2: "Pad31_2") never share a text.
+            this.value = name + devID + "_" + uid;
 
             // Device ID -1 means not connected: with a unit ID it shows as Offline, with unit ID
             // -1 too it shows as Virtual. If no branch matches, such as an empty name with a
