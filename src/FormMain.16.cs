@@ -684,6 +684,10 @@ namespace MW3
                                         scst = "";
                                     }
                                 }
+                                // A function read back from the script has no scriplet; its
+                                // lines are the hardware calls themselves.
+                                else
+                                    HWMacroToHex(code2, ref scst);
                             }
                         }
                     }

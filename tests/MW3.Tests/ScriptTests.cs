@@ -81,6 +81,11 @@ namespace MW3.Tests
             string key2 = saved.Substring(saved.IndexOf("Case 1002"), saved.IndexOf("[/MWTAG9]") - saved.IndexOf("Case 1002"));
             Assert.Single(Regex.Matches(key2, "HWTAG1"));
             Assert.Contains("48:1,48:0", key2);
+
+            // A function's hardware line read back from the script, as the macro panel makes it,
+            // is kept when the key is saved again.
+            Save(xkd, "Button2", new MacroLine { Display = "insertDelay[100]", Details = "HW.insertDelay(100)" }, GUIMode.Hardware);
+            Assert.Contains("\t\t\t\t'HW.insertDelay(100)\r\n", File.ReadAllText(xkd.ScriptPath));
         }
 
         [Fact]
