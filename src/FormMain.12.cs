@@ -341,10 +341,10 @@ namespace MW3
                             StayDown += "FC 02 BA 40 ";
                     }
 
-                    // StayDown is declared once outside the loop and appended after each
-                    // recognised command. Every caller here passes a single-line list, so each
-                    // call contributes only that line's bytes.
+                    // StayDown is declared once outside the loop, appended after each
+                    // recognised command and emptied, so each line adds only its own bytes.
                     HWMacroLine += StayDown;
+                    StayDown = "";
 
                 }
 

@@ -86,6 +86,11 @@ namespace MW3.Tests
             // is kept when the key is saved again.
             Save(xkd, "Button2", new MacroLine { Display = "insertDelay[100]", Details = "HW.insertDelay(100)" }, GUIMode.Hardware);
             Assert.Contains("\t\t\t\t'HW.insertDelay(100)\r\n", File.ReadAllText(xkd.ScriptPath));
+            // A function of two hardware lines (press, release) gives each line's bytes once.
+            Scriplet click = TestForm.On(f => (Scriplet)TestForm.Call(f, "LookupScriplet", (object)new[] { "Mouse Left Click", "" }));
+            Save(xkd, "Button2", new MacroLine { Display = "Mouse Left Click", Scriplet = click }, GUIMode.Hardware);
+            Assert.Equal(2, Regex.Matches(File.ReadAllText(xkd.ScriptPath), "'HW.sendMouseClick").Count);
+
         }
 
         [Fact]
