@@ -598,13 +598,14 @@ namespace MW3
                                 Hex = ""
                             };
 
-                            // The embedded script is split on CRLF only and parsed with the same
-                            // layer, down and up rules as the first HWMacroToHex overload.
+                            // The embedded script is split on the line end AddHWMacro joined it
+                            // with and parsed with the same layer, down and up rules as the first
+                            // HWMacroToHex overload.
                             // macro.Hex collects all four parts in order: Layer_1 down, Layer_1
                             // up, Layer_2 down, Layer_2 up.
                             if (!string.IsNullOrEmpty(macrosstep[0][1]))
                             {
-                                List<string> orderOfExec = new List<string>(Regex.Split(macrosstep[0][1], "\r\n"));
+                                List<string> orderOfExec = new List<string>(Regex.Split(macrosstep[0][1], Environment.NewLine));
 
                                 int ordofex_IL_1_begin = -1;
                                 int ordofex_IL_2_begin = -1;
@@ -855,7 +856,7 @@ namespace MW3
 
                             if (!string.IsNullOrEmpty(macrosstep[0][1]))
                             {
-                                List<string> orderOfExec = new List<string>(Regex.Split(macrosstep[0][1], "\r\n"));
+                                List<string> orderOfExec = new List<string>(Regex.Split(macrosstep[0][1], Environment.NewLine));
 
                                 int ordofex_IL_1_begin = -1;
                                 int ordofex_IL_2_begin = -1;

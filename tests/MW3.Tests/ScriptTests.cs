@@ -91,6 +91,11 @@ namespace MW3.Tests
             Save(xkd, "Button2", new MacroLine { Display = "Mouse Left Click", Scriplet = click }, GUIMode.Hardware);
             Assert.Equal(2, Regex.Matches(File.ReadAllText(xkd.ScriptPath), "'HW.sendMouseClick").Count);
 
+            // A whole-key hardware block, as a save writes it, is read back with its bytes.
+            string whole = "'<Whole>\t[HWTAG4]\r\n'Layer_1\t[HWTAG1]\r\n'Press\t[HWTAG2]\r\n'HW.insertDelay(100)\r\n'</Whole>\t[/HWTAG4]\r\n";
+            xkd.ScriptSource = Regex.Replace(xkd.ScriptSource, @"(Case 1001 '\w+\r\n)(.*\r\n){3}", "$1" + whole);
+            var hex = TestForm.On(f => { TestForm.Call(f, "LoadMacros_HW_Script", xkd); return TestForm.Get<SortedDictionary<int, SortedDictionary<string, SortedDictionary<KeyState, string>>>>(f, "HWMACROS_Scr"); });
+            Assert.Equal("FD 0A", hex[1001]["Layer_1"][KeyState.Press]);
         }
 
         [Fact]
