@@ -27,12 +27,13 @@ namespace MW3.Tests
         }
 
         /// <summary>
-        /// A keypad with keys 1001 and 1002 whose script FormMain makes from the embedded template.
+        /// A keypad with keys 1001 and 1002 whose script FormMain makes from the embedded template;
+        /// its device folder is new and empty, as GetScript searches it and its subfolders first.
         /// </summary>
         private static XKDevice Keypad(int pid)
         {
             FormMain form = TestForm.Form;
-            XKDevice xkd = new XKDevice { PID = pid, UID = 7, DevID = -1, DeviceName = "Test Pad", DeviceFolderPath = Path.GetTempPath() };
+            XKDevice xkd = new XKDevice { PID = pid, UID = 7, DevID = -1, DeviceName = "Test Pad", DeviceFolderPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName };
             xkd.XKControl.XKbutton.Add(new XKButton { CID = 1001, Name = "Button1" });
             xkd.XKControl.XKbutton.Add(new XKButton { CID = 1002, Name = "Button2" });
             File.Delete(Path.Combine(FormMain.PATH_MYSCRIPTS, "Script_" + pid + "_7.mw3"));
