@@ -306,8 +306,8 @@ namespace MW3
         }
 
         /// <summary>
-        /// Any exception from the mode change or from the dialog is swallowed, so the caller gets
-        /// no sign of failure.
+        /// An exception from the mode change or from the dialog is written to the error log; the
+        /// caller finds the device not converted.
         /// </summary>
         private void SetDevMode(XKDevice xkd, DeviceMode dmode, List<string> messages, bool read)
         {
@@ -316,8 +316,9 @@ namespace MW3
                 SetDevMode(xkd, dmode);
                 StartProgressBar(this, xkd, messages, read);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ErrorLog.ErrorRoutine(ErrLogType, ex, true);
             }
         }
 

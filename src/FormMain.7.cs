@@ -668,9 +668,11 @@ namespace MW3
                 }
                 else if (IM.actDevPID == -1 && IM.actDevID == -1 && IM.actDevUID == -1)
                 {
-                    if (XKdevices != null && XKdevices.Count() > 0)
+                    // The first connected device: one kept offline (its script listens) has no tray entry.
+                    XKDevice first = XKdevices == null ? null : XKdevices.Find(d => d.DevID >= 0);
+                    if (first != null)
                     {
-                        SimulateDevSelect(XKdevices[0].PID, XKdevices[0].UID, XKdevices[0].DevID);
+                        SimulateDevSelect(first.PID, first.UID, first.DevID);
                     }
                 }
 
@@ -1071,7 +1073,8 @@ namespace MW3
                             thread.Name = "ReadDeviceThread for DevID:" + temp_xkd.DevID + " PID:" + temp_xkd.PID;
                             // Starts once this pick is done: under Mono, FormUnhide below remakes the
                             // window's handle, and the read's Invoke calls would find none meanwhile.
-                            BeginInvoke(new MethodInvoker(thread.Start));
+                            // Posted to the thread's context, as a pick at start comes before any handle.
+                            SynchronizationContext.Current.Post(delegate { thread.Start(); }, null);
                         }
 
 
