@@ -668,7 +668,8 @@ namespace MW3
                 }
                 else if (IM.actDevPID == -1 && IM.actDevID == -1 && IM.actDevUID == -1)
                 {
-                    // The first connected device: one kept offline (its script listens) has no tray entry.
+                    // The first connected device: SimulateDevSelect looks for a connected one, and a
+                    // device kept offline (its script listens) is none.
                     XKDevice first = XKdevices == null ? null : XKdevices.Find(d => d.DevID >= 0);
                     if (first != null)
                     {
