@@ -645,11 +645,6 @@ namespace MW3
             }
         }
 
-        /// <summary>
-        /// The file that a file path remembered for deletion at the next start is kept in.
-        /// </summary>
-        private static readonly string PATH_TODELETE = Path.Combine(LOCALAPPDATADIR, "PathToDelete.txt");
-
         private string GetPathToDelete()
         {
             return File.Exists(PATH_TODELETE) ? File.ReadAllText(PATH_TODELETE).Trim() : "";

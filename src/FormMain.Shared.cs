@@ -32,6 +32,10 @@ namespace MW3
         public static readonly string ERRORLOG = Path.Combine(LOCALAPPDATADIR, "ErrorLog.txt");
         public static readonly string PATH_MYSCRIPTS = Path.Combine(LOCALAPPDATADIR, "Scripts");
         public static readonly string PATH_BACKUP = Path.Combine(PATH_MYSCRIPTS, "Backup");
+        /// <summary>
+        /// The file that a file path remembered for deletion at the next start is kept in.
+        /// </summary>
+        private static readonly string PATH_TODELETE = Path.Combine(LOCALAPPDATADIR, "PathToDelete.txt");
         public const string TXT_NODEVICE = "No Device";
         /// <summary>
         /// "0" logs nothing, "1" writes the log file, "2" the event log (see ErrorLog.ErrorRoutine).
@@ -60,7 +64,7 @@ namespace MW3
 
         #region Function parameter controls
         // Name prefixes of the controls made for a function's parameters. SCRPLT_TXTINPUT must stay
-        // nine characters long (FormMain.19.cs cuts the parameter name after it).
+        // nine characters long (PassParamstoRecorded cuts the parameter name after it).
         private const string SCRPLT_TXTINPUT = "txtInput_";
         private const string SCRPLT_PARAM_NAME = "lblParam_";
         private const string SCRPLT_PARAM_UNIT = "lblUnit_";

@@ -16,7 +16,7 @@ namespace MW3
     /// Starting a keypad (connected or opened from a script file) and the hardware-mode memory work.
     /// A keypad's memory is read and written in pages of MEMORY_PAGE bytes with the ReadMemory and
     /// WriteMemory requests of its description, 16 bytes a report. It holds the table of the
-    /// hardware macros (the hex FormMain.12 makes of the script): one record per key, layer and
+    /// hardware macros (the hex HWMacroToHex makes of the script): one record per key, layer and
     /// state (CID high, CID low, layer number, 0 press or 1 release, length, the macro bytes), and
     /// 0xFF where the next record would start.
     /// </summary>
@@ -389,7 +389,7 @@ namespace MW3
 
         /// <summary>
         /// Puts the memory macros of one key in place of its hardware section in the script lines,
-        /// laid out as a saved hardware macro is (FormMain.16).
+        /// laid out as a saved hardware macro is (ConstructScript).
         /// </summary>
         private void ReplaceHWSection(XKDevice xkd, List<string> lines, int cid)
         {
