@@ -4,7 +4,6 @@ using PIEHid32Net;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Gec = System.Globalization.CultureInfo;
 
 namespace MW3
 {

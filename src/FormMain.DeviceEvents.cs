@@ -18,8 +18,6 @@ using Interfaces;
 using MW3;
 using System.Text.RegularExpressions;
 
-using XKey = MW3.FormMain;
-
 namespace MW3
 {
     public partial class FormMain : Form, PIEDataHandler, PIEErrorHandler, Interfaces.MW3
@@ -76,7 +74,7 @@ namespace MW3
 
             try
             {
-                Int64 utc = 0;
+                Int64 timestamp = 0;
                 InputReport rType = InputReport.None;
 
                 // Keyed by byte index. Each value lists the bit positions that flipped in that
@@ -125,11 +123,11 @@ namespace MW3
                     {
                         for (int j = 0; j < device.Ammo.TimeStampData.BytesInOrder.Count(); j++)
                         {
-                            utc += (Int64)(Math.Pow((double)256, (double)j) * data[device.Ammo.TimeStampData.BytesInOrder[j]]);
+                            timestamp += (Int64)(Math.Pow((double)256, (double)j) * data[device.Ammo.TimeStampData.BytesInOrder[j]]);
                         }
                     }
                     else
-                        utc += Environment.TickCount;
+                        timestamp += Environment.TickCount;
 
                     //Detect Button Press
                     foreach (XKButton button in device.XKControl.XKbutton)
@@ -152,7 +150,7 @@ namespace MW3
                                             // share one macro. The macro is fired from the group's
                                             // "-mNm-" button.
                                             if (button.MultiKey == String.Empty)
-                                                XKeyHit(device, button.CID, false, utc);
+                                                XKeyHit(device, button.CID, false, timestamp);
                                             else if (Regex.IsMatch(button.MultiKey, "-m[0-9]+-") || Regex.IsMatch(button.MultiKey, "-m[0-9]+m-"))
                                             {
                                                 // N is every digit in the tag concatenated. For
@@ -179,7 +177,7 @@ namespace MW3
                                                 // member. The exception that follows is caught and
                                                 // logged by the outer handler.
                                                 if (send)
-                                                    XKeyHit(device, sendButton.CID, false, utc);
+                                                    XKeyHit(device, sendButton.CID, false, timestamp);
 
                                             }
                                         }
@@ -199,7 +197,7 @@ namespace MW3
                                         if (rType == InputReport.GeneralData)
                                         {
                                             if (button.MultiKey == String.Empty)
-                                                XKeyHit(device, button.CID, true, utc);
+                                                XKeyHit(device, button.CID, true, timestamp);
                                             else if (Regex.IsMatch(button.MultiKey, "-m[0-9]+-") || Regex.IsMatch(button.MultiKey, "-m[0-9]+m-"))
                                             {
                                                 int index = Convert.ToInt16(ExtractNumbers(button.MultiKey));
@@ -220,7 +218,7 @@ namespace MW3
 
                                                 }
                                                 if (!send)
-                                                    XKeyHit(device, sendButton.CID, true, utc);
+                                                    XKeyHit(device, sendButton.CID, true, timestamp);
                                             }
                                         }
                                         else if (rType == InputReport.DeviceState)
@@ -258,7 +256,7 @@ namespace MW3
                                     if (a.CID == analog.CID)
                                         a.Value = ByteArrayToIntArray(bytes.ToArray());
                                 }
-                                XKeyAnalog(device, analog.CID, bytes.ToArray(), utc);
+                                XKeyAnalog(device, analog.CID, bytes.ToArray(), timestamp);
                                 // Removes the byte so later entries of the same multi-byte analog
                                 // do not report again. Other bytes of the same CID can still
                                 // trigger a duplicate report when they change too.
@@ -268,7 +266,7 @@ namespace MW3
                             {
                                 bytes.Add(data[analog.Byte]);
                                 analog.Value = ByteArrayToIntArray(bytes.ToArray());
-                                XKeyAnalog(device, analog.CID, bytes.ToArray(), utc);
+                                XKeyAnalog(device, analog.CID, bytes.ToArray(), timestamp);
                                 changeL.Remove(analog.Byte);
                             }
                         }
@@ -283,7 +281,7 @@ namespace MW3
                             bytes = new List<byte>();
                             bytes.Add(data[scroller.Byte]);
                             scroller.Value = data[scroller.Byte];
-                            XKeyAnalog(device, scroller.CID, bytes.ToArray(), utc);
+                            XKeyAnalog(device, scroller.CID, bytes.ToArray(), timestamp);
                         }
                     }
 
@@ -334,7 +332,7 @@ namespace MW3
 
                             if (fullmessage)
                             {
-                                XKeyString(device, stringcid, bytes.ToArray(), utc);
+                                XKeyString(device, stringcid, bytes.ToArray(), timestamp);
                                 // Only the first changed string entry is handled per report,
                                 // whether or not the message was complete.
                                 break;
@@ -374,12 +372,10 @@ namespace MW3
         /// </summary>
         private void UpdateControlStateforGUI(string keyname, bool state)
         {
-            ButtonData bd;
             if (IM.ImageDataList != null)
             {
-                foreach (var item in IM.ImageDataList)
+                foreach (ButtonData bd in IM.ImageDataList)
                 {
-                    bd = item;
                     if (bd.Name == keyname)
                     {
                         if (state)
@@ -398,9 +394,8 @@ namespace MW3
 
             if (IMFull.ImageDataList != null)
             {
-                foreach (var item in IMFull.ImageDataList)
+                foreach (ButtonData bd in IMFull.ImageDataList)
                 {
-                    bd = item;
                     if (bd.Name == keyname)
                     {
                         if (state)
@@ -459,9 +454,9 @@ namespace MW3
         {
             if (dgw.InvokeRequired)
             {
-                DisposeDGWDelegate Stuff =
+                DisposeDGWDelegate d =
                   new DisposeDGWDelegate(DisposeDGW);
-                this.Invoke(Stuff);
+                this.Invoke(d);
             }
             else
             {
@@ -478,9 +473,9 @@ namespace MW3
             if (InvisibleMode) return;
             if (this.InvokeRequired)
             {
-                FormUnHideDelegate Stuff =
+                FormUnHideDelegate d =
                   new FormUnHideDelegate(FormUnhide);
-                this.Invoke(Stuff);
+                this.Invoke(d);
             }
             else
             {
@@ -563,9 +558,9 @@ namespace MW3
         {
             if (this.InvokeRequired)
             {
-                SetStripBarTextCallback Stuff =
+                SetStripBarTextCallback d =
                   new SetStripBarTextCallback(SetToolStrip);
-                this.Invoke(Stuff, new object[] { toolStripLabel, text, tooltiptext });
+                this.Invoke(d, new object[] { toolStripLabel, text, tooltiptext });
             }
             else
             {
@@ -732,37 +727,37 @@ namespace MW3
             if (xkd == null)
             {
                 int menuIndex = contextMenuStripSysTray.Items.IndexOf(toolStripSeparator1);
-                ToolStripMenuItem previoustring = new System.Windows.Forms.ToolStripMenuItem();
-                previoustring.Name = TXT_NODEVICE;
-                previoustring.Text = TXT_NODEVICE;
-                previoustring.Tag = -1;
-                previoustring.Click += new System.EventHandler(this.SelectDevice_taskbar);
+                ToolStripMenuItem menuItem = new System.Windows.Forms.ToolStripMenuItem();
+                menuItem.Name = TXT_NODEVICE;
+                menuItem.Text = TXT_NODEVICE;
+                menuItem.Tag = -1;
+                menuItem.Click += new System.EventHandler(this.SelectDevice_taskbar);
                 // New entries go right after toolStripSeparator1, so the last added item appears
                 // first.
-                contextMenuStripSysTray.Items.Insert(menuIndex + 1, previoustring);
+                contextMenuStripSysTray.Items.Insert(menuIndex + 1, menuItem);
                 DevList.Add(new Item("", -1, -1, -1, ""));
             }
             else if (xkd != null && xkd.DevID > -1 && xkd.PID > 0 && !String.IsNullOrEmpty(xkd.DeviceName))
             {
 
                 int menuIndex = contextMenuStripSysTray.Items.IndexOf(toolStripSeparator1);
-                ToolStripMenuItem previoustring = new ToolStripMenuItem();
-                previoustring.Name = "XKDevice" + "|" + xkd.DeviceName + "|" + xkd.PID + "|" + xkd.UID + "|" + xkd.DevID + "|" + xkd.DeviceMode;
-                previoustring.Tag = (int)xkd.DevID;
-                previoustring.Click += new System.EventHandler(this.SelectDevice_taskbar);
+                ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                menuItem.Name = "XKDevice" + "|" + xkd.DeviceName + "|" + xkd.PID + "|" + xkd.UID + "|" + xkd.DevID + "|" + xkd.DeviceMode;
+                menuItem.Tag = xkd.DevID;
+                menuItem.Click += new System.EventHandler(this.SelectDevice_taskbar);
                 string devtype = LookupDeviceImage(xkd.DeviceFolderPath);
-                previoustring.Image = Image.FromFile(ValidateImagePath(xkd.DeviceFolderPath, devtype));
+                menuItem.Image = Image.FromFile(ValidateImagePath(xkd.DeviceFolderPath, devtype));
                 if (xkd.UID > -1)
-                    previoustring.Text = xkd.DeviceName + " | " + xkd.DeviceModeDisplay + " | " + "ID: " + xkd.UID;
+                    menuItem.Text = xkd.DeviceName + " | " + xkd.DeviceModeDisplay + " | " + "ID: " + xkd.UID;
                 else if (xkd.UID == -1)
-                    previoustring.Text = xkd.DeviceName + " | " + xkd.DeviceModeDisplay;
-                if (!CheckSysTrayForItem(previoustring.Name))
-                    contextMenuStripSysTray.Items.Insert(menuIndex + 1, previoustring);
+                    menuItem.Text = xkd.DeviceName + " | " + xkd.DeviceModeDisplay;
+                if (!CheckSysTrayForItem(menuItem.Name))
+                    contextMenuStripSysTray.Items.Insert(menuIndex + 1, menuItem);
                 else
                 {
                     // The keypad has its entry already: this one and its picture go.
-                    previoustring.Image.Dispose();
-                    previoustring.Dispose();
+                    menuItem.Image.Dispose();
+                    menuItem.Dispose();
                 }
 
                 Item item = new Item(xkd.DeviceName, xkd.PID, xkd.UID, xkd.DevID, xkd.DeviceModeDisplay);
@@ -785,10 +780,10 @@ namespace MW3
 
         private void ResetSelectedDev()
         {
-            XKey.selecteDevID = -1;
-            XKey.selecteDevPID = -1;
-            XKey.selecteDevUID = -1;
-            XKey.selecteDevName = "";
+            FormMain.selecteDevID = -1;
+            FormMain.selecteDevPID = -1;
+            FormMain.selecteDevUID = -1;
+            FormMain.selecteDevName = "";
         }
 
         private void ClearDeviceNames()
@@ -861,12 +856,10 @@ namespace MW3
                         {
                             int rev = comboBoxDevices.SelectedIndex;
 
-                            ThreadStart ts;
-                            ts = FConvertHW_scr_getactivelayer;
 
                             List<string> messages = new List<string>();
                             messages.Add("Converting device back to 'hardware mode'.");
-                            ProgA p = new ProgA(messages, ts, null);
+                            ProgA p = new ProgA(messages, FConvertHW_scr_getactivelayer, null);
                             Thread t = new Thread(p.Prog);
                             t.Start();
                             // Join blocks the UI thread until the conversion finishes. The
@@ -898,26 +891,23 @@ namespace MW3
             dataTable.Columns.Add("State", typeof(string));
             dataTable.Columns.Add("Macro", typeof(string));
 
-            ButtonData.Macro m;
             foreach (ButtonData bd in IM.ImageDataList)
             {
                 if (bd.CID >= 1000 && bd.CID < 2000)
                 {
                     if (bd.MacroLibSW != null)
                     {
-                        foreach (ButtonData.Macro ms in bd.MacroLibSW)
+                        foreach (ButtonData.Macro m in bd.MacroLibSW)
                         {
-                            m = (ButtonData.Macro)ms;
                             if (m.MacroName != null)
                             {
                                 foreach (string name in m.MacroName)
                                 {
-                                    string buttonname = name;
                                     string btname = bd.Name;
                                     string layer = m.Layer;
                                     string app = m.App;
                                     string state = m.MacroState.ToString();
-                                    string macroname = buttonname;
+                                    string macroname = name;
                                     dataTable.Rows.Add(btname, layer, app, state, macroname);
                                 }
                             }                            
@@ -926,19 +916,17 @@ namespace MW3
 
                     if (bd.MacroLibHW_scr != null)
                     {
-                        foreach (ButtonData.Macro ms in bd.MacroLibHW_scr)
+                        foreach (ButtonData.Macro m in bd.MacroLibHW_scr)
                         {
-                            m = (ButtonData.Macro)ms;
                             if (m.MacroName != null)
                             {
                                 foreach (string name in m.MacroName)
                                 {
-                                    string buttonname = name;
                                     string btname = bd.Name;
                                     string layer = "<" + m.Layer + ">";
                                     string app = "<Hardware>";
                                     string state = m.MacroState.ToString();
-                                    string macroname = buttonname;
+                                    string macroname = name;
                                     dataTable.Rows.Add(btname, layer, app, state, macroname);
                                 }
                             }
@@ -1004,9 +992,9 @@ namespace MW3
 
                     ThreadStart ts_tw = null;
                     if (LastConvertedDevice.Type == 1)
-                        ts_tw = FConvertScr_gettoolwares_AL;
+                        ts_tw = FConvertScr_getHWmacros_AL;
                     else if (LastConvertedDevice.Type == 2)
-                        ts_tw = FConvertSw_gettoolwares_AL;
+                        ts_tw = FConvertSw_getHWmacros_AL;
 
                     if (ts_tw != null)
                     {
@@ -1047,7 +1035,7 @@ namespace MW3
                     selecteDevPID = itm.Pid;
                 }
 
-                if (itm.Display != XKey.TXT_NODEVICE && itm.Display != "")
+                if (itm.Display != FormMain.TXT_NODEVICE && itm.Display != "")
                 {
 
                     XKDevice temp_xkd = GetXKDevice(itm.Pid, itm.UnitID, connected);
@@ -1067,10 +1055,7 @@ namespace MW3
 
                         if (temp_xkd.Type == 2) //MW2
                         {
-                            ThreadStart tsrd;
-                            tsrd = FSwReadDevice;
-
-                            Thread thread = new Thread(tsrd);
+                            Thread thread = new Thread(FSwReadDevice);
                             thread.Name = "ReadDeviceThread for DevID:" + temp_xkd.DevID + " PID:" + temp_xkd.PID;
                             // Starts once this pick is done: under Mono, FormUnhide below remakes the
                             // window's handle, and the read's Invoke calls would find none meanwhile.
@@ -1079,11 +1064,9 @@ namespace MW3
                         }
 
 
-                        ThreadStart ts_tw;
-                        ts_tw = FScr_gettoolwares_AL;
 
                         List<string> messages = new List<string>();
-                        ProgA progress = new ProgA(messages, ts_tw, null);
+                        ProgA progress = new ProgA(messages, FScr_getHWmacros_AL, null);
                         new Thread(progress.Prog).Start();
                         LoadMacros_SW(temp_xkd);
                         SetToolbar_EditMenu(false);

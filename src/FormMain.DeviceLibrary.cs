@@ -529,7 +529,7 @@ namespace MW3
                     // elsewhere, and the match is case-sensitive.
                     var xkImages = from c in xmlData.Elements("XKImages").Elements("XKImage") where (string)c.Attribute("name") == "device" select c;
                     foreach (var img in xkImages) {
-                        devImage = (string)img.LastAttribute.Value;
+                        devImage = img.LastAttribute.Value;
                     }
                 }
             } else {
@@ -595,8 +595,7 @@ namespace MW3
         private void BlinkDisplay(XKDevice xkd) {
 
             byte[] writeDataBuff = new byte[PIEdevices[xkd.DevID].WriteLength];                        //init output buffer
-            byte beepoptions = 0;
-            SortedList<byte, byte> OutputBytes = LookupOutputReport(xkd, null, 0, beepoptions, OutputReport.BlinkDisplay);   //find the output array and associated values of where to update the array
+            SortedList<byte, byte> OutputBytes = LookupOutputReport(xkd, null, 0, 0, OutputReport.BlinkDisplay);   //find the output array and associated values of where to update the array
             foreach (KeyValuePair<byte, byte> outByte in OutputBytes) { writeDataBuff[outByte.Key] = outByte.Value; }                   //update the output array
             int bytesWritten = PIEdevices[xkd.DevID].WriteData(writeDataBuff);                                                               //write the data
         }
@@ -604,8 +603,7 @@ namespace MW3
         private void ResetDevice(XKDevice xkd) {
 
             byte[] writeDataBuff = new byte[PIEdevices[xkd.DevID].WriteLength];                        //init output buffer
-            byte beepoptions = 0;
-            SortedList<byte, byte> OutputBytes = LookupOutputReport(xkd, null, 0, beepoptions, OutputReport.ResetDevice);   //find the output array and associated values of where to update the array
+            SortedList<byte, byte> OutputBytes = LookupOutputReport(xkd, null, 0, 0, OutputReport.ResetDevice);   //find the output array and associated values of where to update the array
             foreach (KeyValuePair<byte, byte> outByte in OutputBytes) { writeDataBuff[outByte.Key] = outByte.Value; }                   //update the output array
             int bytesWritten = PIEdevices[xkd.DevID].WriteData(writeDataBuff);                                                               //write the data
         }

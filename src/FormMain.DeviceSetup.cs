@@ -24,16 +24,14 @@ namespace MW3
 		private void LoadDeviceElements_2(ref XKDevice xkd, Device device)
 		{
 			//// Load Images
-			foreach (XKImage temp in device.images)
+			foreach (XKImage _elem in device.images)
 			{
-				XKImage _elem = temp;
 				// Only the first image in the default or "other" group named "device" is used as
 				// the device picture; any later match is ignored.
 				if ((_elem.groupID == "" || _elem.groupID == "other") && _elem.name == "device")
 				{
                     // The image path is resolved against the device folder before it is stored.
-                    string path = ValidateImagePath2(_elem.path, xkd.DeviceFolderPath);
-                    xkd.DeviceImgPath = path;
+                    xkd.DeviceImgPath = ValidateImagePath2(_elem.path, xkd.DeviceFolderPath);
 					break;
 				}
 			}
@@ -76,9 +74,8 @@ namespace MW3
 				// lowest row. Example: Byte 5, lowest row 3, Bit 2 gives (5 - 3) * 8 + 2 = 18.
 				btn.ScanCode = Convert.ToInt16(((xkb.Byte - _minRow) * 8) + xkb.Bit);
 				SortedDictionary<string, string> imagePaths = new SortedDictionary<string, string>();
-				foreach (XKImage temp1 in device.images)
+				foreach (XKImage _elem in device.images)
 				{
-					XKImage _elem = temp1;
 					// Every image in the control's group is kept under its own name;
 					// SortedDictionary.Add throws if two images in the group share a name.
 					if (_elem.groupID == xkb.Image) //If we have a match of ids, load the image
@@ -105,9 +102,8 @@ namespace MW3
 				analog.Macro = null;
 
 				SortedDictionary<string, string> imagePaths = new SortedDictionary<string, string>();
-				foreach (XKImage temp1 in device.images)
+				foreach (XKImage _elem in device.images)
 				{
-					XKImage _elem = temp1;
 					if (_elem.groupID == temp.Image) //If we have a match of ids, load the image
 					{
                         string path = ValidateImagePath2(_elem.path, xkd.DeviceFolderPath);
@@ -147,9 +143,8 @@ namespace MW3
 				scroller.Macro = null;
 
 				SortedDictionary<string, string> imagePaths = new SortedDictionary<string, string>();
-				foreach (XKImage temp1 in device.images)
+				foreach (XKImage _elem in device.images)
 				{
-					XKImage _elem = temp1;
 					if (_elem.groupID == temp.Image) //If we have a match of ids, load the image
 					{
                         string path = ValidateImagePath2(_elem.path, xkd.DeviceFolderPath);
@@ -196,9 +191,8 @@ namespace MW3
 				led.Coordinates = new List<ushort>(4) { temp.x1, temp.y1, temp.x2, temp.y2 };
 
 				SortedDictionary<string, string> imagePaths = new SortedDictionary<string, string>();
-				foreach (XKImage temp1 in device.images)
+				foreach (XKImage _elem in device.images)
 				{
-					XKImage _elem = temp1;
 					if (_elem.groupID == temp.Image) //If we have a match of ids, load the image
 					{
                         string path = ValidateImagePath2(_elem.path, xkd.DeviceFolderPath);
@@ -235,9 +229,8 @@ namespace MW3
 				digiout.Coordinates = new List<ushort>(4) { temp.x1, temp.y1, temp.x2, temp.y2 };
 
 				SortedDictionary<string, string> imagePaths = new SortedDictionary<string, string>();
-				foreach (XKImage temp1 in device.images)
+				foreach (XKImage _elem in device.images)
 				{
-					XKImage _elem = temp1;
 					if (_elem.groupID == temp.Image) //If we have a match of ids, load the image
 					{
                         string path = ValidateImagePath2(_elem.path, xkd.DeviceFolderPath);
@@ -295,9 +288,8 @@ namespace MW3
 				beeper.Coordinates = new List<ushort>(4) { temp.x1, temp.y1, temp.x2, temp.y2 };
 
 				SortedDictionary<string, string> imagePaths = new SortedDictionary<string, string>();
-				foreach (XKImage temp1 in device.images)
+				foreach (XKImage _elem in device.images)
 				{
-					XKImage _elem = temp1;
 					if (_elem.groupID == temp.Image) //If we have a match of ids, load the image
 					{
                         string path = ValidateImagePath2(_elem.path, xkd.DeviceFolderPath);
@@ -324,9 +316,8 @@ namespace MW3
 			//// Load Backlight
 			if (xkd.Type == 1 || xkd.Type == 0)
 			{
-				foreach (ControlByte temp in device.output.SetBacklight.ControlBytes)
+				foreach (ControlByte b in device.output.SetBacklight.ControlBytes)
 				{
-					ControlByte b = temp;
 					XKBacklight backlight = new XKBacklight();
 					backlight.CID = b.Cid;
 					backlight.LS = LedState.Unknown;
@@ -335,13 +326,12 @@ namespace MW3
 					backlight.Name = b.Name;
 					backlight.Val = b.Value;
 					xkd.XKControl.XKbacklight.Add(backlight);
-				} //// End "foreach (ContorlByte temp in device.output.SetBacklight.ControlBytes)"
+				} //// End "foreach (ControlByte b in device.output.SetBacklight.ControlBytes)"
 			}
 			else if (xkd.Type == 2)
 			{
-				foreach (ControlByte temp in device.output.SetBacklightP3.ControlBytes)
+				foreach (ControlByte b in device.output.SetBacklightP3.ControlBytes)
 				{
-					ControlByte b = temp;
 					XKBacklight backlight = new XKBacklight();
 					backlight.CID = b.Cid;
 					backlight.LS = LedState.Unknown;
@@ -350,7 +340,7 @@ namespace MW3
 					backlight.Name = b.Name;
 					backlight.Val = b.Value;
 					xkd.XKControl.XKbacklight.Add(backlight);
-				} //// End "foreach (ContorlByte temp in device.output.SetBacklightP3.ControlBytes)"
+				} //// End "foreach (ControlByte b in device.output.SetBacklightP3.ControlBytes)"
 			}
 			//// Load LCD Displays
 			foreach (ControlByte temp in device.output.WriteLCD.ControlBytes)
@@ -362,9 +352,8 @@ namespace MW3
 				lcd.Coordinates = new List<ushort>(4) { temp.x1, temp.y1, temp.x2, temp.y2 };
 
 				SortedDictionary<string, string> imagePaths = new SortedDictionary<string, string>();
-				foreach (XKImage temp1 in device.images)
+				foreach (XKImage _elem in device.images)
 				{
-					XKImage _elem = temp1;
 					if (_elem.groupID == temp.Image) //If we have a match of ids, load the image
 					{
                         string path = ValidateImagePath2(_elem.path, xkd.DeviceFolderPath);
@@ -412,9 +401,8 @@ namespace MW3
 		/// </summary>
 		private void rotateButtonCoordinates()
 		{
-			foreach (ButtonData temp in IM.ImageDataList)
+			foreach (ButtonData _btndata in IM.ImageDataList)
 			{
-				ButtonData _btndata = temp;
 				System.Drawing.Drawing2D.GraphicsPath _path = _btndata.PathData;
 				System.Drawing.Drawing2D.Matrix _matrix = new System.Drawing.Drawing2D.Matrix();
 				// Rotating by 90 degrees about the origin maps (x, y) to (-y, x). Shifting by the
@@ -423,9 +411,8 @@ namespace MW3
 				_matrix.Translate(IM.Width, 0, System.Drawing.Drawing2D.MatrixOrder.Append);
 				_path.Transform(_matrix);
 			}
-			foreach (ButtonData temp in IMFull.ImageDataList)
+			foreach (ButtonData _btndata in IMFull.ImageDataList)
 			{
-				ButtonData _btndata = temp;
 				System.Drawing.Drawing2D.GraphicsPath _path = _btndata.PathData;
 				System.Drawing.Drawing2D.Matrix _matrix = new System.Drawing.Drawing2D.Matrix();
 				_matrix.Rotate(90, System.Drawing.Drawing2D.MatrixOrder.Append);
@@ -924,11 +911,11 @@ namespace MW3
 		/// </summary>
 		private int GetDevIDbyUID(int PID, int UID, bool connected)
 		{
-			int origUID = -1;
+			int unitIDByte = -1;
 			XKDevice xkd = GetXKDevice(PID, UID, connected);
 			if (xkd == null || xkd.DevID == -1) return -1;
 			// This is a byte position in the report, not an ID.
-			origUID = xkd.Ammo.unitIDByte;
+			unitIDByte = xkd.Ammo.unitIDByte;
 			for (int i = 0; i < PIEdevices.Count(); i++)
 			{
 				if (PIEdevices[i].Pid == PID)
@@ -944,7 +931,7 @@ namespace MW3
 						if (j > 500)
 							break;
 					}
-					_unit = _tmpByte[origUID];
+					_unit = _tmpByte[unitIDByte];
 					if (_unit == UID)
 						return i;
 				}

@@ -488,7 +488,7 @@ namespace MW3
         /// Shows the hardware macros of the shown keypad's script (all layers) on its picture. It
         /// runs on a ProgA thread while the window may be made anew (shown, hidden).
         /// </summary>
-        private void FScr_gettoolwares_AL()
+        private void FScr_getHWmacros_AL()
         {
             XKDevice xkd = GetXKDevice(IM.actDevPID, IM.actDevUID, IM.actDevID);
             if (xkd != null && xkd.ScriptSource != null)
@@ -499,7 +499,7 @@ namespace MW3
         /// The device-list pick of a Type 1 keypad in hardware mode: switches it, reads its memory
         /// into its script, and sends it back to hardware mode.
         /// </summary>
-        private void FConvertScr_gettoolwares_AL()
+        private void FConvertScr_getHWmacros_AL()
         {
             ConvertLegacyDev(LastConvertedDevice.PID);
             GetMemoryLegacy(LastConvertedDevice.PID, LastConvertedDevice.UID, LastConvertedDevice.DevID, STATUS_BAR.USE);
@@ -513,7 +513,7 @@ namespace MW3
         /// The device-list pick of a Type 2 keypad in hardware mode: switches it to software mode,
         /// reads its memory into its script and shows it.
         /// </summary>
-        private void FConvertSw_gettoolwares_AL()
+        private void FConvertSw_getHWmacros_AL()
         {
             ConvertFirmwareDev(LastConvertedDevice.PID);
             GetDevices();

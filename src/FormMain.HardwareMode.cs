@@ -245,8 +245,8 @@ namespace MW3
                                     {
                                         // Only backups for this PID/UID pair are considered, e.g.
                                         // "5_2_backup*.mw3".
-                                        string devExt = LastConvertedDevice.PID.ToString() + "_" + LastConvertedDevice.UID.ToString() + "_";
-                                        string[] files = Directory.GetFiles(scriptPath, devExt + "backup*.mw3");
+                                        string devPrefix = LastConvertedDevice.PID.ToString() + "_" + LastConvertedDevice.UID.ToString() + "_";
+                                        string[] files = Directory.GetFiles(scriptPath, devPrefix + "backup*.mw3");
                                         foreach (string file in files)
                                         {
                                             try
@@ -256,7 +256,7 @@ namespace MW3
                                                 // The file name holds an 8-digit yyyyMMdd date and,
                                                 // after "M_" when present, a 6-digit HHmmss time.
                                                 // These give the backup's age.
-                                                int offset = str.IndexOf(devExt) + devExt.Length;
+                                                int offset = str.IndexOf(devPrefix) + devPrefix.Length;
                                                 string str2_m = str.Substring(offset + 13);
                                                 int offset_m = str2_m.IndexOf("M_");
                                                 if (offset_m > 0)
@@ -308,7 +308,7 @@ namespace MW3
                                                     // is still open.
                                                     using (StreamReader reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Delete)))
                                                     {
-                                                        byte[] newpage = new byte[0x80];
+                                                        byte[] newpage = new byte[MEMORY_PAGE];
                                                         string source = reader.ReadToEnd();
                                                         Data tmp = EncodingTools.ToBytes(source);
                                                         // A 0x980-byte image is written as two 0x80-byte
@@ -320,7 +320,7 @@ namespace MW3
                                                             int p = 0;
                                                             for (int j = 0; j < 0x980; j += 0x800)
                                                             {
-                                                                for (int i = 0; i < 0x80; i++)
+                                                                for (int i = 0; i < MEMORY_PAGE; i++)
                                                                 {
                                                                     newpage[i] = tmp[i + j];
                                                                 }
@@ -333,11 +333,11 @@ namespace MW3
                                                             backupFile = Encoding.Unicode.GetString(Encryption.Encrypt(tmp));
                                                             // Any other image is written whole, page p from
                                                             // byte p * 0x80 on.
-                                                            for (int p = 0; p < tmp.Length / 0x80; p++)
+                                                            for (int p = 0; p < tmp.Length / MEMORY_PAGE; p++)
                                                             {
-                                                                for (int i = 0; i < 0x80; i++)
+                                                                for (int i = 0; i < MEMORY_PAGE; i++)
                                                                 {
-                                                                    newpage[i] = tmp[i + p * 0x80];
+                                                                    newpage[i] = tmp[i + p * MEMORY_PAGE];
                                                                 }
                                                                 UpdateMemoryPage(LastConvertedDevice.PID, LastConvertedDevice.UID, LastConvertedDevice.DevID, p, newpage);
                                                             }
@@ -420,10 +420,9 @@ namespace MW3
                                             }
                                             if (!mem)
                                             {
-                                                string backupdir = PATH_MYSCRIPTS;
                                                 // For PID 5 and UID 2 this is "backup_5_2.mw3".
                                                 string backupfilename = "backup_" + LastConvertedDevice.PID.ToString() + "_" + LastConvertedDevice.UID.ToString() + ".mw3";
-                                                backupfilename = Path.Combine(backupdir, backupfilename);
+                                                backupfilename = Path.Combine(PATH_MYSCRIPTS, backupfilename);
                                                 if (File.Exists(backupfilename))
                                                 {
                                                     if (GetMemoryData(backupfilename, false))
@@ -472,8 +471,7 @@ namespace MW3
                             {
                                 // A foreground thread, so the form stays responsive while the
                                 // conversion runs.
-                                Thread _th = new Thread(ExecuteProc);
-                                _th.Start();
+                                new Thread(ExecuteProc).Start();
                             }
 
                         }
@@ -818,7 +816,7 @@ namespace MW3
                     {
                         if (readable == null) readable = new StringBuilder();
 
-                        PIKeyVirtualCodes pc = PISendInput.ScanCodeToVK(Convert.ToInt32(sc));
+                        PIKeyVirtualCodes pc = PISendInput.ScanCodeToVK(sc);
                         string str = string.Empty;
                         string b = KeyboardHelper.CodeToString((int)pc, sc);
                         // A single printable character is used as-is. Whitespace, control

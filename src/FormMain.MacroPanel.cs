@@ -14,8 +14,6 @@ using System.Windows.Forms;
 using ControlLib;
 using Interfaces;
 using Microsoft.VisualBasic;
-using Logic = PIEHid32Net.PIEDevice.Logic;
-using Threading = System.Threading;
 namespace MW3 {
     public partial class FormMain : Form, PIEHid32Net.PIEDataHandler, PIEHid32Net.PIEErrorHandler, Interfaces.MW3 {
 
@@ -293,9 +291,9 @@ namespace MW3 {
         {
             // Looks only at the recorded lines of the current scope; true if any line's scriplet
             // is marked wholekey.
-            foreach (KeyValuePair<string, List<MacroLine>> XKButton in Recorded[scope])
+            foreach (KeyValuePair<string, List<MacroLine>> kvp in Recorded[scope])
             {
-                foreach (MacroLine m in XKButton.Value)
+                foreach (MacroLine m in kvp.Value)
                 {
                     if (m.Scriplet != null && m.Scriplet.wholekey) return true;
                 }
@@ -305,9 +303,9 @@ namespace MW3 {
 
         private bool CheckForChangedMacro()
         {
-            foreach (KeyValuePair<string, List<MacroLine>> XKButton in Recorded[scope])
+            foreach (KeyValuePair<string, List<MacroLine>> kvp in Recorded[scope])
             {
-                foreach (MacroLine m in XKButton.Value)
+                foreach (MacroLine m in kvp.Value)
                 {
                     // True if any recorded line in the current scope is edited; the result chooses
                     // between save and cancel when switching keys.
@@ -368,13 +366,13 @@ namespace MW3 {
                             // The short pause runs on the UI thread between closing the old key
                             // and reopening the new one; the recursion relies on the cancel or
                             // save handler having cleared programming, or it would loop.
-                            Threading.Thread.Sleep(50);
+                            Thread.Sleep(50);
                             SetMacroPanel(pid, uid, devID, keyName, layer, app);
                         }
                         else
                         {
                             BtnSave_Click(null, null);
-                            Threading.Thread.Sleep(50);
+                            Thread.Sleep(50);
                             SetMacroPanel(pid, uid, devID, keyName, layer, app);
                         }
                     }
@@ -465,10 +463,9 @@ namespace MW3 {
 
         public void InitializeTextBox()
         {
-            string[] lastLine = textBox_press.Lines;
             // Lines is empty for an empty box, giving index -1, so the selection step is skipped
             // and only the last-key state is reset.
-            int index = lastLine.Count() - 1;
+            int index = textBox_press.Lines.Count() - 1;
 
             if (index >= 0)
             {

@@ -296,7 +296,7 @@ namespace MW3
             else if (r == OutputReport.EnableDisableReader)
             {
                 // enable or disable full time, Option defined banking byte
-                byte hostong = 0;
+                byte optionValue = 0;
                 byte option = 0;
                 string s = null;
                 // Any state other than 1 is taken as Disable.
@@ -313,12 +313,12 @@ namespace MW3
                             if (b.Name == "Option")
                                 option = (byte)b.Byte;
                             if (b.Name == s)
-                                hostong = (byte)b.Value;
+                                optionValue = (byte)b.Value;
 
                         }
                     }
                 }
-                reportArray.Add(option, hostong);
+                reportArray.Add(option, optionValue);
             }
             else if (r == OutputReport.ControlBeep)
             {

@@ -72,7 +72,7 @@ namespace MW3
         public Color FormBackColor = Color.FromArgb(254, 207, 254);
         public Color ControlBackColor = Color.FromArgb(255, 255, 196);
         private Font FontDef_tb = new Font("Arial", 8.25F);
-        private Font FontDef_rtb = new Font((String)"Arial", 8.25F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
+        private Font FontDef_rtb = new Font("Arial", 8.25F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
         private RtfColor blueTxt = RtfColor.Blue;
         private RtfColor redTxt = RtfColor.Red;
         private RtfColor greenTxt = RtfColor.DarkGreen;
@@ -176,7 +176,7 @@ namespace MW3
             Microsoft.Win32.SystemEvents.PowerModeChanged += new Microsoft.Win32.PowerModeChangedEventHandler(PowerModeChanged);
             Microsoft.Win32.SystemEvents.SessionEnding += new Microsoft.Win32.SessionEndingEventHandler(SessionEnding);
 
-            ((ComboBox)comboBoxDevices).DataSource = DevList;
+            comboBoxDevices.DataSource = DevList;
             
             //clean up any offline scripts that also exist as online scripts (ie online takes precedence)
             CleanUpOfflineScripts();
@@ -269,14 +269,13 @@ namespace MW3
                 // negative PID means no usable foreground process, and the check is skipped.
                 if ((LastActiveWindowTitle != title) && !String.IsNullOrEmpty(title) && PID > 0)
                 {
-                    string titleBar = "";
+                    string processName = "";
 
                     try
                     {
                         using (Process p = Process.GetProcessById(PID))
                         {
-                            string myprocess = p.ProcessName;
-                            titleBar = myprocess;
+                            processName = p.ProcessName;
                         }
                     }
                     catch (Exception ex)
@@ -284,7 +283,7 @@ namespace MW3
                         ErrorLog.ErrorRoutine(FormMain.ErrLogType, ex, true);
                     }
 
-                    if (!String.IsNullOrEmpty(titleBar))
+                    if (!String.IsNullOrEmpty(processName))
                     {
                         // The last title is stored only when the process name was read. If the
                         // lookup throws, the same title is tried again on the next tick instead of
@@ -298,7 +297,7 @@ namespace MW3
                                 // The title goes to scripts in lower case and the process name
                                 // goes as read, so script comparisons against the title must use
                                 // lower case.
-                                xkd.ScriptInterface.ActiveAppChange(title.ToLower(), titleBar);
+                                xkd.ScriptInterface.ActiveAppChange(title.ToLower(), processName);
                             }
                         }
                     }
@@ -349,8 +348,8 @@ namespace MW3
                 if (!Directory.Exists(PATH_APPSETTING)) Directory.CreateDirectory(PATH_APPSETTING);
      
                 //Reading embedded file directly from Ressource
-                Stream ImageStreame_Stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(@"MW3.AppSettingTemplate.xml");
-                using (StreamReader reader = new StreamReader(ImageStreame_Stream, System.Text.Encoding.Unicode))
+                Stream templateStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(@"MW3.AppSettingTemplate.xml");
+                using (StreamReader reader = new StreamReader(templateStream, System.Text.Encoding.Unicode))
                 {
                     ScriptFileWrite(localAppData, false, System.Text.Encoding.Unicode, reader.ReadToEnd(), false);
                     reader.Close();

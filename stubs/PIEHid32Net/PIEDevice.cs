@@ -22,8 +22,6 @@ namespace PIEHid32Net
     /// </summary>
     public class PIEDevice
     {
-        public class Logic { }
-
         public const int NotConnected = 307;
         public const int WrongLength = 402;
 
