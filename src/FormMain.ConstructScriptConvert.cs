@@ -70,7 +70,6 @@ namespace MW3
             {
                 string dev_name = GetDeviceName(PID_d);
                 string path_ = LookupDeviceFolderPath(PID_d);
-                string scriptfile = "Script_" + PID_d.ToString() + "_" + UID_d.ToString() + ".mw3";
 
                 Assembly assembly = Assembly.GetExecutingAssembly();
                 if (Directory.Exists(path_))
@@ -101,7 +100,7 @@ namespace MW3
                     if (files.Count() > 1)
                     {
                         MultiDeviceSelecter selecter = new MultiDeviceSelecter();
-                        templateFileIndex = selecter.ShowMe(this, pid, new List<string>(files), (byte)2);
+                        templateFileIndex = selecter.ShowMe(this, pid, new List<string>(files), 2);
                     }
                     else if (files.Count() == 1)
                         templateFileIndex = 0;
@@ -237,7 +236,7 @@ namespace MW3
                                         // matched.
                                         int appIndex_inLayer = AppExistsForLayer(scriptlines, layerIndex, endLine, l1_kvp.Key.app.ProcessName);
                                         if (appIndex_inLayer > -1)
-                                        {//<--------* A.2.2.1
+                                        {
                                             blockTab = AddTabTo(lines, 6);
                                             insertlines = blockTab;
 
@@ -266,7 +265,7 @@ namespace MW3
                                             }
                                         }
                                         else
-                                        {//<--------*A.2.2.2
+                                        {
                                             int startIndex = -1;
                                             bool appExists = false;
                                             AppInsertIndex_inLayer(scriptlines, layerIndex, endLine, ref startIndex, ref appExists);
@@ -355,7 +354,7 @@ namespace MW3
                                         }
                                     }
                                     else
-                                    {//<--------* A.2.2.3
+                                    {
                                         // The layer exists and the scope has no app, so the code
                                         // goes straight into the layer's press or release part at
                                         // tab depth 5.
@@ -375,7 +374,7 @@ namespace MW3
                                     }
                                 }
                                 else
-                                {//<--------* A.2.1
+                                {
                                     bool layerExists = false;
                                     int startIndex = -1;
                                     // LayerInsertIndex gives the insert position and reports
@@ -387,7 +386,7 @@ namespace MW3
                                     // in front of its Else.
                                     List<string> insertMacroBlock = GetExistingMacroBlock_Lyr(scriptlines, startLine, endLine);
                                     if (l1_kvp.Key.app.ProcessName != "" && l1_kvp.Key.app.ProcessName != scope_def.app.ProcessName)
-                                    {//<--------* A.2.1.1
+                                    {
                                         if (!layerExists)
                                         {
                                             // A new layer check wraps an app check when both
@@ -477,7 +476,7 @@ namespace MW3
                                         }
                                     }
                                     else
-                                    {//<--------* A.2.1.2
+                                    {
                                         if (!layerExists)
                                         {
                                             // A layer with no app scope wraps press and release
@@ -548,14 +547,14 @@ namespace MW3
                                 }
                             }
                             else
-                            {//<--------* A.2.3.0
+                            {
                                 if (l1_kvp.Key.app.ProcessName != "" && l1_kvp.Key.app.ProcessName != scope_def.app.ProcessName)
-                                {//<--------* A.2.3.1
+                                {
                                     // With no layer, the app block is searched across the whole
                                     // key section.
                                     int appIndex_noLayer = AppExistsForCID(scriptlines, startLine, endLine, l1_kvp.Key.app.ProcessName);
                                     if (appIndex_noLayer > -1)
-                                    {//<--------* A.2.3.1.1
+                                    {
                                         blockTab = AddTabTo(lines, 5);
                                         insertlines = blockTab;
 
@@ -571,7 +570,7 @@ namespace MW3
                                         }
                                     }
                                     else
-                                    {//<--------* A.2.3.1.2
+                                    {
                                         bool appExists_nolayer = false;
                                         int startIndex = -1;
                                         // AppInsertIndex_noLayer reports whether any app check
@@ -653,7 +652,7 @@ namespace MW3
                                     // This is the plain case with no layer and no app. The code
                                     // goes into the key's own press or release part.
                                     if (l2_kvp.Key == (KeyState.Press).ToString())
-                                    {//A.2.3.2
+                                    {
                                         int defaultIndex_noLayer = GetIndexForState(scriptlines, startLine, endLine, FormMain.MWTAG11);
                                         // A negative index means the key has no press and release
                                         // skeleton yet. One is created right after the section
@@ -674,7 +673,7 @@ namespace MW3
                                         }
                                     }
                                     else if (l2_kvp.Key == (KeyState.Release).ToString())
-                                    {//A.2.3.4
+                                    {
                                         int defaultIndex_noLayer = GetIndexForState(scriptlines, startLine, endLine, FormMain.MWTAG10_11_);
                                         // With no skeleton yet, the release variant is created
                                         // with the macro placed after the release check.

@@ -769,15 +769,15 @@ namespace MW3
                     // Trimming trailing spaces                  
                     scriptLines[index] = scriptLines[index].TrimEnd(' ');
                     // Removing previous multi-key tag in commented master key line
-                    int oldMasterCID = Convert.ToInt16(match.Value.Substring(match.Value.IndexOf("m") + 1, match.Value.LastIndexOf("m") - match.Value.IndexOf("m") - 1));
+                    int oldMultiKeyNum = Convert.ToInt16(match.Value.Substring(match.Value.IndexOf("m") + 1, match.Value.LastIndexOf("m") - match.Value.IndexOf("m") - 1));
                     for (int i = 0; i < scriptLines.Count(); i++)
                     {
                         // Cuts the rest of the line from the slave tag onward, so any text after
                         // the tag is also dropped.
-                        if (scriptLines[i].Contains("-m" + oldMasterCID + "-"))
+                        if (scriptLines[i].Contains("-m" + oldMultiKeyNum + "-"))
                         {
                             // remove tag "-mm-"
-                            int tagIndex = scriptLines[i].IndexOf("-m" + oldMasterCID + "-");
+                            int tagIndex = scriptLines[i].IndexOf("-m" + oldMultiKeyNum + "-");
                             scriptLines[i] = scriptLines[i].Remove(tagIndex);
                             // trim unnecessary trailing space
                             scriptLines[i] = scriptLines[i].TrimEnd(' ');
@@ -822,13 +822,13 @@ namespace MW3
                     scriptLines[index] = scriptLines[index].TrimEnd(' ');
                     
                     // Removing previous multi-key tag in commented master key line
-                    int oldMasterCID = Convert.ToInt16(match.Value.Substring(match.Value.IndexOf("m") + 1, match.Value.LastIndexOf("m") - match.Value.IndexOf("m") - 1));
+                    int oldMultiKeyNum = Convert.ToInt16(match.Value.Substring(match.Value.IndexOf("m") + 1, match.Value.LastIndexOf("m") - match.Value.IndexOf("m") - 1));
                     for (int i = 0; i < scriptLines.Count(); i++)
                     {
-                        if (scriptLines[i].Contains("-m" + oldMasterCID + "-"))
+                        if (scriptLines[i].Contains("-m" + oldMultiKeyNum + "-"))
                         {
                             // remove tag "-mm-"
-                            int tagIndex = scriptLines[i].IndexOf("-m" + oldMasterCID + "-");
+                            int tagIndex = scriptLines[i].IndexOf("-m" + oldMultiKeyNum + "-");
                             scriptLines[i] = scriptLines[i].Remove(tagIndex);
                             // trim unnecessary trailing space
                             scriptLines[i] = scriptLines[i].TrimEnd(' ');
@@ -951,14 +951,14 @@ namespace MW3
                     MW3.FormMain.GetXKButtonByCID(xkd, (ushort)CID).MultiKey = "";
 
                     // Removing previous multi-key tag in commented master key line
-                    int oldMasterCID = Convert.ToInt16(match.Value.Substring(match.Value.IndexOf("m") + 1, match.Value.LastIndexOf("m") - match.Value.IndexOf("m") - 1));
+                    int oldMultiKeyNum = Convert.ToInt16(match.Value.Substring(match.Value.IndexOf("m") + 1, match.Value.LastIndexOf("m") - match.Value.IndexOf("m") - 1));
 
                     for (int j = 0; j < scriptLines.Count(); j++)
                     {
-                        if (scriptLines[j].Contains("-m" + oldMasterCID + "-"))
+                        if (scriptLines[j].Contains("-m" + oldMultiKeyNum + "-"))
                         {
                             // remove tag "-mm-"
-                            int tagIndex = scriptLines[j].IndexOf("-m" + oldMasterCID + "-");
+                            int tagIndex = scriptLines[j].IndexOf("-m" + oldMultiKeyNum + "-");
                             scriptLines[j] = scriptLines[j].Remove(tagIndex);
                             // trim unnecessary trailing space
                             scriptLines[j] = scriptLines[j].TrimEnd(' ');
@@ -994,23 +994,23 @@ namespace MW3
             cntr++;
 
             // add multi-key tag to script, default to tagging the lowest CID as master	
-            int j_ = 0, k = 0;
+            int masterIndex = 0, k = 0;
             // The requested master is used only if it is among the selected keys; otherwise the
             // lowest CID becomes the master.
             if (MasterKeyCID > 0 && Array.IndexOf<int>(MultiKeyCIDS, MasterKeyCID) >= 0)
             {
                 k = MasterKeyCID;
-                j_ = scriptLines.FindIndex(0, new stringMatcher("Case " + k).Match);
+                masterIndex = scriptLines.FindIndex(0, new stringMatcher("Case " + k).Match);
             }
             else
             {
                 k = MultiKeyCIDS.Min();
-                j_ = scriptLines.FindIndex(0, new stringMatcher("Case " + k).Match);
+                masterIndex = scriptLines.FindIndex(0, new stringMatcher("Case " + k).Match);
             }
 
             // The tag is appended after a space at the end of the case line; for group 5 the
             // master line gains " -m5m-".
-            scriptLines[j_] = scriptLines[j_] + " -m" + cntr + "m-";
+            scriptLines[masterIndex] = scriptLines[masterIndex] + " -m" + cntr + "m-";
 
             foreach (int CID in MultiKeyCIDS)
             {

@@ -360,10 +360,9 @@ namespace MW3
             HWMACROS_Scr = new SortedDictionary<int, SortedDictionary<string, SortedDictionary<KeyState, string>>>();
 
             // init
-            string sString = xkd.ScriptSource;
             // Only CRLF separates lines. A script with bare LF endings becomes one line, and no
             // sections are found in it.
-            string[] sCodeLines = sString.Split(new string[] { "\r\n" }, StringSplitOptions.None);
+            string[] sCodeLines = xkd.ScriptSource.Split(new string[] { "\r\n" }, StringSplitOptions.None);
             List<string> codeLines = new List<string>(sCodeLines);
 
             // Hardware graphics are cleared once before any key is processed, and each key is
@@ -376,7 +375,7 @@ namespace MW3
 
                 int case_begin = -1;
                 int case_end = -1;
-                int i_hw_KEYIS_up_begin = -1;
+                int i_hw_wholekey_begin = -1;
 
                 int i_hw_IL_begin = -1;
 
@@ -388,7 +387,7 @@ namespace MW3
                 {
                     if (codeLines[i].Contains(HWTAG4))
                     {
-                        i_hw_KEYIS_up_begin = i;
+                        i_hw_wholekey_begin = i;
                         break;
                     }
                 }
@@ -404,14 +403,14 @@ namespace MW3
 
                 // A HWTAG4 line, when present, takes priority over the first HWTAG1 line as the
                 // start of the hardware section.
-                if (i_hw_KEYIS_up_begin > -1)
-                    i_hw_IL_begin = i_hw_KEYIS_up_begin;
+                if (i_hw_wholekey_begin > -1)
+                    i_hw_IL_begin = i_hw_wholekey_begin;
                 // When neither tag is found, the section starts right after the case line. The
                 // case_begin > 0 test keeps a failed lookup (-1) from being treated as a start.
                 if (i_hw_IL_begin == -1 && case_begin > 0)
                 {
-                    if (i_hw_KEYIS_up_begin > 0)
-                        i_hw_IL_begin = i_hw_KEYIS_up_begin + 1;
+                    if (i_hw_wholekey_begin > 0)
+                        i_hw_IL_begin = i_hw_wholekey_begin + 1;
                     else
                         i_hw_IL_begin = case_begin + 1;
                 }
@@ -518,13 +517,13 @@ namespace MW3
                             }
                         }
 
-                        bool s_autoInsertedAlt = false;
+                        bool wholekey = false;
                         // The flag returned here decides the branch. False means ordinary per-step
                         // macros; true means a single execute-on-set macro whose step text is
                         // expanded again as a small script.
-                        List<string[]> macrosstep = AddHWMacro(CiD, hw_macro_hid_i_dn_begin, hw_macro_hid_i_dn_end, i_hw_IL_begin, hw_IL_end, codeLines, ref s_autoInsertedAlt);
+                        List<string[]> macrosstep = AddHWMacro(CiD, hw_macro_hid_i_dn_begin, hw_macro_hid_i_dn_end, i_hw_IL_begin, hw_IL_end, codeLines, ref wholekey);
 
-                        if (macrosstep != null && macrosstep.Count() > 0 && !s_autoInsertedAlt)
+                        if (macrosstep != null && macrosstep.Count() > 0 && !wholekey)
                         {
                             string hw_macro_hid_i_dn = "";
 
@@ -584,7 +583,7 @@ namespace MW3
                             macros.Add(macro);
                             PopulateHWMACROS_Scr(hw_macro_hid_i_dn, CiD, layer, KeyState.Press);
                         }
-                        else if (macrosstep != null && macrosstep.Count() > 0 && s_autoInsertedAlt)
+                        else if (macrosstep != null && macrosstep.Count() > 0 && wholekey)
                         { // execute commands on set 
                             string hw_macro_hid_i_dn;
                             ControlLib.ButtonData.Macro macro = new ControlLib.ButtonData.Macro
@@ -611,7 +610,7 @@ namespace MW3
                                 int ordofex_IL_2_begin = -1;
 
                                 // expand
-                                for (int j = 0; j < Enumerable.Count<string>(orderOfExec); j++)
+                                for (int j = 0; j < orderOfExec.Count(); j++)
                                 {
                                     if (orderOfExec[j].Contains(HWTAG1) && orderOfExec[j].Contains("Layer_1"))
                                         ordofex_IL_1_begin = j;
@@ -784,10 +783,10 @@ namespace MW3
                         }
 
 
-                        bool s_autoInsertedAlt = false;
-                        List<string[]> macrosstep = AddHWMacro(CiD, hw_macro_hid_i_up_begin, hw_macro_hid_i_up_end, i_hw_IL_begin, hw_IL_end, codeLines, ref s_autoInsertedAlt);
+                        bool wholekey = false;
+                        List<string[]> macrosstep = AddHWMacro(CiD, hw_macro_hid_i_up_begin, hw_macro_hid_i_up_end, i_hw_IL_begin, hw_IL_end, codeLines, ref wholekey);
 
-                        if (macrosstep != null && macrosstep.Count() > 0 && !s_autoInsertedAlt)
+                        if (macrosstep != null && macrosstep.Count() > 0 && !wholekey)
                         {
                             string hw_macro_hid_i_up = "";
 
@@ -837,7 +836,7 @@ namespace MW3
                             PopulateHWMACROS_Scr(hw_macro_hid_i_up, CiD, layer, KeyState.Release);
 
                         }
-                        else if (macrosstep != null && macrosstep.Count() > 0 && s_autoInsertedAlt)
+                        else if (macrosstep != null && macrosstep.Count() > 0 && wholekey)
                         { // execute commands on set 
 
                             // Unlike the down branch, Hex is left unset here and the graphics are
@@ -862,7 +861,7 @@ namespace MW3
                                 int ordofex_IL_2_begin = -1;
 
                                 // expand
-                                for (int j = 0; j < Enumerable.Count<string>(orderOfExec); j++)
+                                for (int j = 0; j < orderOfExec.Count(); j++)
                                 {
                                     if (orderOfExec[j].Contains(HWTAG1) && orderOfExec[j].Contains("Layer_1"))
                                         ordofex_IL_1_begin = j;
@@ -1028,8 +1027,7 @@ namespace MW3
             if (xkd == null) return;
 
             // init
-            string sString = xkd.ScriptSource;
-            string[] sCodeLines = sString.Split(new string[] { "\r\n" }, StringSplitOptions.None);
+            string[] sCodeLines = xkd.ScriptSource.Split(new string[] { "\r\n" }, StringSplitOptions.None);
 
             List<string> codeLines = new List<string>(sCodeLines);
 
@@ -1121,7 +1119,7 @@ namespace MW3
                         }
 
                         // Macros whose name list is empty are dropped and not shown.
-                        if (Enumerable.Count(macroname) > 0)
+                        if (macroname.Count() > 0)
                         {
                             ControlLib.ButtonData.Macro macro = new ControlLib.ButtonData.Macro { MacroState = ControlLib.MacroState.Down, Layer = layer, App = mwprog,
                                 MacroName = macroname };
@@ -1174,7 +1172,7 @@ namespace MW3
                             }
                         }
 
-                        if (Enumerable.Count(macroname) > 0)
+                        if (macroname.Count() > 0)
                         {
                             ControlLib.ButtonData.Macro macro = new ControlLib.ButtonData.Macro { MacroState = ControlLib.MacroState.Up, Layer = layer, App = mwprog,
                                 MacroName = macroname };

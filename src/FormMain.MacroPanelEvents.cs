@@ -111,9 +111,9 @@ namespace MW3
             }
             if (path != null && path.Length > 0)
             {
-                DragDropEffects retD3 = DoDragDrop(path, DragDropEffects.All);
+                DragDropEffects dragResult = DoDragDrop(path, DragDropEffects.All);
 
-                if (retD3 == DragDropEffects.All)
+                if (dragResult == DragDropEffects.All)
                 {
                 }
             }
@@ -388,10 +388,10 @@ namespace MW3
             if (tb == null)
                 return;
 
-            string deviceid;
+            string keyState;
             int linecount, startChIndx;
 
-            deviceid = tb.Tag.ToString();
+            keyState = tb.Tag.ToString();
 
 
 
@@ -400,11 +400,11 @@ namespace MW3
 
             // Only act when Recorded has an entry for the current line; an index beyond the list
             // means the line has no macro yet.
-            if (!(Recorded[scope][deviceid].Count() - 1 < linecount))
-                if (Recorded[scope][deviceid][linecount].Display == string.Empty || Recorded[scope][deviceid][linecount].Display == "Text" || Recorded[scope][deviceid][linecount].Display == "Shortcut")
+            if (!(Recorded[scope][keyState].Count() - 1 < linecount))
+                if (Recorded[scope][keyState][linecount].Display == string.Empty || Recorded[scope][keyState][linecount].Display == "Text" || Recorded[scope][keyState][linecount].Display == "Shortcut")
                 {
                     RemoveCurrLineFromTextBox(tb);
-                    Recorded[scope][deviceid].RemoveAt(linecount);
+                    Recorded[scope][keyState].RemoveAt(linecount);
                     UpdateRecMode_All();
                 }
         }
@@ -492,21 +492,20 @@ namespace MW3
             // for each line break.
             strContent = strContent.Replace("\r\n", " | ");
             MWRichTextBox rtb = activeTextBox;
-            string dev_id = rtb.Tag.ToString();
+            string keyState = rtb.Tag.ToString();
             int index = rtb.SelectionStart;
             int linecharidx = rtb.GetFirstCharIndexOfCurrentLine();
             int lineidx = rtb.GetLineFromCharIndex(linecharidx);
             // The display line is only rewritten while the scriplet has no display text of its
             // own; otherwise the typed text is passed on without touching the list line.
-            if (Recorded[scope][dev_id][lineidx].Scriplet.display == "")
+            if (Recorded[scope][keyState][lineidx].Scriplet.display == "")
             {
-                var turquoise = FuntionBG;
                 int charchount = 0;
                 if (rtb.Lines.Count() > 0)
                     charchount = rtb.Lines[lineidx].Length;
                 int stopidx = linecharidx + charchount;
                 rtb.Select(linecharidx, charchount);
-                rtb.InsertTextAsRtf(strContent, f, blackTxt, turquoise);
+                rtb.InsertTextAsRtf(strContent, f, blackTxt, FuntionBG);
             }
 
 
@@ -626,10 +625,9 @@ namespace MW3
                 {
                     if (ctrl.Text != string.Empty)
                     {
-                        // The 9 skips the length of SCRPLT_TXTINPUT's prefix in the control name,
-                        // so the remainder is the parameter key; it only holds while that constant
-                        // is nine characters long.
-                        key = ctrl.Name.Substring(ctrl.Name.IndexOf(SCRPLT_TXTINPUT) + 9);
+                        // The SCRPLT_TXTINPUT prefix of the control name is skipped, so the
+                        // remainder is the parameter key.
+                        key = ctrl.Name.Substring(ctrl.Name.IndexOf(SCRPLT_TXTINPUT) + SCRPLT_TXTINPUT.Length);
                         value = ctrl.Text;
                         // Line breaks are stored as the two characters backslash and r so the
                         // value stays on one line once it is quoted below.
@@ -653,7 +651,7 @@ namespace MW3
                     if (selItem is Browser)
                     {
                         Browser item = (Browser)selItem;
-                        key = ctrl.Name.Substring(ctrl.Name.IndexOf(SCRPLT_TXTINPUT) + 9);
+                        key = ctrl.Name.Substring(ctrl.Name.IndexOf(SCRPLT_TXTINPUT) + SCRPLT_TXTINPUT.Length);
                         // Browser paths were already wrapped in double quotes when the list was
                         // built, so they are not quoted again here.
                         value = item.Path;
@@ -751,10 +749,9 @@ namespace MW3
         {
             TrackBar tb = (TrackBar)sender;
             string value = tb.Value.ToString();
-            string tmp = tb.Name;
             foreach (Control ctrl in extendedPanelDetailView.Controls)
             {
-                if (ctrl is TextBox && ctrl.Name == SCRPLT_TXTINPUT + tmp)
+                if (ctrl is TextBox && ctrl.Name == SCRPLT_TXTINPUT + tb.Name)
                 {
                     ctrl.Text = value;
                 }
@@ -772,9 +769,9 @@ namespace MW3
 
         private int RemoveCurrLineFromTextBox(MWRichTextBox tb)
         {
-            string deviceid;
+            string keyState;
             int linecount, startChIndx;
-            deviceid = tb.Tag.ToString();
+            keyState = tb.Tag.ToString();
             linecount = tb.GetLineFromCharIndex(tb.GetFirstCharIndexOfCurrentLine());
             startChIndx = tb.GetFirstCharIndexOfCurrentLine(); //starting character index of the current line
             int charchount = 0;
@@ -805,20 +802,20 @@ namespace MW3
             ignoreAlt = false;
             ignoreWin = false;
             MWRichTextBox tb = activeTextBox;
-            string deviceid = tb.Tag.ToString();
+            string keyState = tb.Tag.ToString();
             /*Erase the current line of text and scriptstr line*/
 
             int linecount = RemoveCurrLineFromTextBox(tb);
 
             // Recorded may hold fewer entries than the text box has lines, so the entry is only
             // removed when one exists at that index.
-            if (!(linecount > Recorded[scope][deviceid].Count() - 1))
+            if (!(linecount > Recorded[scope][keyState].Count() - 1))
             {
-                if (Recorded[scope][deviceid][linecount].Scriplet == null && Recorded[scope][deviceid][linecount].KeyboardCaptured )
+                if (Recorded[scope][keyState][linecount].Scriplet == null && Recorded[scope][keyState][linecount].KeyboardCaptured )
                     HideCleanKeyLog();
                 else
                     CleanUpScripletInputControls(true);
-                Recorded[scope][deviceid].RemoveAt(linecount);
+                Recorded[scope][keyState].RemoveAt(linecount);
             }
             UpdateRecMode_All();
             // Clearing the first line resets the mode selection to the dummy radio button, so none
@@ -941,10 +938,10 @@ namespace MW3
             MWRichTextBox tb = (MWRichTextBox)sender;
             MWRichTextBox tb_open = null;
             int lineidx = tb.GetLineFromCharIndex(tb.GetFirstCharIndexOfCurrentLine());
-            string dev_id = tb.Tag.ToString();
-            if (dev_id == KeyState.Press.ToString())
+            string keyState = tb.Tag.ToString();
+            if (keyState == KeyState.Press.ToString())
                 tb_open = textBox_press;
-            else if (dev_id == KeyState.Release.ToString())
+            else if (keyState == KeyState.Release.ToString())
                 tb_open = textBox_release;
             tb_open.Focus();
             // The caret is only moved when the other box has the same line, placing it at that

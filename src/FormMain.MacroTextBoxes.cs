@@ -17,7 +17,7 @@ namespace MW3
 {
     public partial class FormMain : Form, PIEDataHandler, PIEErrorHandler, Interfaces.MW3
     {
-        #region KeyevenTs
+        #region KeyEvents
         /// <summary>
         /// Handles every key itself while the global hook is off. Backspace and Delete remove a
         /// whole token and its key-log rows, and the arrow keys move one character but never cross
@@ -222,9 +222,9 @@ namespace MW3
             int nCursor = cursorLoc - 1;
             List<string> lEditRows = new List<string>();
             string strProbableKey = string.Empty;
-            List<string> lProbablettt = new List<string>();
-            string strProbablettt = string.Empty;
-            bool modster = false;
+            List<string> lProbableBracketKeys = new List<string>();
+            string strProbableBracketKey = string.Empty;
+            bool singleChar = false;
 
             #region Selections
             if (selection.Length > 1)
@@ -249,19 +249,18 @@ namespace MW3
                     {
                         foreach (string s in srArr)
                         {
-                            string strsadf = s;
-                            lProbablettt.Add(strsadf);
+                            lProbableBracketKeys.Add(s);
                         }
                     }
                     else if (srArr.Count() == 1)
                     {
-                        strProbablettt = srArr[0];
+                        strProbableBracketKey = srArr[0];
                     }
                 }
             }
             else if (selection.Length == 1)
             {
-                modster = true;
+                singleChar = true;
             }
             #endregion
 
@@ -269,8 +268,8 @@ namespace MW3
             bool breaker = false;
             for (int i = 0; i < ListView_KeyLog.Items.Count; i++)
             {
-                string str23j = ListView_KeyLog.Items[i].SubItems[1].Text;
-                string str77g = ListView_KeyLog.Items[i].SubItems[2].Text;
+                string strKey = ListView_KeyLog.Items[i].SubItems[1].Text;
+                string strStroke = ListView_KeyLog.Items[i].SubItems[2].Text;
 
                 #region Modifier List Range Calculator
                 int modGroupListStartIndex = -1;
@@ -278,33 +277,32 @@ namespace MW3
                 // Keyed by key name, so a key that appears twice in one group would make Add
                 // throw. The sorted key order does not affect the built text, because the modifier
                 // prefixes are appended in a fixed order.
-                SortedList<string, int> asdf = new SortedList<string, int>();
+                SortedList<string, int> modGroupKeys = new SortedList<string, int>();
                 bool itismod = false;
                 // A modifier Down row starts a group, which collects every following row up to the
                 // first row that either repeats the modifier's name or is an Up row.
-                if ((str23j.Contains("Ctrl") || str23j.Contains("Shift") || str23j.Contains("Alt")) && str77g == "Down")
+                if ((strKey.Contains("Ctrl") || strKey.Contains("Shift") || strKey.Contains("Alt")) && strStroke == "Down")
                 {
                     for (int cc = i; cc < ListView_KeyLog.Items.Count; cc++)
                     {
-                        if (cc + 1 < ListView_KeyLog.Items.Count && ListView_KeyLog.Items[cc + 1].SubItems[1].Text != str23j && ListView_KeyLog.Items[cc + 1].SubItems[2].Text != "Up")
+                        if (cc + 1 < ListView_KeyLog.Items.Count && ListView_KeyLog.Items[cc + 1].SubItems[1].Text != strKey && ListView_KeyLog.Items[cc + 1].SubItems[2].Text != "Up")
                         {
-                            if ((asdf.Count() < 1))
+                            if ((modGroupKeys.Count() < 1))
                                 modGroupListStartIndex = cc;
-                            asdf.Add(ListView_KeyLog.Items[cc].SubItems[1].Text, cc);
+                            modGroupKeys.Add(ListView_KeyLog.Items[cc].SubItems[1].Text, cc);
                         }
                         else
                         {
-                            asdf.Add(ListView_KeyLog.Items[cc].SubItems[1].Text, cc);
+                            modGroupKeys.Add(ListView_KeyLog.Items[cc].SubItems[1].Text, cc);
                             break;
                         }
                     }
                     // A group counts as a modified keystroke only if it holds at least one
                     // non-modifier key. A run of bare modifiers falls through to the plain-key
                     // handling below.
-                    foreach (string s in asdf.Keys)
+                    foreach (string s in modGroupKeys.Keys)
                     {
-                        string strsadf = s;
-                        if (!strsadf.Contains("Ctrl") && !strsadf.Contains("Shift") && !strsadf.Contains("Alt"))
+                        if (!s.Contains("Ctrl") && !s.Contains("Shift") && !s.Contains("Alt"))
                             itismod = true;
                     }
                 }
@@ -312,7 +310,7 @@ namespace MW3
                 // out as one contiguous run. For example, a group of Ctrl and C starting at row 4
                 // spans rows 4 through 7 (4 + 2*2 - 1). A group whose Up rows are missing ends
                 // at the last row.
-                modGroupListEndIndex = Math.Min(modGroupListStartIndex + asdf.Count() * 2 - 1, ListView_KeyLog.Items.Count - 1);
+                modGroupListEndIndex = Math.Min(modGroupListStartIndex + modGroupKeys.Count() * 2 - 1, ListView_KeyLog.Items.Count - 1);
                 #endregion
 
                 if (itismod)
@@ -326,33 +324,32 @@ namespace MW3
                     // "[Ctrl+Shift+A]", so that it can be located in the line and compared with
                     // the deleted selection.
                     sb.Append('[');
-                    if (asdf.ContainsKey("LCtrl") || asdf.ContainsKey("RCtrl"))
+                    if (modGroupKeys.ContainsKey("LCtrl") || modGroupKeys.ContainsKey("RCtrl"))
                         sb.Append("Ctrl+");
-                    if (asdf.ContainsKey("LAlt") || asdf.ContainsKey("RAlt"))
+                    if (modGroupKeys.ContainsKey("LAlt") || modGroupKeys.ContainsKey("RAlt"))
                         sb.Append("Alt+");
-                    if (asdf.ContainsKey("LShift") || asdf.ContainsKey("RShift"))
+                    if (modGroupKeys.ContainsKey("LShift") || modGroupKeys.ContainsKey("RShift"))
                         sb.Append("Shift+");
-                    foreach (string s in asdf.Keys)
+                    foreach (string s in modGroupKeys.Keys)
                     {
-                        string strsadf = s;
-                        if (!strsadf.Contains("Shift") && !strsadf.Contains("Alt") && !strsadf.Contains("Ctrl"))
+                        if (!s.Contains("Shift") && !s.Contains("Alt") && !s.Contains("Ctrl"))
                         {
-                            if (strsadf.Length == 1)
+                            if (s.Length == 1)
                             {
-                                sb.Append(strsadf.ToUpper());
-                                lstKeyBits.Add(strsadf.ToUpper());
+                                sb.Append(s.ToUpper());
+                                lstKeyBits.Add(s.ToUpper());
                             }
-                            else if (strsadf.Length > 1)
+                            else if (s.Length > 1)
                             {
-                                sb.Append(strsadf);
+                                sb.Append(s);
                             }
                         }
                         // Shift adds one and Ctrl or Alt subtracts one. A total of 1 therefore
                         // means the group is Shift plus a single character, which the text shows
                         // as a bare uppercase letter rather than a bracketed token.
-                        if (strsadf.Contains("Shift"))
+                        if (s.Contains("Shift"))
                             shifts++;
-                        else if (strsadf.Contains("Ctrl") || strsadf.Contains("Alt"))
+                        else if (s.Contains("Ctrl") || s.Contains("Alt"))
                             shifts--;
                     }
                     sb.Append(']');
@@ -364,7 +361,6 @@ namespace MW3
                     // token.
                     if (shifts == 1 && lstKeyBits.Count() == 1)
                     {
-                        //modsterize
                         index = line.IndexOf(lstKeyBits[0], pr);
                         // pr advances past each token already matched, so a later occurrence of
                         // the same text in the line is matched to the later key rows, in the same
@@ -404,10 +400,10 @@ namespace MW3
                 else
                 {
                     #region NonModifiedKeyCode
-                    if (str77g == "Down")
+                    if (strStroke == "Down")
                     {
-                        int len = str23j.Length;
-                        int index = line.IndexOf(str23j, pr);
+                        int len = strKey.Length;
+                        int index = line.IndexOf(strKey, pr);
                         if (index != -1)
                         {
                             // A one-character key stands alone in the text. A longer name is
@@ -424,18 +420,18 @@ namespace MW3
                             }
                         }
 
-                        if (modster)
+                        if (singleChar)
                         {
-                            if (nCursor == index && (str23j) == selection)
+                            if (nCursor == index && (strKey) == selection)
                             {
                                 // Removes the Down row together with the first later Up row of the
                                 // same key, so that the press and release stay paired in the log.
                                 lEditRows.Add(ListView_KeyLog.Items[i].Name);
                                 for (int j = i + 1; j < ListView_KeyLog.Items.Count; j++)
                                 {
-                                    string strJ88j = ListView_KeyLog.Items[j].SubItems[1].Text;
-                                    string strJ99j = ListView_KeyLog.Items[j].SubItems[2].Text;
-                                    if (strJ99j == "Up" && strJ88j == str23j)
+                                    string strNextKey = ListView_KeyLog.Items[j].SubItems[1].Text;
+                                    string strNextStroke = ListView_KeyLog.Items[j].SubItems[2].Text;
+                                    if (strNextStroke == "Up" && strNextKey == strKey)
                                     {
                                         lEditRows.Add(ListView_KeyLog.Items[j].Name);
                                         breaker = true;
@@ -446,22 +442,22 @@ namespace MW3
                         }
                         else
                         {
-                            if (strProbablettt != string.Empty)
+                            if (strProbableBracketKey != string.Empty)
                             {
                                 // The token is identified by its end position: the 1-based cursor
                                 // plus the name length equals the 0-based start plus the length
                                 // only when the match begins one column before cursorLoc, that is,
                                 // at nCursor.
-                                if (cursorLoc + strProbablettt.Length == index + len)
+                                if (cursorLoc + strProbableBracketKey.Length == index + len)
                                 {
-                                    if (str23j == strProbablettt)
+                                    if (strKey == strProbableBracketKey)
                                     {
                                         lEditRows.Add(ListView_KeyLog.Items[i].Name);
                                         for (int j = i + 1; j < ListView_KeyLog.Items.Count; j++)
                                         {
-                                            string strJ88j = ListView_KeyLog.Items[j].SubItems[1].Text;
-                                            string strJ99j = ListView_KeyLog.Items[j].SubItems[2].Text;
-                                            if (strJ99j == "Up" && strJ88j == str23j)
+                                            string strNextKey = ListView_KeyLog.Items[j].SubItems[1].Text;
+                                            string strNextStroke = ListView_KeyLog.Items[j].SubItems[2].Text;
+                                            if (strNextStroke == "Up" && strNextKey == strKey)
                                             {
                                                 lEditRows.Add(ListView_KeyLog.Items[j].Name);
                                                 breaker = true;
@@ -475,14 +471,14 @@ namespace MW3
                             {
                                 if (cursorLoc + strProbableKey.Length == index + len)
                                 {
-                                    if (str23j == strProbableKey)
+                                    if (strKey == strProbableKey)
                                     {
                                         lEditRows.Add(ListView_KeyLog.Items[i].Name);
                                         for (int j = i + 1; j < ListView_KeyLog.Items.Count; j++)
                                         {
-                                            string strJ88j = ListView_KeyLog.Items[j].SubItems[1].Text;
-                                            string strJ99j = ListView_KeyLog.Items[j].SubItems[2].Text;
-                                            if (strJ99j == "Up" && strJ88j == str23j)
+                                            string strNextKey = ListView_KeyLog.Items[j].SubItems[1].Text;
+                                            string strNextStroke = ListView_KeyLog.Items[j].SubItems[2].Text;
+                                            if (strNextStroke == "Up" && strNextKey == strKey)
                                             {
                                                 lEditRows.Add(ListView_KeyLog.Items[j].Name);
                                                 breaker = true;

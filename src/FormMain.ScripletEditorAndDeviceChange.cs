@@ -150,8 +150,8 @@ namespace MW3
 
             ControlLib.MWRichTextBox textbox = activeTextBox;
             int startLine = (textbox).GetLineFromCharIndex((textbox).GetFirstCharIndexOfCurrentLine());
-            int textboxSelLength = textbox.SelectionStart;
-            int textBoxSelStarPos = textbox.SelectionLength;
+            int textBoxSelStartPos = textbox.SelectionStart;
+            int textBoxSelLength = textbox.SelectionLength;
             string txtFullDescription = "";
 
             if (OrigParams != null && OrigParams.Count() > 0)
@@ -798,7 +798,7 @@ namespace MW3
                 }
                 if (embCont.control is RadioButton)
                 {
-                    int locXrb = 0, locded = 0;
+                    int locXrb = 0, radioCount = 0;
 
                     // The title label is shown only when the UI form has no controls; otherwise an
                     // empty label keeps the spacing.
@@ -817,12 +817,12 @@ namespace MW3
                     foreach (Control c in extendedPanelDetailView.Controls)
                     {
                         if (c is RadioButton)
-                            locded++;
+                            radioCount++;
                     }
 
                     // Radio names get a running count of existing radio buttons so each one is
                     // distinct; defaultVal must be a numeric 0 or 1 string.
-                    AddRadioButton(false, embCont.name + '_' + locded, embCont.unit, Convert.ToBoolean(Convert.ToInt16(embCont.defaultVal)), locXrb, locX, sizeRadioButton);
+                    AddRadioButton(false, embCont.name + '_' + radioCount, embCont.unit, Convert.ToBoolean(Convert.ToInt16(embCont.defaultVal)), locXrb, locX, sizeRadioButton);
                     locXrb += sizeRadioButton.Width + spaceButton;
 
                     locX += sizeRadioButton.Height + spaceButton;

@@ -29,8 +29,7 @@ namespace MW3
 
         private int getLayerElse(List<string> scriptLines)
         {
-            string regexMatch = MWTAG16;
-            stringMatcher sm = new stringMatcher(regexMatch);
+            stringMatcher sm = new stringMatcher(MWTAG16);
 
             // Returns the index of the last matching line, or -1 when there is none.
             return scriptLines.FindLastIndex(sm.Match);
@@ -38,8 +37,7 @@ namespace MW3
 
         private int getAppElse(List<string> scriptLines)
         {
-            string regexMatch = MWTAG15;
-            stringMatcher sm = new stringMatcher(regexMatch);
+            stringMatcher sm = new stringMatcher(MWTAG15);
 
             return scriptLines.FindLastIndex(sm.Match);
         }
@@ -198,9 +196,8 @@ namespace MW3
             byte[] OutReport = new byte[PIEdevices[xkd.DevID].WriteLength];
 
             //Get current state of digital outputs
-            foreach (XKDigiOut digiout in xkd.XKControl.XKdigiout)
+            foreach (XKDigiOut XKdigiout in xkd.XKControl.XKdigiout)
             {
-                XKDigiOut XKdigiout = (XKDigiOut)digiout;
                 // An Unknown state is treated as Off, so the first report after connecting
                 // switches off every output that has not been set.
                 if (XKdigiout.LS == LedState.Unknown)
@@ -214,9 +211,8 @@ namespace MW3
             }
 
             //Update state of digital output
-            foreach (XKDigiOut digiout in xkd.XKControl.XKdigiout)
+            foreach (XKDigiOut XKdigiout in xkd.XKControl.XKdigiout)
             {
-                XKDigiOut XKdigiout = (XKDigiOut)digiout;
                 if (XKdigiout.CID == CID)
                 {
                     if (state == 1)
@@ -257,9 +253,8 @@ namespace MW3
             byte[] OutReport = new byte[PIEdevices[xkd.DevID].WriteLength];
 
             //Get current LED state
-            foreach (XKLed led in xkd.XKControl.XKled)
+            foreach (XKLed XKled in xkd.XKControl.XKled)
             {
-                XKLed XKled = (XKLed)led;
                 if (XKled.LS == LedState.Unknown)
                 {
                     XKled.LS = LedState.Off;
@@ -271,9 +266,8 @@ namespace MW3
             }
 
             //Update LED state.
-            foreach (XKLed led in xkd.XKControl.XKled)
+            foreach (XKLed XKled in xkd.XKControl.XKled)
             {
-                XKLed XKled = (XKLed)led;
                 if (XKled.CID == CID)
                 {
                     if (state == 1)
@@ -352,9 +346,8 @@ namespace MW3
             byte[] OutReport = new byte[PIEdevices[xkd.DevID].WriteLength];
 
             //Get current state of backlight
-            foreach (XKBacklight backlight in xkd.XKControl.XKbacklight)
+            foreach (XKBacklight XKBacklight in xkd.XKControl.XKbacklight)
             {
-                XKBacklight XKBacklight = (XKBacklight)backlight;
                 // Only backlights whose name contains "Button" are tracked. Any other backlight is
                 // left untouched and never appears in the on-list.
                 if (XKBacklight.Name.Contains("Button"))
@@ -372,9 +365,8 @@ namespace MW3
 
             //Update state of backlight
             {
-                foreach (XKBacklight backlight in xkd.XKControl.XKbacklight)
+                foreach (XKBacklight XKBacklight in xkd.XKControl.XKbacklight)
                 {
-                    XKBacklight XKBacklight = (XKBacklight)backlight;
                     if (XKBacklight.Name.Contains("Button"))
                     {
                         if(CID.Contains(XKBacklight.CID))
@@ -498,8 +490,7 @@ namespace MW3
                     {
                         OutReport[kvp.Key] = kvp.Value;
                     }
-                    int bytesWritten = PIEdevices[xkd.DevID].WriteData(OutReport);
-                    return bytesWritten;
+                    return PIEdevices[xkd.DevID].WriteData(OutReport);
                 }
             }
 
@@ -509,8 +500,7 @@ namespace MW3
                 {
                     OutReport[kvp.Key] = kvp.Value;
                 }
-                int bytesWritten = PIEdevices[xkd.DevID].WriteData(OutReport);
-                return bytesWritten;
+                return PIEdevices[xkd.DevID].WriteData(OutReport);
             }
             return -1;
         }
@@ -722,8 +712,7 @@ namespace MW3
                             {
                                 if (section.methods != null && section.methods.Count() > 0 && (string.IsNullOrEmpty(section.subsection) || string.Compare(section.subsection, key, true) == 0))
                                 {
-                                    string code = section.Code;
-                                    string ScopedCode = code;
+                                    string ScopedCode = section.Code;
                                     foreach (Method method in section.methods)
                                     {
                                         string name = method.name;
@@ -779,12 +768,10 @@ namespace MW3
                                         {
                                             if (paramVals.ContainsKey(parameter.name))
                                             {
-                                                string s = section.Code;
                                                 // This is a plain substring replace, so a parameter
                                                 // name that appears inside another identifier is
                                                 // replaced there too.
-                                                string replaced = s.Replace(parameter.name, paramVals[parameter.name]);
-                                                section.Code = replaced;
+                                                section.Code = section.Code.Replace(parameter.name, paramVals[parameter.name]);
 
                                                 sb.Append(RemoveDoubleQuotes(paramVals[parameter.name]) + ',');
                                             }
@@ -808,8 +795,7 @@ namespace MW3
                             {
                                 if (section.hwmethods != null && section.hwmethods.Count() > 0 && (string.IsNullOrEmpty(section.subsection) || string.Compare(section.subsection, key, true) == 0))
                                 {
-                                    string code = section.HWCode;
-                                    string ScopedCode = code;
+                                    string ScopedCode = section.HWCode;
                                     foreach (Method method in section.hwmethods)
                                     {
                                         string name = method.name;
@@ -857,9 +843,7 @@ namespace MW3
                                         {
                                             if (paramVals.ContainsKey(parameter.name))
                                             {
-                                                string s = section.HWCode;
-                                                string replaced = s.Replace(parameter.name, paramVals[parameter.name]);
-                                                section.HWCode = replaced;
+                                                section.HWCode = section.HWCode.Replace(parameter.name, paramVals[parameter.name]);
 
                                                 sb.Append(RemoveDoubleQuotes(paramVals[parameter.name]) + ',');
                                             }

@@ -36,10 +36,9 @@ namespace MW3
             // Row numbering starts at 1 on every call because the list is rebuilt from scratch.
             m_LogCountKey = 0;
             string raw = details.Replace("\"", "");
-            string filtered = raw.ToString();
             // Trims a trailing comma so the split does not yield a final empty entry. For example,
             // "30:1,30:0," gives two entries.
-            string trimBack = filtered.TrimEnd(new char[] { ',' });
+            string trimBack = raw.TrimEnd(new char[] { ',' });
             string[] keyCodes = trimBack.Split(new char[] { ',' });
             for (int i = 0; i < keyCodes.Count<string>(); i++)
             {
@@ -142,23 +141,23 @@ namespace MW3
                 else if (stringArray[1] == "0")
                     stroke = "Up";
 
-                ListViewItem drawID = new ListViewItem();
+                ListViewItem logItem = new ListViewItem();
                 m_LogCountKey++;
-                drawID.Text = m_LogCountKey.ToString();
-                drawID.Name = m_LogCountKey.ToString();
-                drawID.SubItems.Add(VKDescription);
-                drawID.SubItems.Add(stroke);
-                drawID.SubItems.Add(keyCode);
-                this.ListView_KeyLog.Items.Add(drawID);
+                logItem.Text = m_LogCountKey.ToString();
+                logItem.Name = m_LogCountKey.ToString();
+                logItem.SubItems.Add(VKDescription);
+                logItem.SubItems.Add(stroke);
+                logItem.SubItems.Add(keyCode);
+                this.ListView_KeyLog.Items.Add(logItem);
                 // Keeps the newest row in view while the log fills.
                 this.ListView_KeyLog.EnsureVisible(this.ListView_KeyLog.Items.Count - 1);
                 switch (stroke)
                 {
                     case "Down":
-                        drawID.BackColor = GlobalBackColor;
+                        logItem.BackColor = GlobalBackColor;
                         break;
                     case "Up":
-                        drawID.BackColor = AppBackColor;
+                        logItem.BackColor = AppBackColor;
                         break;
                     default:
                         break;
@@ -194,12 +193,12 @@ namespace MW3
             #endregion
             // Device IDs and the button name are read before the refresh calls below, which run
             // with the edit panel already closed.
-            int vid = IM.actDevPID;
+            int pid = IM.actDevPID;
             int uid = IM.actDevUID;
             int uniqueID = IM.actDevID;
             string currButton = this.currentButton;
             //update button info after edit
-            UpdateButtonData(vid, uid, uniqueID, currButton, false); 
+            UpdateButtonData(pid, uid, uniqueID, currButton, false); 
 
             //update the view
             IM.PaintUpdate();
@@ -222,7 +221,7 @@ namespace MW3
         /// </summary>
         private void BtnSave_Click(object sender, EventArgs e)
         {
-            int vid = IM.actDevPID;
+            int pid = IM.actDevPID;
             int uid = IM.actDevUID;
             int uniqueID = IM.actDevID;
 
@@ -248,7 +247,7 @@ namespace MW3
             panelMacroEditDefaultControls.Visible = false;
 
             //update button info after edit
-            UpdateButtonData(vid, uid, uniqueID, currButton, false);
+            UpdateButtonData(pid, uid, uniqueID, currButton, false);
 
             //get the programmer keyboard graphics from the image map (for the main application instance screen)
             IM.PaintUpdate();
@@ -352,7 +351,7 @@ namespace MW3
                             // ScriptLoad runs last, so the script already has its host reference
                             // when its load handler runs.
                             genericScript.ScriptInterface = (Interfaces.IGeneric)Scripting.FindInterface(results.CompiledAssembly, "IGeneric");
-                            genericScript.ScriptInterface.Initialize((Interfaces.MW3)this);
+                            genericScript.ScriptInterface.Initialize(this);
                             GenericScripts.Add(genericScript);
                             genericScript.ScriptInterface.ScriptLoad();
                         }
@@ -371,14 +370,12 @@ namespace MW3
         /// </summary>
         private CompilerResults CompileScript(string ScriptSource)
         {
-            CompilerResults results = null;
             string exepath,  interfacesPath;
             exepath = Path.GetDirectoryName(Application.ExecutablePath);
             if(!exepath.EndsWith(@"\"))
                 exepath += @"\";
             interfacesPath = exepath + @"interfaces.dll";
-            results = Scripting.CompileScript(ScriptSource, interfacesPath, Scripting.Languages.VB, true);
-            return results;            
+            return Scripting.CompileScript(ScriptSource, interfacesPath, Scripting.Languages.VB, true);
         }
 
         /// <summary>
@@ -472,28 +469,27 @@ namespace MW3
         /// <summary>
         /// Adds an empty stub for the interface member named in a "Class 'Script' must implement"
         /// error. Any other error text leaves the script unchanged. Stubs are placed relative to
-        /// the MWTAG12 block and the MWTAG4 end tag, and the source and file are rewritten only
+        /// the MWTAG12 block and the MWTAG4 tag, and the source and file are rewritten only
         /// when a stub was added.
         /// </summary>
         private void UpdateScriptForError(ref XKDevice xkd, CompilerError err)
         {
             bool bMissingProgrammableMethods = false;
-            String ss = xkd.ScriptSource;
             // Lines are split on "\r\n" only, so the rejoined script keeps that layout.
-            List<String> l_Scriptlines = new List<string>(Regex.Split(ss, "\r\n"));
+            List<String> l_Scriptlines = new List<string>(Regex.Split(xkd.ScriptSource, "\r\n"));
             List<String> addedLines = new List<string>();
             
             int MW3TAG_12 = -1;
             int MW3TAGS_12_END = -1;
-            int MW3TAG_4_END = -1;
+            int MW3TAG_4 = -1;
 
             if (err.ErrorText.Contains("Class 'Script' must implement"))
             {
                 MW3TAG_12 = l_Scriptlines.FindIndex(0, new Predicate<string>(new stringMatcher(MWTAG12).Match));
-                // Both end-tag searches start at the MWTAG12 line, so they find the first end tag
+                // Both searches start at the MWTAG12 line, so they find the first tag
                 // after that line, not one earlier in the script.
                 MW3TAGS_12_END = l_Scriptlines.FindIndex(MW3TAG_12, new Predicate<string>(new stringMatcher(MWTAG12_).Match));
-                MW3TAG_4_END = l_Scriptlines.FindIndex(MW3TAG_12, new Predicate<string>(new stringMatcher(MWTAG4).Match));
+                MW3TAG_4 = l_Scriptlines.FindIndex(MW3TAG_12, new Predicate<string>(new stringMatcher(MWTAG4).Match));
                 if (err.ErrorText.Contains("XKAnalogEvent"))
                 {
                     addedLines.Add("'=\x2193=\x2193=\x2193= Analog Data Received Event Start =\x2193=\x2193=\x2193=\x2193=\x2193=\x2193=\x2193=\x2193 [MWTAG7]");
@@ -530,44 +526,44 @@ namespace MW3
                 {
                     addedLines.Add("\tPublic Sub SysPowerChange(PowerState As Byte) Implements Interfaces.IScript.SysPowerChange");
                     addedLines.Add("\tEnd Sub");
-                    // Lifecycle stubs go before the line preceding the MWTAG4 end tag, unlike the
+                    // Lifecycle stubs go before the line preceding the MWTAG4 tag, unlike the
                     // event blocks, which are placed by the MWTAG12 end tag.
-                    l_Scriptlines.InsertRange(MW3TAG_4_END - 1, addedLines);
+                    l_Scriptlines.InsertRange(MW3TAG_4 - 1, addedLines);
                     bMissingProgrammableMethods = true;
                 }
                 else if (err.ErrorText.Contains("ScriptLoad"))
                 {
                     addedLines.Add("\tPublic Sub ScriptLoad() Implements Interfaces.IScript.ScriptLoad");
                     addedLines.Add("\tEnd Sub");
-                    l_Scriptlines.InsertRange(MW3TAG_4_END - 1, addedLines);
+                    l_Scriptlines.InsertRange(MW3TAG_4 - 1, addedLines);
                     bMissingProgrammableMethods = true;
                 }
                 else if (err.ErrorText.Contains("ScriptUnload"))
                 {
                     addedLines.Add("\tPublic Function ScriptUnload() As Boolean Implements Interfaces.IScript.ScriptUnload");
                     addedLines.Add("\tEnd Function");
-                    l_Scriptlines.InsertRange(MW3TAG_4_END - 1, addedLines);
+                    l_Scriptlines.InsertRange(MW3TAG_4 - 1, addedLines);
                     bMissingProgrammableMethods = true;
                 }
                 else if (err.ErrorText.Contains("ActiveAppChange"))
                 {
                     addedLines.Add("\tPublic Sub ActiveAppChange(ActiveAppTitle As String, ActiveAppName As String) Implements Interfaces.IScript.ActiveAppChange");
                     addedLines.Add("\tEnd Sub");
-                    l_Scriptlines.InsertRange(MW3TAG_4_END - 1, addedLines);
+                    l_Scriptlines.InsertRange(MW3TAG_4 - 1, addedLines);
                     bMissingProgrammableMethods = true;
                 }
                 else if (err.ErrorText.Contains("DeviceChange"))
                 {
                     addedLines.Add("\tPublic Sub DeviceChange(DevInfo As Integer(), plugged As Boolean) Implements Interfaces.IScript.DeviceChange");
                     addedLines.Add("\tEnd Sub");
-                    l_Scriptlines.InsertRange(MW3TAG_4_END - 1, addedLines);
+                    l_Scriptlines.InsertRange(MW3TAG_4 - 1, addedLines);
                     bMissingProgrammableMethods = true;
                 }
                 else if (err.ErrorText.Contains("Initializing"))
                 {
                     addedLines.Add("\tPublic Sub Initializing() Implements Interfaces.IScript.Initializing");
                     addedLines.Add("\tEnd Sub");
-                    l_Scriptlines.InsertRange(MW3TAG_4_END - 1, addedLines);
+                    l_Scriptlines.InsertRange(MW3TAG_4 - 1, addedLines);
                     bMissingProgrammableMethods = true;
                 }
             }
@@ -639,8 +635,7 @@ namespace MW3
                             if (i > -1)
                             {
                                 scriptlet_value = ScriptLines[j + 1].Substring(i);
-                                string stringToTrim = scriptlet_value;
-                                scriptlet_value = stringToTrim.TrimEnd(new char[] { ' ' });
+                                scriptlet_value = scriptlet_value.TrimEnd(new char[] { ' ' });
                             }
                         }
                     }

@@ -124,16 +124,16 @@ namespace MW3
         /// </summary>
         string FillScripTemplate(StreamReader raw, Device device, int UID, bool TemplateFileExists)
         {
-            int ncid = -1;
+            int pid = -1;
             //Get the current PID
             if (device.Type == 2) {
                 // For type 2 devices the reflector mode PID wins over the default mode's PID.
-                if (device.ReflectorModePID > 0) ncid = device.ReflectorModePID;
-                else { foreach (Mode mode in device.modes) { if (mode.Default) ncid = mode.PID; } }
+                if (device.ReflectorModePID > 0) pid = device.ReflectorModePID;
+                else { foreach (Mode mode in device.modes) { if (mode.Default) pid = mode.PID; } }
             } else {
                 // Other devices take their software mode PID, else the default mode's PID.
-                if (device.SoftwareModePID > 0) ncid = device.SoftwareModePID;
-                else { foreach (Mode mode in device.modes) { if (mode.Default) ncid = mode.PID; } }
+                if (device.SoftwareModePID > 0) pid = device.SoftwareModePID;
+                else { foreach (Mode mode in device.modes) { if (mode.Default) pid = mode.PID; } }
             }
             // These three lists supply the Case entries inserted further down.
             List<Button> buttons = device.input.generalData.buttons;
@@ -163,7 +163,7 @@ namespace MW3
             // RemoveAt throws.
             OriScript.RemoveAt(index);
             // Written as {pid, -1, uid}; the middle slot is always -1.
-            OriScript.Insert(index, "\tDim MyDevice As Integer() = {" + ncid + ", " + -1 + ", " + UID + "} 'Device Descriptor " + MWTAG8);
+            OriScript.Insert(index, "\tDim MyDevice As Integer() = {" + pid + ", " + -1 + ", " + UID + "} 'Device Descriptor " + MWTAG8);
             //End addition of Descriptors
             if (!TemplateFileExists)
             {
@@ -323,10 +323,10 @@ namespace MW3
             return NewScript.ToString();
         }
         /// <summary>
-        /// Despite the name, returns true when the string holds any non-space character and false
-        /// for empty or spaces only. Callers drop lines that return false.
+        /// Returns true when the string holds any non-space character and false for empty or
+        /// spaces only. Callers drop lines that return false.
         /// </summary>
-        private bool ContainNothingButSpacesOrEmpty(string raw)
+        private bool ContainsNonSpace(string raw)
         {
             bool b = false;
             if (raw == string.Empty)
@@ -365,7 +365,7 @@ namespace MW3
                         // Splits on '\n' only, so lines from "\r\n" text keep a trailing '\r'.
                         List<string> temp = new List<string>(Regex.Split(ScripCode, "\n"));
                         //Remove empty entries:
-                        for (int i = 0; i < temp.Count(); i++) { if (!ContainNothingButSpacesOrEmpty(temp[i])) { temp.RemoveAt(i); i--; } }
+                        for (int i = 0; i < temp.Count(); i++) { if (!ContainsNonSpace(temp[i])) { temp.RemoveAt(i); i--; } }
                         //Removing tabulations at start (that used by the scriplet editor)
                         for (int i = 0; i < temp.Count(); i++) { temp[i] = temp[i].TrimStart(new char[1] { ' ' }); }
                         if (ImageMap.guimode == GUIMode.Software)
@@ -398,7 +398,7 @@ namespace MW3
                 // on '\n'.
                 List<string> temp = new List<string>(Regex.Split(m.Details, Environment.NewLine));
                 //Remove empty entries:
-                for (int i = 0; i < temp.Count(); i++) { if (!ContainNothingButSpacesOrEmpty(temp[i])) { temp.RemoveAt(i); i--; } }
+                for (int i = 0; i < temp.Count(); i++) { if (!ContainsNonSpace(temp[i])) { temp.RemoveAt(i); i--; } }
                 //Removing tabulations at start (that used by the scriplet editor)
                 for (int i = 0; i < temp.Count(); i++) { temp[i] = TrimLeadingWhiteSpaces(temp[i]); }
                 if (ImageMap.guimode == GUIMode.Software)

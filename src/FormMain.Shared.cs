@@ -63,8 +63,7 @@ namespace MW3
         #endregion
 
         #region Function parameter controls
-        // Name prefixes of the controls made for a function's parameters. SCRPLT_TXTINPUT must stay
-        // nine characters long (PassParamstoRecorded cuts the parameter name after it).
+        // Name prefixes of the controls made for a function's parameters.
         private const string SCRPLT_TXTINPUT = "txtInput_";
         private const string SCRPLT_PARAM_NAME = "lblParam_";
         private const string SCRPLT_PARAM_UNIT = "lblUnit_";
