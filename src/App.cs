@@ -68,8 +68,7 @@ namespace MW3
             if (obj is App)
             {
                 App app2 = (App)obj;
-                int c = (_ProcessName).CompareTo(app2.ProcessName);
-                return c;
+                return _ProcessName.CompareTo(app2.ProcessName);
             }
             else
                 throw new ArgumentException("Object is not an Application");

@@ -17,7 +17,7 @@ namespace MW3
 		/// </summary>
 		private void LoadDeviceElements(ref XKDevice xkd, Device device)
 		{
-			xkd.Ammo.unitIDByte = device.input.generalData.unitID.Byte; //set the unit ID byte to be recognized by the KB. This will always be the first byte
+			xkd.InputFields.unitIDByte = device.input.generalData.unitID.Byte; //set the unit ID byte to be recognized by the KB. This will always be the first byte
             xkd.OutputType.ReportIDByte = device.output.IDByte; //set the output report ID byte
             xkd.OutputType.ReportValue = device.output.Value; //set the output report ID value
             xkd.Type = device.Type; //Determines if the device is a 'general purpose' device(mice, joysticks, etc) or a keyboard
@@ -84,7 +84,7 @@ namespace MW3
 			//General Data
 			//
 			foreach (TimeStampByte tsb in device.input.generalData.TimeStamp) //add the timestamp bytes in order
-				xkd.Ammo.TimeStampData.BytesInOrder.Insert((int)tsb.Order, tsb.Byte);
+				xkd.InputFields.TimeStampData.BytesInOrder.Insert((int)tsb.Order, tsb.Byte);
 
 			// Each report section below starts from a fresh SortedList, so entries are kept in
 			// byte order whatever order the definition lists them in. A duplicate byte number
@@ -169,7 +169,7 @@ namespace MW3
 			}
 
 			// This list is never filled or stored. The descriptor bits go straight into
-			// Ammo.DescriptorData as DescriptorInfo entries.
+			// InputFields.DescriptorData as DescriptorInfo entries.
 			bytevalue = new SortedList<byte, string>(); //DescriptorData Collection
 			foreach (DescriptorData d in device.input.descriptor.DescriptorByte)
 			{
@@ -178,7 +178,7 @@ namespace MW3
 				di.Bit = d.Bit;
 				di.Byte = d.Byte;
 				di.Name = d.Name;
-				xkd.Ammo.DescriptorData.Add(di);
+				xkd.InputFields.DescriptorData.Add(di);
 			}
 			#endregion
 

@@ -119,11 +119,11 @@ namespace MW3
                     // Builds a little-endian timestamp from the listed byte positions. For
                     // example, bytes 0x10 then 0x02 give 0x10 + 0x02*256 = 528. Without a layout,
                     // the system tick count is used instead.
-                    if (device.Ammo.TimeStampData.BytesInOrder != null && device.Ammo.TimeStampData.BytesInOrder.Count() > 0)
+                    if (device.InputFields.TimeStampData.BytesInOrder != null && device.InputFields.TimeStampData.BytesInOrder.Count() > 0)
                     {
-                        for (int j = 0; j < device.Ammo.TimeStampData.BytesInOrder.Count(); j++)
+                        for (int j = 0; j < device.InputFields.TimeStampData.BytesInOrder.Count(); j++)
                         {
-                            timestamp += (Int64)(Math.Pow((double)256, (double)j) * data[device.Ammo.TimeStampData.BytesInOrder[j]]);
+                            timestamp += (Int64)(Math.Pow((double)256, (double)j) * data[device.InputFields.TimeStampData.BytesInOrder[j]]);
                         }
                     }
                     else

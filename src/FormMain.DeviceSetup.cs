@@ -689,7 +689,7 @@ namespace MW3
 							break;
 						}
 					}
-					UID = _tmpByte[xkd.Ammo.unitIDByte];
+					UID = _tmpByte[xkd.InputFields.unitIDByte];
 				}
 				if (xkd.Type == 2)
 				{
@@ -878,7 +878,7 @@ namespace MW3
 				if (c != 0)
 					UID = -1;
 				else
-					UID = _tmpByte[xkd.Ammo.unitIDByte];
+					UID = _tmpByte[xkd.InputFields.unitIDByte];
 			}
 			if (xkd.Type == 2)
 			{
@@ -898,7 +898,7 @@ namespace MW3
             foreach (XKDevice xkd1 in XKdevices)
             {
                 if (xkd1.PID == PID)
-                    b = (sbyte)xkd1.Ammo.unitIDByte;
+                    b = (sbyte)xkd1.InputFields.unitIDByte;
             }
             if (b >= 0)
                 UID = data[b];
@@ -915,7 +915,7 @@ namespace MW3
 			XKDevice xkd = GetXKDevice(PID, UID, connected);
 			if (xkd == null || xkd.DevID == -1) return -1;
 			// This is a byte position in the report, not an ID.
-			unitIDByte = xkd.Ammo.unitIDByte;
+			unitIDByte = xkd.InputFields.unitIDByte;
 			for (int i = 0; i < PIEdevices.Count(); i++)
 			{
 				if (PIEdevices[i].Pid == PID)

@@ -155,7 +155,7 @@ namespace MW3
             byte[] report = new byte[pie.WriteLength];
             foreach (KeyValuePair<byte, byte> kvp in LookupOutputReport(xkd, null, 0, 0, OutputReport.SendDescriptor))
                 report[kvp.Key] = kvp.Value;
-            DescriptorInfo field = xkd.Ammo.DescriptorData.FirstOrDefault(d => d.Name == name);
+            DescriptorInfo field = xkd.InputFields.DescriptorData.FirstOrDefault(d => d.Name == name);
             if (field == null || pie.WriteData(report) != 0) return -1;
             byte[] data = new byte[pie.ReadLength];
             for (int j = 0; j < 500; j++)

@@ -17,11 +17,11 @@ namespace MW3
         /// </summary>
         public static string CodeToString(int VKCode, int scanCode)
         {
-            uint unmanaged;
-            // The return value is the thread ID. The process ID goes to unmanaged.
-            uint whatthisisbro = GetWindowThreadProcessId(Process.GetCurrentProcess().MainWindowHandle, out unmanaged);
+            uint processId;
+            // The return value is the thread ID. The process ID goes to processId.
+            uint threadId = GetWindowThreadProcessId(Process.GetCurrentProcess().MainWindowHandle, out processId);
 
-            IntPtr x = GetKeyboardLayout(whatthisisbro);
+            IntPtr x = GetKeyboardLayout(threadId);
 
             if (x == IntPtr.Zero)
             {

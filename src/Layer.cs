@@ -60,8 +60,7 @@ namespace MW3
             if (obj is Layer)
             {
                 Layer l2 = (Layer)obj;
-                int c = (_DisplayName).CompareTo(l2.DisplayName);
-                return c;
+                return _DisplayName.CompareTo(l2.DisplayName);
             }
             else
                 throw new ArgumentException("Object is not a Layer");

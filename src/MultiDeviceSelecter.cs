@@ -44,7 +44,7 @@ namespace MW3
         {
             Type = type;
             UpdateTitle();
-            // newSelector is created here but not used anywhere in the code shown.
+            // newSelector is created here but never used.
             newSelector = new MultiDeviceSelecter();
             parent = _parent;
             DisplayRCs(RCs, DevPID);
@@ -140,8 +140,7 @@ namespace MW3
 
         void LL_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            LinkLabel lnk = new LinkLabel();
-            lnk = (LinkLabel)sender;
+            LinkLabel lnk = (LinkLabel)sender;
             // Marks the link as visited so it shows in the visited colour.
             lnk.Links[lnk.Links.IndexOf(e.Link)].Visited = true;
 
@@ -151,8 +150,7 @@ namespace MW3
         }
         void radioButton_CheckedChanged(object sender, EventArgs e)
         {
-            RadioButton rb = new RadioButton();
-            rb = (RadioButton)sender;
+            RadioButton rb = (RadioButton)sender;
             buttonOK.Enabled = true;
             selectedRCpath = rb.Tag.ToString();
         }

@@ -290,9 +290,8 @@ namespace MW3
                                             scr = MW3.XML.ObjectXMLSerializer<MW3.Scriplet>.Load(scrFiles[0]);
                                             tranlatedString = tranlatedString.Insert(0, "\"");
                                             tranlatedString = tranlatedString.Insert(tranlatedString.Length, "\"");
-                                            foreach (Section sction in scr.sections)
+                                            foreach (Section s in scr.sections)
                                             {
-                                                Section s = sction;
                                                 s.Code = s.Code.Replace("text", tranlatedString);
                                             }
                                             MacroLine macline = new MacroLine();
@@ -1336,9 +1335,8 @@ namespace MW3
 
                                         string[] scrFiles = Directory.GetFiles(path, "Mouse Scroll.xml", SearchOption.AllDirectories);
                                         scr = MW3.XML.ObjectXMLSerializer<MW3.Scriplet>.Load(scrFiles[0]);
-                                        foreach (Section sction in scr.sections)
+                                        foreach (Section s in scr.sections)
                                         {
-                                            Section s = sction;
                                             s.Code = s.Code.Replace("notch", tranlatedString);
                                         }
                                         macline.Display = scr.macroname + "[" + tranlatedString + "]";
@@ -1359,9 +1357,8 @@ namespace MW3
                                         scr = MW3.XML.ObjectXMLSerializer<MW3.Scriplet>.Load(scrFiles[0]);
                                         tranlatedString = tranlatedString.Insert(0, "\"");
                                         tranlatedString = tranlatedString.Insert(tranlatedString.Length, "\"");
-                                        foreach (Section sction in scr.sections)
+                                        foreach (Section s in scr.sections)
                                         {
-                                            Section s = sction;
                                             s.Code = s.Code.Replace("Path", tranlatedString);
                                             s.Code = s.Code.Replace("Switch", "\"\"");
                                         }
@@ -1380,9 +1377,8 @@ namespace MW3
                                         Scriplet scr = new Scriplet();
                                         string[] scrFiles = Directory.GetFiles(path, "Delay.xml", SearchOption.AllDirectories);
                                         scr = MW3.XML.ObjectXMLSerializer<MW3.Scriplet>.Load(scrFiles[0]);
-                                        foreach (Section sction in scr.sections)
+                                        foreach (Section s in scr.sections)
                                         {
-                                            Section s = sction;
                                             s.Code = s.Code.Replace("delay", tranlatedString);
                                         }
                                         MacroLine macline = new MacroLine();
@@ -1807,9 +1803,8 @@ namespace MW3
             string itemselected = temp.Text;
             if (rbCustom.Checked == true)//use desitnation from dropdown
             {
-                string tocheckstring = itemselected;
                 FormMain.EndPoint[] desiredEndpoints = { FormMain.EndPoint.SplatInput, FormMain.EndPoint.SplatOutput };
-                string PID_realtemp = formMain.GetDevicePID(tocheckstring, desiredEndpoints);
+                string PID_realtemp = formMain.GetDevicePID(itemselected, desiredEndpoints);
                 // PID_d changes only when the lookup returns a number, so an unknown entry keeps
                 // the previous choice.
                 if (PID_realtemp != null && PID_realtemp != "" && formMain.IsNumber(PID_realtemp))

@@ -43,12 +43,12 @@ namespace MW3
         {
             // Throws InvalidCastException when obj is not an XKDevice, and NullReferenceException
             // when obj is null.
-            XKDevice reversedXkit = (XKDevice)obj;
-            int result= this.PID.CompareTo(reversedXkit.PID);
+            XKDevice other = (XKDevice)obj;
+            int result= this.PID.CompareTo(other.PID);
             // Here result is already 0 and the reversed comparison of equal PIDs is also 0, so
             // this branch never changes the result.
             if(result==0)
-                result = reversedXkit.PID.CompareTo(this.PID);
+                result = other.PID.CompareTo(this.PID);
 
             return result;
         }
@@ -196,11 +196,11 @@ namespace MW3
             get { return _xkControl; }
             set { _xkControl = value; }
         }
-        Ammo _ammo = new Ammo();
-        public Ammo Ammo
+        InputFields _inputFields = new InputFields();
+        public InputFields InputFields
         {
-            get { return _ammo; }
-            set { _ammo = value; }
+            get { return _inputFields; }
+            set { _inputFields = value; }
         }
         /// <summary>
         /// Setting this replaces the list reference instead of copying it, so the caller and the
@@ -392,7 +392,7 @@ namespace MW3
 
         
     }
-    public class Ammo
+    public class InputFields
     {
         byte _unitIDByte = 0;
 

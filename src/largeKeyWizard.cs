@@ -131,17 +131,17 @@ namespace MW3
         {
             labelButtons_remove.Text = "";
 
-            List<XKButton> pressedKeys_add = new List<XKButton>();
+            List<XKButton> pressedKeys_remove = new List<XKButton>();
             XKDevice xkDevice = FormMain.GetXKDevice(formMain.IM.actDevPID, formMain.IM.actDevUID, formMain.IM.actDevID);
             foreach (XKButton xkButton in xkDevice.XKControl.XKbutton)
             {
                 if (xkButton.Name.Contains("Button") && xkButton.BS == ButtonState.Down)
-                    pressedKeys_add.Add(xkButton);
+                    pressedKeys_remove.Add(xkButton);
             }
-            if (pressedKeys_add.Count > 0) this.buttonUnset.Visible = true;
+            if (pressedKeys_remove.Count > 0) this.buttonUnset.Visible = true;
             else this.buttonUnset.Visible = false;
 
-            foreach (var xkButton in pressedKeys_add)
+            foreach (var xkButton in pressedKeys_remove)
             {
                 labelButtons_remove.Text += xkButton.Name + Environment.NewLine;
             }

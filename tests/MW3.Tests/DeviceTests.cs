@@ -49,7 +49,7 @@ namespace MW3.Tests
             XKDevice xkd = (XKDevice)args[0];
             Assert.Equal(FormMain.DeviceMode.Software, xkd.DeviceMode);
             Assert.Equal(new[] { FormMain.EndPoint.SplatInput, FormMain.EndPoint.SplatOutput }, xkd.Endpoints.ToArray());
-            Assert.Equal(1, xkd.Ammo.unitIDByte);
+            Assert.Equal(1, xkd.InputFields.unitIDByte);
             Assert.Equal("0", xkd.InputType.InputReport["GeneralData"][2]);
             Assert.Equal(16, xkd.OutputType.OutputReport["SetLed"][0].Value);
             XKButton key3 = xkd.XKControl.XKbutton[2];
