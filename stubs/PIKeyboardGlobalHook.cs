@@ -3,7 +3,6 @@
 // (WM_KEYDOWN, WM_KEYUP, WM_SYSKEYDOWN, WM_SYSKEYUP, WM_CHAR, WM_SYSCHAR) through a WinForms
 // message filter. Mono's X11 driver puts the X key code in the scan-code bits of those messages;
 // X key codes are the Linux key codes + 8, and those are the set 1 make codes for the main keys.
-using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 

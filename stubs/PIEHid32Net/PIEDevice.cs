@@ -1,7 +1,6 @@
 // Stand-in for the driver library PIEHid32Net (PIEDevice, PIEDataHandler, PIEErrorHandler), through
 // which the program talks to its USB keypads. There are no keypads here: every PIEDevice is the HID
 // interface of a simulated keypad (Keypad.cs) as it is attached at the time of EnumeratePIE.
-using System;
 using System.Linq;
 
 namespace PIEHid32Net

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Xml.Serialization;
-using MW3;
 using Xunit;
 
 namespace MW3.Tests

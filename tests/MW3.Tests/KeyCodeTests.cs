@@ -1,4 +1,3 @@
-using MW3;
 using PIETools.UI.Input;
 using Xunit;
 
